@@ -1,0 +1,8 @@
+using SeoToolsUI.TaskPaneWizard.Parameters.Lists;
+
+namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.ComboBox
+{
+    public class GroupedComboBoxParameter : ListParameter<IGroupedComboBoxParameterItem>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace SeoTools
+{
+	public class WorkbookModelXml
+	{
+		// ReSharper disable once CollectionNeverUpdated.Global
+		public List<TableXml> TableXmls;
+	}
+}
