@@ -33,7 +33,7 @@ namespace SeoTools
         /// <summary>
         /// Builds a crash report with environment context and sends it at Fatal level when
         /// critical, otherwise at Error level. The handled flag is the inverse of unhandled. Tags
-        /// go out joined with ", " as a header and are also joined with "|" in the debug log line.
+        /// go out joined with ", " as the transaction and are also joined with "|" in the debug log line.
         /// </summary>
         public static void ReportException(Exception ex, bool unhandled = false, bool critical = false, object @params = null, string[] tags = null)
         {
@@ -64,13 +64,13 @@ namespace SeoTools
 
             var level = critical ? BugsinkLevel.Fatal : BugsinkLevel.Error;
             Bugsink.CaptureException(ex, level, handled: !unhandled,
-                tagsHeader: tags == null || tags.Length == 0 ? null : string.Join(", ", tags),
-                fingerprint: info.FingerPrint,
+                transaction: tags == null || tags.Length == 0 ? null : string.Join(", ", tags),
+                userId: info.FingerPrint,
                 tags: new[] {
                     new KeyValuePair<string, string>("pro", info.IsPro ? "true" : "false"),
                     new KeyValuePair<string, string>("unhandled", info.Unhandled ? "true" : "false"),
                 },
-                extras: new[] {
+                extra: new[] {
                     new KeyValuePair<string, string>("UserAgent", info.UserAgent),
                     new KeyValuePair<string, string>("ConfigPath", info.ConfigPath),
                     new KeyValuePair<string, string>("XllPath", info.XllPath),

@@ -117,7 +117,7 @@ namespace SeoTools
               return;
             using (LiteDatabase liteDatabase = new LiteDatabase(this._dbStoreName))
             {
-              LiteCollection<T> collection = liteDatabase.GetCollection<T>(this._dbCollectionName);
+              ILiteCollection<T> collection = liteDatabase.GetCollection<T>(this._dbCollectionName);
               liteDatabase.BeginTrans();
               foreach (object obj in this._cacheQueue.Values)
                 collection.Insert((T) obj);
@@ -150,7 +150,7 @@ namespace SeoTools
         {
           using (LiteDatabase liteDatabase = new LiteDatabase(this._dbStoreName))
           {
-            LiteCollection<T> collection = liteDatabase.GetCollection<T>(this._dbCollectionName);
+            ILiteCollection<T> collection = liteDatabase.GetCollection<T>(this._dbCollectionName);
             if (deletionPredicate == null)
             {
               deletedRecordsCount = collection.Count() + this.Count();
@@ -161,14 +161,14 @@ namespace SeoTools
             {
               liteDatabase.BeginTrans();
               // Records are filtered in memory, and each must expose a Key property, which is read
-              // through dynamic. ToList forces the lazy Select so the keys are actually added, and
+              // through dynamic. The loop adds the keys, and
               // Query.In then deletes them in one call. For example, 3 stored matches and 2 queued
               // matches return 5.
               IEnumerable<T> values = collection.FindAll().Where<T>((Func<T, bool>) (v => deletionPredicate(v)));
               string field = "Key";
               BsonArray bsonArray = new BsonArray();
-              values.Select<T, object>(v => bsonArray.Add(((dynamic) v).Key)).ToList<object>();
-              deletedRecordsCount = collection.Delete(Query.In(field, bsonArray));
+              foreach (T v in values) bsonArray.Add(((dynamic) v).Key);
+              deletedRecordsCount = collection.DeleteMany(Query.In(field, bsonArray));
               liteDatabase.Commit();
               List<string> list1 = this._cacheQueue.Where<KeyValuePair<string, object>>((Func<KeyValuePair<string, object>, bool>) (r => deletionPredicate((T) r.Value))).Select<KeyValuePair<string, object>, string>((Func<KeyValuePair<string, object>, string>) (k => k.Key)).ToList<string>();
               foreach (string key in list1)
@@ -202,7 +202,7 @@ namespace SeoTools
             {
               foreach (string collectionName in liteDatabase.GetCollectionNames())
               {
-                LiteCollection<BsonDocument> collection = liteDatabase.GetCollection(collectionName);
+                ILiteCollection<BsonDocument> collection = liteDatabase.GetCollection(collectionName);
                 collection.EnsureIndex("Key");
                 num1 += collection.Count();
               }
@@ -214,12 +214,12 @@ namespace SeoTools
             {
               foreach (string collectionName in liteDatabase.GetCollectionNames())
               {
-                LiteCollection<BsonDocument> collection = liteDatabase.GetCollection(collectionName);
+                ILiteCollection<BsonDocument> collection = liteDatabase.GetCollection(collectionName);
                 liteDatabase.BeginTrans();
                 IEnumerable<BsonDocument> values = collection.FindAll().Where<BsonDocument>((Func<BsonDocument, bool>) (v => deletionPredicate(v.Get("Key").AsString)));
                 BsonArray bsonArray = new BsonArray();
-                values.Select<BsonDocument, BsonArray>((Func<BsonDocument, BsonArray>) (v => bsonArray.Add((BsonValue) v.Get("Key").AsString))).ToList<BsonArray>();
-                deletedRecordsCount += collection.Delete(Query.In("Key", bsonArray));
+                foreach (BsonDocument v in values) bsonArray.Add((BsonValue) v.Get("Key").AsString);
+                deletedRecordsCount += collection.DeleteMany(Query.In("Key", bsonArray));
                 liteDatabase.Commit();
                 // Matching queue entries are removed on the first pass through the loop, so later
                 // collections find none and add nothing to the count.

@@ -60,6 +60,8 @@ namespace SeoTools
 
         internal static readonly string URL_LATEST = "https://links.vendor.example/latest";
 
+        internal static readonly string URL_NEW_VERSION_MATERIAL_INFO = "https://links.vendor.example/newversion";
+
         internal static readonly string UrlLatestManual32 = "https://links.vendor.example/latestmanual32";
 
         internal static readonly string UrlLatestManual64 = "https://links.vendor.example/latestmanual64";

@@ -21,24 +21,14 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using ExcelDna.Integration;
 using ExcelDna.Integration.Extensibility;
-using ExcelDna.IntelliSense;
 using ExcelDna.Registration;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Office.Interop.Excel;
-using RazorTemplates.Core;
-using SeoTools.CrossDomain;
 using SeoTools.ExecutionHandlers;
-using SeoTools.Google.Utility;
-using SeoTools.Helpers;
-using SeoTools.Legacy;
-using SeoTools.Streams;
-using SeoTools.Templates;
-using SeoTools.Templates.Entities;
 using SeoTools.Tracking;
 using SeoTools.Utils;
 using SeoToolsUI;
 using DataTable = System.Data.DataTable;
-using TimeSpan = SeoTools.Utils.TimeSpan;
 
 namespace SeoTools
 {
@@ -186,9 +176,9 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                // Registry failures are reported without auto-sending and then treated as "not
-                // missing", so the user gets no prompt in that case.
-                ErrorManager.ReportException(ex, false, autoSendError: false);
+                // Registry failures are reported and then treated as "not missing", so the user
+                // gets no prompt in that case.
+                ErrorManager.ReportException(ex, false);
                 SeoToolsUtils.ErrorIfDebug("_CheckForFullDotNet()", ex: ex);
             }
 

@@ -1201,7 +1201,7 @@ namespace SeoTools
         static string GetSavedConfigurationName(string[] configurationsNames, string value)
         {
             var uiController = new SeoTools.UI.WPF.Controllers.UIPromptController(
-                "Save configuration", "Save configuration as?", value, existValues: configurationsNames);
+                "Save configuration", "Save configuration as?", value, false, configurationsNames);
             var name = uiController.Prompt();
             return name;
         }

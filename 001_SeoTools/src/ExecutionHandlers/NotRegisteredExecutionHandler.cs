@@ -13,17 +13,17 @@ namespace SeoTools.ExecutionHandlers
         {
             if (SeoToolsUtils.IsLicenseDialog())
             {
-                args.ReturnValue = SeoToolsConfig.EmptyTextA;
+                args.ReturnValue = SeoToolsConfig.RETURN_IF_IN_FUNCTION_WIZARD;
                 args.FlowBehavior = FlowBehavior.Return;
                 return;
             }
-            else if (SeoTools.Store.StoreManager.RequireRegistration(SeoToolsConfig.SecondaryFeature, args.FunctionName))
+            else if (SeoTools.Store.StoreManager.RequireRegistration(SeoToolsConfig.STORE_FEATURE_DEFAULT, args.FunctionName))
             {
                 return;
             }
             else
             {
-                args.ReturnValue = SeoToolsConfig.EmptyTextB;
+                args.ReturnValue = SeoToolsConfig.RETURN_IF_NOT_REGISTERED;
             }
 
             // Reached only from the else branch, so the body is skipped and EmptyTextB is

@@ -20,7 +20,7 @@ namespace SeoTools.ExecutionHandlers
             // normally.
             if(SeoToolsUtils.IsLicenseDialog())
             {
-                args.ReturnValue = SeoToolsConfig.EmptyTextA;
+                args.ReturnValue = SeoToolsConfig.RETURN_IF_IN_FUNCTION_WIZARD;
                 args.FlowBehavior = FlowBehavior.Return;
             }
         }

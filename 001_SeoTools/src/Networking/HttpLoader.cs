@@ -11,7 +11,6 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using SeoTools.Utils;
-using SeoTools.Utils.Http;
 
 namespace SeoTools.Networking
 {

@@ -63,7 +63,7 @@ namespace SeoTools.Networking
                 // Headers.Add rejects, so they go through typed properties; "%version%" in a
                 // User-Agent is replaced by the tool's version. Any other header that Add rejects
                 // is rethrown with its name and value.
-                foreach (var headerName in settings.RequestHeaders.Keys)
+                foreach (string headerName in settings.RequestHeaders.Keys)
                 {
                     if (headerName.Equals("User-Agent", StringComparison.InvariantCultureIgnoreCase))
                         httpWebRequest.UserAgent = (settings.RequestHeaders[headerName].Replace("%version%", SeoToolsFunctions.SeoToolsVersion()));
@@ -189,7 +189,7 @@ namespace SeoTools.Networking
 
             if (settings.RequestHeaders != null)
             {
-                foreach (var headerName in settings.RequestHeaders.Keys)
+                foreach (string headerName in settings.RequestHeaders.Keys)
                 {
                     if (headerName.Equals("User-Agent", StringComparison.InvariantCultureIgnoreCase))
                         webClient.Headers.Add("user-agent", (settings.RequestHeaders[headerName].Replace("%version%", SeoToolsFunctions.SeoToolsVersion())));

@@ -629,7 +629,7 @@ namespace SeoTools.Observability
                 }
 
                 // .NET lists the crash site first; Sentry wants it last.
-                return frames.Reverse().ToList();
+                return Enumerable.Reverse(frames).ToList();
             }
             catch (Exception exception1)
             {

@@ -8,7 +8,7 @@ namespace SeoTools.Utils
         /// <summary>
         /// Returns the Value of the member's first StringValue attribute, or null when it has none.
         /// </summary>
-        public static string GetStringValue(Enum value)
+        public static string GetStringValue(this Enum value)
         {
             // Get the type
             var type = value.GetType();

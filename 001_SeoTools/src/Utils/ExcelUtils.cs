@@ -376,14 +376,14 @@ namespace SeoTools.Utils
 
         private static bool GetIsMainThread()
         {
-            IntPtr mainExcelWindow = User32Utils.GetForegroundWindow();
+            IntPtr mainExcelWindow = NativeCode.GetForegroundWindow();
             if (mainExcelWindow == IntPtr.Zero)
             {
                 return false;
             }
 
             int tread;
-            User32Utils.GetWindowThreadProcessId(mainExcelWindow, out tread);
+            NativeCode.GetWindowThreadProcessId(mainExcelWindow, out tread);
 
             var currentThreadId = Process.GetCurrentProcess().Id;
 
@@ -397,7 +397,7 @@ namespace SeoTools.Utils
             }
 
             // The window switch is queued to run later on Excel's main thread as a macro.
-            ExcelAsyncUtil.QueueAsMacro(() => { User32Utils.SwitchToThisWindow(SeoToolsFunctions.ActiveExcelHwnd, false); });
+            ExcelAsyncUtil.QueueAsMacro(() => { NativeCode.SwitchToThisWindow(SeoToolsFunctions.ActiveExcelHwnd, false); });
         }
 
         /// <summary>

@@ -28,11 +28,11 @@ namespace SeoTools.UI.WPF.Controllers
                     Version = SeoToolsFunctions.SeoToolsVersion(),
                     ThirdPartySoftware =
                         new ObservableCollection<UILinkViewModel>(
-                            SeoToolsConfig.ThirdPartySoftwareList
+                            SeoToolsConfig.THIRD_PARTY_SOFTWARE
                             .Select(lib =>
                                 new UILinkViewModel(
-                                        lib.Name,
-                                        new Uri(lib.Location),
+                                        lib.Title,
+                                        new Uri(lib.Url),
                                         new DelegateCommand(o => OpenUrl((Uri)o)))))
                 };
             model.Email = new UILinkViewModel("info@vendor.example",
@@ -79,7 +79,7 @@ namespace SeoTools.UI.WPF.Controllers
 
         private void OpenUrl(Uri url)
         {
-            SeoToolsUtils.OpenURL(url.OriginalString);
+            SeoToolsUtils.OpenWebpage(url.OriginalString);
         }
 
         private void OpenFile(Uri url)

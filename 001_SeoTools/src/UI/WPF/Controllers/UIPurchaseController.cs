@@ -5,14 +5,12 @@
  * WebBrowser from whoever calls it. The controller only reads the page and never closes the window
  * itself.
  */
-using SeoTools.Connector.Controller.Configuration;
 using SeoToolsUI.MVVM;
 using SeoToolsUI.ViewModels;
 using SeoToolsUI.Views;
 using System;
 using SeoTools.Tracking;
 using SeoTools.Utils;
-using SeoTools.Connector.Controller.License;
 using System.Windows;
 using System.Windows.Controls;
 using HtmlAgilityPack;

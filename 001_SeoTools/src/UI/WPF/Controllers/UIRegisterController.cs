@@ -7,10 +7,6 @@
  * unregister, or removing the activation locally. The view is created only after the model is
  * filled, so it opens showing the current activation state.
  */
-using SeoTools.Connector.Controller.Configuration;
-using SeoTools.Connector.Controller.Diagnostic.Console;
-using SeoTools.Connector.Controller.License;
-using SeoTools.Connector.Controller.Log;
 using SeoTools.Store;
 using SeoTools.Store.API;
 using SeoTools.UI.WPF.Controllers;

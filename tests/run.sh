@@ -1,0 +1,17 @@
+#!/bin/bash
+# Builds everything and runs the tests under Mono; ends with "N passed, N failed".
+set -e
+cd "$(dirname "$0")/.."
+dotnet build SeoTools.sln -c Release -nologo -v q
+export HOME="$(mktemp -d)" MONO_IOMAP=all SEOTOOLS_POSTHOG_HOST=http://127.0.0.1:9
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe 2>/dev/null || ls /root/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+set +e
+xvfb-run -a mono "$runner" tests/SeoTools.Tests/bin/Release/SeoTools.Tests.dll -noshadow -xml "$HOME/results.xml"
+code=$?
+set -e
+total=$(grep -o 'total="[0-9]*"' "$HOME/results.xml" | head -1 | grep -o '[0-9]*')
+failed=$(grep -o 'failed="[0-9]*"' "$HOME/results.xml" | head -1 | grep -o '[0-9]*')
+skipped=$(grep -o 'skipped="[0-9]*"' "$HOME/results.xml" | head -1 | grep -o '[0-9]*')
+errors=$(grep -o 'errors="[0-9]*"' "$HOME/results.xml" | head -1 | grep -o '[0-9]*')
+echo "$((total - failed - skipped)) passed, $((failed + errors)) failed"
+exit $code
