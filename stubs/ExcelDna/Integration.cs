@@ -140,11 +140,23 @@ namespace ExcelDna.Integration
 
         internal static object RunFunction(Func<CancellationToken, object> function) => function(Calculation.Token);
 
-        /// <summary>The host's idle time: runs the macros queued so far, in order.</summary>
+        /// <summary>
+        /// The host's idle time: runs the macros queued so far, in order. A macro that fails goes
+        /// to the log, as Excel-DNA does, and the others still run.
+        /// </summary>
         public static void RunQueuedMacros()
         {
             while (Macros.TryDequeue(out var action))
-                action();
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    ExcelDna.Logging.LogDisplay.WriteLine("Macro failed: {0}", ex.Message);
+                }
+            }
         }
     }
 
