@@ -24,6 +24,16 @@ namespace SeoTools.Utils
         }
 
         /// <summary>
+        /// Returns the text of the member's Description attribute, or its name when it has none.
+        /// </summary>
+        public static string EnumDescription(this Enum value)
+        {
+            var fieldInfo = value.GetType().GetField(value.ToString());
+            var attribs = fieldInfo?.GetCustomAttributes(typeof (System.ComponentModel.DescriptionAttribute), false) as System.ComponentModel.DescriptionAttribute[];
+            return attribs != null && attribs.Length > 0 ? attribs[0].Description : value.ToString();
+        }
+
+        /// <summary>
         /// Returns null for null, empty or unmatched input. Matching ignores case, so "red" finds
         /// member Red.
         /// </summary>
