@@ -46,6 +46,9 @@ namespace SeoTools
 
         public static readonly Version VERSION_INSTALLED = Assembly.GetExecutingAssembly().GetName().Version;
 
+        /// <summary>The model of each open workbook: the tables that DumpTo has written into it.</summary>
+        internal static readonly WorkbookModels Models = new WorkbookModels();
+
         public static Microsoft.Office.Interop.Excel.Application ExcelApplication => (Microsoft.Office.Interop.Excel.Application)ExcelDnaUtil.Application;
 
         public static IntPtr ActiveExcelHwnd => ExcelDnaUtil.WindowHandle;
