@@ -21,7 +21,6 @@ using log4net;
 using LiteDB;
 using Microsoft.CSharp;
 using Microsoft.VisualBasic;
-using RazorTemplates.Core;
 using SeoTools.Google.Data;
 using SeoTools.Google.Maps;
 using SeoTools.Google.Webmasters;

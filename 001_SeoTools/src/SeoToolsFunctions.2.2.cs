@@ -33,15 +33,14 @@ namespace SeoTools
                 s2.CheckNull(nameof(s2));
 
                 // Tracking comes after the null checks, so rejected input is not counted. Errors
-                // come back as text in the cell (returnExceptionAsString), not as an Excel error
-                // value.
+                // give the value that the error rules of HandleError set for this function.
                 Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
                 payload = StringUtils.LCS(s1, s2);
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, returnExceptionAsString: true,
-                    inputParams: new { s1, s2 });
+                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true,
+                    @params: new { s1, s2 });
             }
 
             return payload;
@@ -96,8 +95,8 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, returnExceptionAsString: true, 
-                    inputParams: new { input });
+                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true, 
+                    @params: new { input });
             }
 
             return result;
@@ -126,8 +125,7 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                // The bare true here is returnExceptionAsString, as in the other handlers.
-                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, true, inputParams: new { baseColor, howMany, skipHash });
+                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true, @params: new { baseColor, howMany, skipHash });
             }
 
             return result;
@@ -273,15 +271,15 @@ namespace SeoTools
                 else
                 {
                     // A failed parse goes through the same error path as an exception, so the cell
-                    // shows text rather than a number.
+                    // shows the error result rather than a number.
                     returnValue = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name,
-                        new ArgumentException($"Can not parse number {spaced} with culture {locale}"), returnExceptionAsString: true, inputParams: new { spaced, locale});
+                        new ArgumentException($"Can not parse number {spaced} with culture {locale}"), allowOptOut: true, @params: new { spaced, locale});
                 }
             }
             catch (Exception e)
             {
-                returnValue = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, returnExceptionAsString: true, 
-                    inputParams: new { spaced, locale });
+                returnValue = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, allowOptOut: true, 
+                    @params: new { spaced, locale });
             }
             return returnValue;
         }
@@ -327,8 +325,8 @@ namespace SeoTools
             }
             catch (Exception e)
             {
-                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, returnExceptionAsString: true,
-                    inputParams: new {text, fontFamily, fontSize, fontBold, fontItalics});
+                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, allowOptOut: true,
+                    @params: new {text, fontFamily, fontSize, fontBold, fontItalics});
             }
 
             return result;
@@ -362,8 +360,8 @@ namespace SeoTools
             }
             catch (Exception e)
             {
-                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, returnExceptionAsString: true,
-                    inputParams: new {template, vector});
+                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, allowOptOut: true,
+                    @params: new {template, vector});
             }
 
             return result;

@@ -37,7 +37,7 @@ namespace SeoTools {
             // An empty or missing range gives an empty string and is not tracked.
             if (vector == null || vector.Length == 0) return string.Empty;
 
-            Tracker.Track(CustomCategory.SeoToolsName, null, 1);
+            Tracker.Track(CustomCategory.SeoToolsName, null, maxEvents: 1);
 
             // An entry counts as empty when its text form is empty, so the separator is not
             // doubled around blank cells.
@@ -62,7 +62,7 @@ namespace SeoTools {
             if (string.IsNullOrWhiteSpace(text))
                 return string.Empty;
 
-            Tracker.Track(CustomCategory.SeoToolsName, null, 1);
+            Tracker.Track(CustomCategory.SeoToolsName, null, maxEvents: 1);
 
             return StringUtils.StripWhitespace(text);
         }
@@ -76,13 +76,13 @@ namespace SeoTools {
         {
             try
             {
-                ValidateArgument(Convert.ToString(destinationAddress), Module1.adg<string>(4039474098u));
+                Required(Convert.ToString(destinationAddress), Module1.adg<string>(4039474098u));
 
                 // Return early in the Function Wizard so that editing the arguments never writes
                 // to the sheet.
                 if (ExcelDnaUtil.IsInFunctionWizard())
                 {
-                    return SeoToolsConfig.EmptyTextA;
+                    return SeoToolsConfig.RETURN_IF_IN_FUNCTION_WIZARD;
                 }
 
                 // Excel passes #N/A while the producing async function is still computing, so the
@@ -167,7 +167,7 @@ namespace SeoTools {
 
                 // A range's Parent is its worksheet, and the worksheet's Parent is the workbook
                 // whose model receives the dump.
-                var workbookModel = Models.GetModel((Workbook)((dynamic)resultRange.Parent).Parent);
+                var workbookModel = Models.GetWorkbookModel((Workbook)((dynamic)resultRange.Parent).Parent);
 
                 if (workbookModel == null)
                     return Module1.adf<string>(36518929u);
@@ -176,13 +176,13 @@ namespace SeoTools {
 
                 // The workbook model receives the array, the destination and the calling cell, and
                 // its result becomes this cell's value.
-                return workbookModel.DumpInstruction(TableTypeEnum.DumpTo, destination, resultRange, array, caller, false, false);
+                return workbookModel.CheckAndAddTable(TableTypeEnum.DumpTo, destination, resultRange, array, caller, false, false);
             }
             catch (Exception e)
             {
                 // The source and transpose flag are passed along so that the error report carries
                 // the inputs.
-                return ErrorManager.Instance.HandleError(Module1.adc<string>(3946285651u), e, null, true, new VectorTranspose<object, bool>(vectorObject, transpose));
+                return ErrorManager.Instance.HandleError(Module1.adc<string>(3946285651u), e, null, true, new { vectorObject, transpose });
             }
         }
 
@@ -198,7 +198,7 @@ namespace SeoTools {
             if (string.IsNullOrWhiteSpace(input))
                 return string.Empty;
 
-            Tracker.Track(CustomCategory.SeoToolsName, null, 1);
+            Tracker.Track(CustomCategory.SeoToolsName, null, maxEvents: 1);
 
             try {
                 var enc = string.IsNullOrWhiteSpace(encoding)
@@ -209,7 +209,7 @@ namespace SeoTools {
                 // through HandleError.
                 return HttpUtility.UrlDecode(enc.GetString(enc.GetBytes(input)));
             }
-            catch (Exception e) { return ErrorManager.Instance.HandleError(Module1.adf<string>(3602759354u), e, null, true, new EncodedInput<string, string>(input, encoding)); }
+            catch (Exception e) { return ErrorManager.Instance.HandleError(Module1.adf<string>(3602759354u), e, null, true, new { input, encoding }); }
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace SeoTools {
             if (string.IsNullOrWhiteSpace(input))
                 return string.Empty;
 
-            Tracker.Track(CustomCategory.SeoToolsName, null, 1);
+            Tracker.Track(CustomCategory.SeoToolsName, null, maxEvents: 1);
 
             try
             {
@@ -234,7 +234,7 @@ namespace SeoTools {
                 // HttpUtility.UrlEncode writes spaces as '+', not %20.
                 return HttpUtility.UrlEncode(enc.GetString(enc.GetBytes(input)));
             }
-            catch (Exception e) { return ErrorManager.Instance.HandleError(Module1.adc<string>(2200267256u), e, null, true, new EncodedInput<string, string>(input, encoding)); }
+            catch (Exception e) { return ErrorManager.Instance.HandleError(Module1.adc<string>(2200267256u), e, null, true, new { input, encoding }); }
         }
 
         /// <summary>
@@ -245,14 +245,14 @@ namespace SeoTools {
         public static object UrlProperty([ExcelArgument(Description = "Url")]string url, [ExcelArgument(Description = "absolute, host, domain, tld, registrar, fragment, user, scheme, port, path, file, extension, left, name, depth, origin")]string property, [ExcelArgument(Description = "Query parameter (optional and when property is \"query\")")]string queryParam, [ExcelArgument(Description = "Set query parameter value (optional and when property is \"query\" and when queryParam is specified)")]string queryValue)
         {
             try {
-                ValidateArgument(url, Module1.adg<string>(411534643u));
-                ValidateArgument(property, Module1.adc<string>(3864725474u));
+                Required(url, Module1.adg<string>(411534643u));
+                Required(property, Module1.adc<string>(3864725474u));
 
-                Tracker.Track(CustomCategory.SeoToolsName, null, 1);
+                Tracker.Track(CustomCategory.SeoToolsName, null, maxEvents: 1);
 
                 return UriUtils.UrlProperty(url, property, queryParam, queryValue, Module1.adf<string>(3861147097u));
             }
-            catch (Exception e) { return ErrorManager.Instance.HandleError(Module1.adh<string>(2319895958u), e, null, true, new UrlQueryPair<string, string, string, string>(url, property, queryParam, queryValue)); }
+            catch (Exception e) { return ErrorManager.Instance.HandleError(Module1.adh<string>(2319895958u), e, null, true, new { url, property, queryParam, queryValue }); }
         }
 
         /// <summary>
@@ -299,11 +299,11 @@ namespace SeoTools {
 
                 var result = NVelocityEngineFactory.CreateNVelocityMemoryEngine(true).Process(context, template);
                 // Only successful renders are tracked.
-                Tracker.Track(CustomCategory.SeoToolsName, null, 1);
+                Tracker.Track(CustomCategory.SeoToolsName, null, maxEvents: 1);
                 return result;
             }
             catch (Exception e) { 
-                return ErrorManager.Instance.HandleError(Module1.adc<string>(597836813u), e, null, true, new TemplateVector<string, object[]>(template, vector));
+                return ErrorManager.Instance.HandleError(Module1.adc<string>(597836813u), e, null, true, new { template, vector });
             }
         }
 
