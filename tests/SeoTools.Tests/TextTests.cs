@@ -81,6 +81,29 @@ namespace SeoTools.Tests
             Assert.ThrowsAny<Exception>(() => RazorMethods.Render("@Model.Name(", row));
         }
 
+        // DumpTo hands its array to the workbook model: it writes the cells, names the table, stores it in the
+        // workbook and answers with a summary; a second dump from the same cell replaces the first.
+        [Fact]
+        public void WorkbookModelWritesTheDumpAndKeepsItInTheWorkbook()
+        {
+            var app = (Microsoft.Office.Interop.Excel.Application)ExcelDna.Integration.ExcelDnaUtil.Application;
+            var book = app.Workbooks.Add();
+            var udf = app.Range["A1"];
+            udf.Formula = "=DumpTo(X1:Y2,C3)";
+            var model = new WorkbookModel(book);
+
+            var shown = model.CheckAndAddTable(TableTypeEnum.DumpTo, app.Range["C3:D4"], udf, new object[,] { { 1.0, 2.0 }, { 3.0, 4.0 } }, "[Book]Sheet1!$C$3", false);
+
+            Assert.Equal("[DumpTo|[Book]Sheet1!$C$3|2R x 2C|X1:Y2]", shown);
+            Assert.Equal(new object[] { 1.0, 2.0, 3.0, 4.0 }, new[] { "C3", "D3", "C4", "D4" }.Select(a => app.Range[a].Value).ToArray());
+            Assert.Single(new WorkbookModel(book).GetTables());
+
+            model.CheckAndAddTable(TableTypeEnum.DumpTo, app.Range["C3"], udf, new object[,] { { 9.0 } }, "[Book]Sheet1!$C$3", false);
+            Assert.Equal(new object[] { 9.0, null, null }, new[] { "C3", "D3", "D4" }.Select(a => app.Range[a].Value).ToArray());
+            Assert.Equal("Destination range overlaps source UDF cell",
+                model.CheckAndAddTable(TableTypeEnum.DumpTo, app.Range["A1:B2"], udf, new object[,] { { 1.0 } }, "[Book]Sheet1!$A$1", false));
+        }
+
         // ImageProperties: size from the bitmap, camera tags from the EXIF block of a JPEG.
         [Fact]
         public async Task ImagePropertiesReadsSizeAndExifOfAJpeg()
