@@ -31,10 +31,7 @@ namespace SeoTools.Connectors
     using SeoTools.Connectors.Paging;
     using SeoTools.UI.TaskPaneWizard;
     using SeoTools.UI.TaskPaneWizard.Parameters;
-    using SeoTools.UI.TaskPaneWizard.Trees;
     using SeoTools.Utils;
-    using SeoTools.Utils.Extensions;
-    using SeoTools.Utils.Serialization;
     using Tracking;
     using System.Threading.Tasks;
     using System.Threading;

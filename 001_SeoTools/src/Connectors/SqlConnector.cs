@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using SeoTools.Utils;
-using SeoTools.Utils.Debugging.Response;
 
 namespace SeoTools.Connectors
 {

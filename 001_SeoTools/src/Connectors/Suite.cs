@@ -19,7 +19,6 @@ using SeoTools.UI.TaskPaneWizard.Parameters;
 using SeoTools.UI.TaskPaneWizard.Settings;
 using SeoTools.UI.TaskPaneWizard.Views;
 using SeoTools.Utils;
-using SeoTools.Utils.Async;
 
 namespace SeoTools.Connectors
 {

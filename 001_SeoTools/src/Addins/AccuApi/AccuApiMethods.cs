@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Microsoft.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SeoTools.Common;
 using SeoToolsUI.ViewModels;
 using System.Net;
 using System.Net.Http;

@@ -9,11 +9,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using SeoTools.Connectors.Parsers;
-using SeoTools.Excel;
 using SeoTools.UI;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Paging
 {

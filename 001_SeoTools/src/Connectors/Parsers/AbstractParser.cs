@@ -6,9 +6,7 @@
  * cell through the element's converter and default value.
  */
 using CsQuery.ExtensionMethods;
-using ExifLib;
 using SeoTools.Connectors.Converters;
-using SeoTools.Connectors.External;
 using SeoTools.Connectors.Parsers;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
@@ -16,7 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers {
     #region "AbstractParser"

@@ -4,9 +4,7 @@
  * then rendered and must fill the Array of the ArrayParserObject placed in the model under
  * "ArrayParser". Each array entry is converted into the cell at the same position.
  */
-using ExifLib;
 using SeoTools.Connectors.Converters;
-using SeoTools.Connectors.External;
 using SeoTools.Razor;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
@@ -14,7 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers {
     public class ArrayParser : AbstractParser {

@@ -5,8 +5,6 @@
  * only caches the result. With CacheAndHide set, the value is stored in the original model under
  * this parser's Identifier instead of becoming a cell, so later parsers and templates can read it.
  */
-using ExifLib;
-using SeoTools.Connectors.External;
 using SeoTools.Razor;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
@@ -14,7 +12,7 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers {
     public class ComputeParser : AbstractParser {

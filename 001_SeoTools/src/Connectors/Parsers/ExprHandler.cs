@@ -2,7 +2,6 @@
  * Splits a raw expression into the path to evaluate and one flag saying what to return: its
  * length, its key, its row or its CSV form.
  */
-using SeoTools.Connectors.External;
 using SeoTools.Connectors.Parsers;
 using SeoTools.Utils;
 using System;

@@ -3,11 +3,10 @@
  * says when that parser's result counts as a failure, what to do then, and how many times and
  * after what delay to retry.
  */
-using SeoTools.Connectors.External;
 using SeoTools.Utils;
 using SeoTools.UI.TaskPaneWizard;
 using System;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 using System.Xml.Linq;
 
 namespace SeoTools.Connectors.Parsers

@@ -3,14 +3,12 @@
  * Name, which is the Name attribute or, when that is absent, the parser's Identifier, and the
  * value is run through the parser's converter.
  */
-using ExifLib;
-using SeoTools.Connectors.External;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers {
     public class HeaderParser : AbstractParser {

@@ -83,7 +83,7 @@ namespace SeoTools.Connectors.Wizard
             IConnectorApiClient apiClient = new ConnectorApiClient(repoConfig.ApiUrl.ToString(), webProxy);
             // The wizard storage is taken from ConnectorManager.Instance rather than created here,
             // so its Load must already have run before Initialize.
-            var storage = SeoTools.ConnectorManager.Instance.Value.WizardConnectors;
+            var storage = SeoTools.Connectors.ConnectorManager.Instance.Value.WizardConnectors;
 
            
             if (repoConfig == null)
