@@ -17,6 +17,18 @@ namespace SeoTools
 {
     public partial class SeoToolsFunctions : IExcelAddIn
     {
+        /// <summary>
+        /// =Connector("Suite.Connector", …): runs an installed connector with up to 21 arguments.
+        /// Free here because TaskRunAsync makes the licence check itself for every connector
+        /// that is not sponsored.
+        /// </summary>
+        [Free]
+        [ExcelFunction(Name = "Connector", Description = "Runs an installed connector", Category = "SeoTools")]
+        public static Task<object> Connector(string ConnectorName, object Argument1, object Argument2, object Argument3, object Argument4, object Argument5, object Argument6, object Argument7, object Argument8, object Argument9, object Argument10, object Argument11, object Argument12, object Argument13, object Argument14, object Argument15, object Argument16, object Argument17, object Argument18, object Argument19, object Argument20, object Argument21, CancellationToken CancellationToken)
+        {
+            return TaskRunAsync(ConnectorName, Argument1, Argument2, Argument3, Argument4, Argument5, Argument6, Argument7, Argument8, Argument9, Argument10, Argument11, Argument12, Argument13, Argument14, Argument15, Argument16, Argument17, Argument18, Argument19, Argument20, Argument21, CancellationToken);
+        }
+
         private static async Task<object> TaskRunAsync(string ConnectorName, object Argument1, object Argument2, object Argument3, object Argument4, object Argument5, object Argument6, object Argument7, object Argument8, object Argument9, object Argument10, object Argument11, object Argument12, object Argument13, object Argument14, object Argument15, object Argument16, object Argument17, object Argument18, object Argument19, object Argument20, object Argument21, CancellationToken CancellationToken)
         {
             object result = string.Empty;
@@ -26,9 +38,9 @@ namespace SeoTools
                 // Linking the tokens lets either the cell's own cancellation or the client-wide
                 // cancellation stop the fetch.
                 CancellationTokenSource cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken,
-                    ClientCancellationSource.Token);
+                    ApplicationLevelUdfCancellationTokenSource.Token);
 
-                CheckArgument(ConnectorName, nameof(ConnectorName));
+                Required(ConnectorName, nameof(ConnectorName));
 
                 // All 21 slots are always passed, normalized, in position order; the connector
                 // decides which ones it uses.
@@ -55,7 +67,7 @@ namespace SeoTools
                         Argument19,
                         Argument20,
                         Argument21
-                    }.Select(NormalizeArgument).ToArray();
+                    }.Select(AdjustArg).ToArray();
 
                 var connector = ConnectorManager.Instance.Value.GetInitializedConnector(ConnectorName);
                 if(connector == null)
@@ -108,7 +120,7 @@ namespace SeoTools
 
                 var excelResult = TaskPaneWizardUtils.ToObjectGridFromBlocks(resultGrids, null, false);
 
-                result = ToResult<object>(excelResult);
+                result = Adjust(excelResult);
             }
             catch (CancelledException)
             {
@@ -131,10 +143,10 @@ namespace SeoTools
             try
             {
                 CancellationTokenSource cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken,
-                    ClientCancellationSource.Token);
+                    ApplicationLevelUdfCancellationTokenSource.Token);
 
-                CheckArgument(url, nameof(url));
-                CheckArgument(baseUrl, nameof(baseUrl));
+                Required(url, nameof(url));
+                Required(baseUrl, nameof(baseUrl));
 
                 Regex urlPatternRegex = null;
 
