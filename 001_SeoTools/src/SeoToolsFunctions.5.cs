@@ -1,6 +1,7 @@
 using ExcelDna.Integration;
 using HtmlAgilityPack;
 using SeoTools.Connectors;
+using SeoTools.ExecutionHandlers;
 using SeoTools.Store;
 using SeoTools.Tracking;
 using SeoTools.UI;

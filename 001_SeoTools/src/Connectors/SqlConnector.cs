@@ -12,7 +12,7 @@ namespace SeoTools.Connectors
 {
     public class SqlConnector : AbstractConnector
     {
-        public UI.TaskPaneWizard.ResultField[] Columns { get; set; }
+        public SeoTools.UI.TaskPaneWizard.ResultField[] Columns { get; set; }
         public string SqlTemplate { get; set; }
 
         public string SqlOrderBy { get; set; }
@@ -29,14 +29,14 @@ namespace SeoTools.Connectors
             SqlOrderBy = XmlUtils.AttributeValueOrThrow<string>(sqlXml, "OrderBy", required:false);
             Columns = XmlDefinition
                 .GetElements("Columns.*")
-                .Select(UI.TaskPaneWizard.ResultField.Build)
+                .Select(SeoTools.UI.TaskPaneWizard.ResultField.Build)
                 .ToArray();
 
             Paging = new Paging.SqlPaging() { PageSize = 100 };
             base.Init();
         }
 
-        public override async Task<UI.TaskPaneWizard.ResultCell[,]> GetResult(object[] values, bool hideStatusBar, PageCursor cursor, Dictionary<string, object> cache, CancellationToken ct)
+        public override async Task<SeoTools.UI.TaskPaneWizard.ResultCell[,]> GetResult(object[] values, bool hideStatusBar, PageCursor cursor, Dictionary<string, object> cache, CancellationToken ct)
         {
             var model = await GetModel(values, cursor);
             var headers = GetHeaders();
@@ -61,13 +61,13 @@ namespace SeoTools.Connectors
             var nbRows = table.Rows.Count;
             var nbCols = selectedHeaders.Length;
 
-            var res = new UI.TaskPaneWizard.ResultCell[nbRows + (includeHeaders ? 1 : 0), nbCols];
+            var res = new SeoTools.UI.TaskPaneWizard.ResultCell[nbRows + (includeHeaders ? 1 : 0), nbCols];
 
             if (includeHeaders && (cursor == null || cursor.Page == 0))
             {
                 for (var i = 0; i < nbCols; i++)
                 {
-                    res[0, i] = new UI.TaskPaneWizard.ResultCell(selectedHeaders[i].Title);
+                    res[0, i] = new SeoTools.UI.TaskPaneWizard.ResultCell(selectedHeaders[i].Title);
                 }
             }
 
@@ -77,7 +77,7 @@ namespace SeoTools.Connectors
 
                 for (var j = 0; j < nbCols; j++)
                 {
-                    res[i + (includeHeaders ? 1 : 0), j] = new UI.TaskPaneWizard.ResultCell(row[j] ?? SeoToolsConfig.ERROR_VALUE_NOT_FOUND);
+                    res[i + (includeHeaders ? 1 : 0), j] = new SeoTools.UI.TaskPaneWizard.ResultCell(row[j] ?? SeoToolsConfig.ERROR_VALUE_NOT_FOUND);
                 }
             }
 
@@ -86,12 +86,17 @@ namespace SeoTools.Connectors
             return res;
         }
 
-        public override UI.TaskPaneWizard.ResultField[] GetHeaders()
+        public override Task ShowDebugger(ConnectorModel model, PageCursor cursor)
+        {
+            throw new NotSupportedException("The debugger is not available for SQL connectors.");
+        }
+
+        public override SeoTools.UI.TaskPaneWizard.ResultField[] GetHeaders()
         {
             return Columns;
         }
 
-        private string RenderSql(ConnectorModel model, UI.TaskPaneWizard.ResultField[] selectedColumns, PageCursor cursor)
+        private string RenderSql(ConnectorModel model, SeoTools.UI.TaskPaneWizard.ResultField[] selectedColumns, PageCursor cursor)
         {
             var sb = new StringBuilder();
             sb.Append("SELECT ");

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 using SeoTools.Connectors;
-using SeoTools.Razor.Utils;
 using SeoTools.Tracking;
 using SeoTools.UI;
 using SeoTools.UI.TaskPaneWizard;

@@ -76,6 +76,22 @@ namespace SeoTools.Connectors.Parsers
 			return _fields;
 		}
 
+		public override void ParseValue(int row, int col, ResultCell[,] result, ConnectorModel model, dynamic fragment, int? countRows = null)
+		{
+			// CSV is parsed only as the whole response, never as a fragment of another parser.
+			throw new NotSupportedException();
+		}
+
+		public override void ParseHiddenValue(ConnectorModel model, dynamic fragment, int? countRows)
+		{
+			throw new NotSupportedException();
+		}
+
+		public override Type ParseValueExpects()
+		{
+			return null;
+		}
+
 		public override ResultCell[,] Parse(FetchResult fetchResult, ConnectorModel model, ResultField[] headers = null, PageCursor cursor = null)
 		{
 			var rows = StringUtils.ParseCsv(fetchResult.Body, _separator, fetchResult.Encoding);
