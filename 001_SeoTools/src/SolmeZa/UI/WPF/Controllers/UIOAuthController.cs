@@ -8,10 +8,10 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using SolmeZaUI.ViewModels;
-using SolmeZaUI.Views;
+using SeoToolsUI.ViewModels;
+using SeoToolsUI.Views;
 
-namespace SolmeZa.UI.WPF.Controllers {
+namespace SeoTools.UI.WPF.Controllers {
   public class UIOAuthController : IWindowController {
     private const String DefaultMessage = "Opening login page in your default web browser.";
     
