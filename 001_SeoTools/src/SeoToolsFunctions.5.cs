@@ -78,7 +78,7 @@ namespace SeoTools
 
                 // Failing the licence, settings or sign-in checks yields a blank cell rather than
                 // an error value.
-                if (connector.RequirePro && !StoreManager.RequireRegistration(SeoToolsConfig.SecondaryFeature, ConnectorName))
+                if (connector.RequirePro && !StoreManager.RequireRegistration(SeoToolsConfig.STORE_FEATURE_CONNECTORS, ConnectorName))
                 {
                     return string.Empty;
                 }

@@ -80,7 +80,7 @@ namespace SeoTools.Connectors
         public void Init() {
             try
             {
-                SeoToolsUtils.ExcelSetStatusBar("Loading SeoTools Connectors...");
+                SeoToolsUtils.SetStatusBar("Loading SeoTools Connectors...");
 
                 // Created first because ExcludeApiConnectorsPath reads WizardConnectors.Directory
                 // when the folder list is filtered.
@@ -100,7 +100,7 @@ namespace SeoTools.Connectors
             }
             finally {
                 // Clears the status bar even when loading throws.
-                SeoToolsUtils.ExcelClearStatusBar();
+                SeoToolsUtils.ClearStatusBar();
             }
         }
 

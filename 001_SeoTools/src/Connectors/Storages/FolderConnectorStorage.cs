@@ -24,7 +24,7 @@ namespace SeoTools.Connectors.Storages
         public void Load()
         {
             // Check config if we need to hide warnings
-            bool hideWarnings = SeoToolsFunctions.HideConnectorVersionWarnings;
+            bool hideWarnings = SeoToolsSettings.Instance.HideConnectorVersionWarnings;
 
             var suites = new List<Suite>();
             foreach (var directory in _directories)

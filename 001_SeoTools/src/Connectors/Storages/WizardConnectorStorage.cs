@@ -30,7 +30,7 @@ namespace SeoTools.Connectors.Storages
             EnsureDirectoryExists();
 
             // Check config if we need to hide warnings
-            bool hideWarnings = SeoToolsFunctions.HideConnectorVersionWarnings;
+            bool hideWarnings = SeoToolsSettings.Instance.HideConnectorVersionWarnings;
 
             var suites = new List<Suite>();
             var files = System.IO.Directory.GetFiles(Directory, "*.xml");
