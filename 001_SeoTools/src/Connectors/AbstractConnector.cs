@@ -615,7 +615,7 @@ namespace SeoTools.Connectors {
         public virtual string GetFormula( bool dump, bool transpose, TaskPaneWizardView view ) {
             // Builds a Connector formula whose first argument is FullIdentifier, followed by the
             // view's values in parameter order.
-            return TaskPaneWizardUtils.BuildFormula( "Connector", view.GetValues().Prepend( FullIdentifier ), dump, transpose );
+            return TaskPaneWizardUtils.BuildFormula( "Connector", view.GetValues().Prepend( FullIdentifier ).ToArray(), dump, transpose );
         }
 
         public virtual object[] ReadFormula( string formula, out bool dump, out bool transpose, TaskPaneWizardView view ) {
@@ -826,7 +826,7 @@ namespace SeoTools.Connectors {
         public static ResultField[] GetSelectedHeaders( ConnectorModel model, ResultField[] availableHeaders ) {
             ResultField[] headers = null;
             if( availableHeaders.Length > 1 ) {
-                var fields = model.Fields;
+                var fields = ( (dynamic)model ).Fields;
                 var headerIds = ( (string[])fields.Split( ',' ) ).Select( e => e.Trim().ToLower() ).ToList();
                 headers = availableHeaders.Where( e => headerIds.Contains( e.Identifier.Trim().ToLower() ) ).ToArray();
             }
@@ -840,7 +840,7 @@ namespace SeoTools.Connectors {
         public static ResultField[] GetSelectedHeadersOrdered( ConnectorModel model, ResultField[] availableHeaders ) {
             ResultField[] headers = null;
             if( availableHeaders.Length > 1 ) {
-                var fields = model.Fields;
+                var fields = ( (dynamic)model ).Fields;
                 var headerIds = ( (string[])fields.Split( ',' ) ).Select( e => e.Trim().ToLower() ).ToList();
                 headers = availableHeaders.Where( e => headerIds.Contains( e.Identifier.Trim().ToLower() ) ).OrderBy(a => headerIds.IndexOf(a.Identifier.Trim().ToLower())).ToArray();
             }
@@ -854,7 +854,7 @@ namespace SeoTools.Connectors {
         public static bool GetIncludeHeaders( ConnectorModel model, ResultField[] availableHeaders ) {
             bool includeHeaders = false;
             if( availableHeaders.Length > 1 ) {
-                includeHeaders = !model.ExcludeHeadersInResult;
+                includeHeaders = !( (dynamic)model ).ExcludeHeadersInResult;
             }
             return includeHeaders;
         }
@@ -864,7 +864,7 @@ namespace SeoTools.Connectors {
         /// added and no other source supplied one.
         /// </summary>
         public static int? GetTake( ConnectorModel model ) {
-            return model.Dictionary.ContainsKey( "Take" ) ? (int?)model.Take : null;
+            return model.Dictionary.ContainsKey( "Take" ) ? (int?)( (dynamic)model ).Take : null;
         }
     }
 }

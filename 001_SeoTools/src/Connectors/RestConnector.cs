@@ -605,7 +605,7 @@ namespace SeoTools.Connectors
                 var httpSettings = GetHttpSettings(model);
 
                 // A failed fetch throws before anything is cached.
-                result = await SeoToolsFetcher.FetchAsync(url, ct: ct, httpSettings: httpSettings, hideStatusBar: hideStatusBar);
+                result = await SeoToolsFetcher.FetchAsync(url, null, httpSettings, null, ct, hideStatusBar: hideStatusBar);
 
                 if (cache != null)
                 {
@@ -638,7 +638,7 @@ namespace SeoTools.Connectors
                 // and failure alike.
                 Cursor.Current = Cursors.WaitCursor;
 
-                fetchResult = await SeoToolsFetcher.FetchAsync(url, ct: CancellationToken.None, httpSettings: httpSettings, hideStatusBar: true);
+                fetchResult = await SeoToolsFetcher.FetchAsync(url, null, httpSettings, null, CancellationToken.None, hideStatusBar: true);
             }
             catch (Exception e)
             {
@@ -684,8 +684,8 @@ namespace SeoTools.Connectors
             // Fields lists every header, so all columns appear. The connector's configured fail
             // rules still apply.
             var currentModel = (ConnectorModel)model.Clone();
-            currentModel.ExcludeHeadersInResult = true;
-            currentModel.Fields = string.Join(",", headers.Select(e => e.Identifier).ToArray());
+            ((dynamic)currentModel).ExcludeHeadersInResult = true;
+            ((dynamic)currentModel).Fields = string.Join(",", headers.Select(e => e.Identifier).ToArray());
             return Parse(currentModel, fetchResult, parsers.ToArray(), _failParsers, cursor);
         }
     }

@@ -26,7 +26,7 @@ namespace SeoTools.Connectors
         {
             var sqlXml = XmlUtils.ElementOrThrow(XmlDefinition, "Sql");
             SqlTemplate = sqlXml.Value;
-            SqlOrderBy = XmlUtils.AttributeValueOrThrow<string>(sqlXml, "OrderBy", required:false);
+            SqlOrderBy = XmlUtils.AttributeValueOrDefault<string>(sqlXml, "OrderBy");
             Columns = XmlDefinition
                 .GetElements("Columns.*")
                 .Select(SeoTools.UI.TaskPaneWizard.ResultField.Build)

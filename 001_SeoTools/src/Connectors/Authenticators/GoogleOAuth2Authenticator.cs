@@ -207,12 +207,12 @@ namespace SeoTools.Connectors.Authenticators {
         XmlUtils.ReplaceOrAdd(this._xRoot, xValue);
         _onChange();
       }
-      return TaskEx.Delay(0);
+      return Task.Delay(0);
     }
     public Task DeleteAsync<T>(string key) {
       // Deletes the stored value whatever the key and whatever the stay-signed-in setting.
       _Remove();
-      return TaskEx.Delay(0);
+      return Task.Delay(0);
     }
     public Task<T> GetAsync<T>(string key) {
       var tcs = new TaskCompletionSource<T>();
@@ -240,7 +240,7 @@ namespace SeoTools.Connectors.Authenticators {
     }
     public Task ClearAsync() {
       _Remove();
-      return TaskEx.Delay(0);
+      return Task.Delay(0);
     }
 
     private void _Remove() {

@@ -25,11 +25,11 @@ namespace SeoTools.Connectors.Parsers
                 RetryTimes = xParser.AttributeValueOrDefault("Fail.RetryTimes", 0),
                 RetryAfter = xParser.AttributeValueOrDefault("Fail.RetryAfter", 1000)
             };
-            // Without Fail.Action, the text "Message" is parsed. The fallback is SkipAll when the
+            // Without Fail.Action, the text "Message" is parsed. The fallback is EmptyResult when the
             // wrapped parser's Tag is "EmptyResult", otherwise Message; a null Tag counts as no
             // match.
             failParser.FailAction = EnumUtils.Parse<FailActionValues>(xParser.AttributeValueOrDefault("Fail.Action", "Message"))
-                ?? ((failParser.Parser.Tag?.Equals("EmptyResult") ?? false) ? FailActionValues.SkipAll : FailActionValues.Message);
+                ?? ((failParser.Parser.Tag?.Equals("EmptyResult") ?? false) ? FailActionValues.EmptyResult : FailActionValues.Message);
             return failParser;
         }
 

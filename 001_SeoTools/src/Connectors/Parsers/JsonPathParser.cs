@@ -16,6 +16,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
+using SeoTools.Utils.JsonFlatObject;
 using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers
