@@ -1,6 +1,7 @@
 using ExcelDna.Integration;
 using HtmlAgilityPack;
 using SeoTools.Connectors;
+using SeoTools.ExecutionHandlers;
 using SeoTools.Store;
 using SeoTools.Tracking;
 using SeoTools.UI;
@@ -17,6 +18,18 @@ namespace SeoTools
 {
     public partial class SeoToolsFunctions : IExcelAddIn
     {
+        /// <summary>
+        /// =Connector("Suite.Connector", …): runs an installed connector with up to 21 arguments.
+        /// Free here because TaskRunAsync makes the licence check itself for every connector
+        /// that is not sponsored.
+        /// </summary>
+        [Free]
+        [ExcelFunction(Name = "Connector", Description = "Runs an installed connector", Category = "SeoTools")]
+        public static Task<object> Connector(string ConnectorName, object Argument1, object Argument2, object Argument3, object Argument4, object Argument5, object Argument6, object Argument7, object Argument8, object Argument9, object Argument10, object Argument11, object Argument12, object Argument13, object Argument14, object Argument15, object Argument16, object Argument17, object Argument18, object Argument19, object Argument20, object Argument21, CancellationToken CancellationToken)
+        {
+            return TaskRunAsync(ConnectorName, Argument1, Argument2, Argument3, Argument4, Argument5, Argument6, Argument7, Argument8, Argument9, Argument10, Argument11, Argument12, Argument13, Argument14, Argument15, Argument16, Argument17, Argument18, Argument19, Argument20, Argument21, CancellationToken);
+        }
+
         private static async Task<object> TaskRunAsync(string ConnectorName, object Argument1, object Argument2, object Argument3, object Argument4, object Argument5, object Argument6, object Argument7, object Argument8, object Argument9, object Argument10, object Argument11, object Argument12, object Argument13, object Argument14, object Argument15, object Argument16, object Argument17, object Argument18, object Argument19, object Argument20, object Argument21, CancellationToken CancellationToken)
         {
             object result = string.Empty;
@@ -26,9 +39,9 @@ namespace SeoTools
                 // Linking the tokens lets either the cell's own cancellation or the client-wide
                 // cancellation stop the fetch.
                 CancellationTokenSource cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken,
-                    ClientCancellationSource.Token);
+                    ApplicationLevelUdfCancellationTokenSource.Token);
 
-                CheckArgument(ConnectorName, nameof(ConnectorName));
+                Required(ConnectorName, nameof(ConnectorName));
 
                 // All 21 slots are always passed, normalized, in position order; the connector
                 // decides which ones it uses.
@@ -55,7 +68,7 @@ namespace SeoTools
                         Argument19,
                         Argument20,
                         Argument21
-                    }.Select(NormalizeArgument).ToArray();
+                    }.Select(AdjustArg).ToArray();
 
                 var connector = ConnectorManager.Instance.Value.GetInitializedConnector(ConnectorName);
                 if(connector == null)
@@ -65,7 +78,7 @@ namespace SeoTools
 
                 // Failing the licence, settings or sign-in checks yields a blank cell rather than
                 // an error value.
-                if (connector.RequirePro && !StoreManager.RequireRegistration(SeoToolsConfig.SecondaryFeature, ConnectorName))
+                if (connector.RequirePro && !StoreManager.RequireRegistration(SeoToolsConfig.STORE_FEATURE_CONNECTORS, ConnectorName))
                 {
                     return string.Empty;
                 }
@@ -108,7 +121,7 @@ namespace SeoTools
 
                 var excelResult = TaskPaneWizardUtils.ToObjectGridFromBlocks(resultGrids, null, false);
 
-                result = ToResult<object>(excelResult);
+                result = Adjust(excelResult);
             }
             catch (CancelledException)
             {
@@ -131,10 +144,10 @@ namespace SeoTools
             try
             {
                 CancellationTokenSource cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken,
-                    ClientCancellationSource.Token);
+                    ApplicationLevelUdfCancellationTokenSource.Token);
 
-                CheckArgument(url, nameof(url));
-                CheckArgument(baseUrl, nameof(baseUrl));
+                Required(url, nameof(url));
+                Required(baseUrl, nameof(baseUrl));
 
                 Regex urlPatternRegex = null;
 

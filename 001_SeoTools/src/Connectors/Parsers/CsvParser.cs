@@ -14,7 +14,7 @@ using CsQuery.ExtensionMethods;
 using SeoTools.Razor;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers
 {
@@ -74,6 +74,22 @@ namespace SeoTools.Connectors.Parsers
 			}
 
 			return _fields;
+		}
+
+		public override void ParseValue(int row, int col, ResultCell[,] result, ConnectorModel model, dynamic fragment, int? countRows = null)
+		{
+			// CSV is parsed only as the whole response, never as a fragment of another parser.
+			throw new NotSupportedException();
+		}
+
+		public override void ParseHiddenValue(ConnectorModel model, dynamic fragment, int? countRows)
+		{
+			throw new NotSupportedException();
+		}
+
+		public override Type ParseValueExpects()
+		{
+			return null;
 		}
 
 		public override ResultCell[,] Parse(FetchResult fetchResult, ConnectorModel model, ResultField[] headers = null, PageCursor cursor = null)

@@ -3,11 +3,10 @@
  * says when that parser's result counts as a failure, what to do then, and how many times and
  * after what delay to retry.
  */
-using SeoTools.Connectors.External;
 using SeoTools.Utils;
 using SeoTools.UI.TaskPaneWizard;
 using System;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 using System.Xml.Linq;
 
 namespace SeoTools.Connectors.Parsers
@@ -26,11 +25,11 @@ namespace SeoTools.Connectors.Parsers
                 RetryTimes = xParser.AttributeValueOrDefault("Fail.RetryTimes", 0),
                 RetryAfter = xParser.AttributeValueOrDefault("Fail.RetryAfter", 1000)
             };
-            // Without Fail.Action, the text "Message" is parsed. The fallback is SkipAll when the
+            // Without Fail.Action, the text "Message" is parsed. The fallback is EmptyResult when the
             // wrapped parser's Tag is "EmptyResult", otherwise Message; a null Tag counts as no
             // match.
             failParser.FailAction = EnumUtils.Parse<FailActionValues>(xParser.AttributeValueOrDefault("Fail.Action", "Message"))
-                ?? ((failParser.Parser.Tag?.Equals("EmptyResult") ?? false) ? FailActionValues.SkipAll : FailActionValues.Message);
+                ?? ((failParser.Parser.Tag?.Equals("EmptyResult") ?? false) ? FailActionValues.EmptyResult : FailActionValues.Message);
             return failParser;
         }
 
