@@ -302,7 +302,7 @@ namespace SeoTools
                     {
                          // A failure while building or showing the alert is shown in a message box
                          // so it does not escape the queued macro.
-                         MessageBox.Show(e.Message, "ErrorManager.HandleError");
+                         System.Windows.Forms.MessageBox.Show(e.Message, "ErrorManager.HandleError");
                     }
                 });
 
@@ -310,7 +310,7 @@ namespace SeoTools
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message, "ErrorManager.HandleError");
+                System.Windows.Forms.MessageBox.Show(e.Message, "ErrorManager.HandleError");
                 // If queuing the alert or working out the value throws, the cell gets #VALUE!.
                 return ExcelError.ExcelErrorValue;
             }
