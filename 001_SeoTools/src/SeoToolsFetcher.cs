@@ -200,10 +200,10 @@ namespace SeoTools
 				var cacheKey = SeoToolsCacheKeyBuilder.Build(url,settings);
 				
 				return await SeoToolsCache.Instance.GetCachedUrl(
-					pCacheKey: cacheKey,
-					pPost: usePost,
-					pRequest: () => { return _FetchAsync(url, settings, contract, ct, includeResponseStream); },
-					pSaveToCache: r => { return r.Result.ResponseStatus.StartsWith("200"); }, pHideStatusBar: hideStatusBar, ct: ct
+					key: cacheKey,
+					hasRequestBody: usePost,
+					valueFactory: () => { return _FetchAsync(url, settings, contract, ct, includeResponseStream); },
+					cacheRecordPredicate: r => { return r.Result.ResponseStatus.StartsWith("200"); }, hideStatusBar: hideStatusBar, ct: ct
 				).ConfigureAwait(continueOnCapturedContext: false);
 			}
 
@@ -215,7 +215,7 @@ namespace SeoTools
 			}
 			else
 			{
-				return await UrlProcessingMonitorExtensions.RunTaskAndEnqueueKey<FetchResult>(() => { return _FetchAsync(url, settings, contract, ct, includeResponseStream); }, url, !string.IsNullOrEmpty(settings.RequestBody), ct);
+				return await UrlProcessingMonitorExtensions.RunTaskAndEnqueueKey<FetchResult>(() => { return _FetchAsync(url, settings, contract, ct, includeResponseStream); }, url, !string.IsNullOrEmpty(settings.RequestBody), ct, hideStatusBar);
 			}
 		}
 

@@ -4,7 +4,6 @@ using System.Linq;
 using ExcelDna.Integration;
 using HtmlAgilityPack;
 using SeoTools.Utils;
-using ExceptionHandler = SeoTools.Utils.ExceptionHandler;
 
 namespace SeoTools.Analysis
 {

@@ -16,7 +16,6 @@ using Newtonsoft.Json;
 using SeoTools.Utils;
 using SeoTools.Connectors;
 using SeoToolsUI.TaskPaneWizard;
-using SeoToolsUI.TaskPaneWizard.Components;
 using SeoTools.UI.TaskPaneWizard.Parameters;
 
 namespace SeoTools.UI.TaskPaneWizard
