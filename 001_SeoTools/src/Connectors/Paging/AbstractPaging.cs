@@ -12,7 +12,7 @@ using SeoTools.Connectors.Parsers;
 using SeoTools.UI;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Paging
 {

@@ -13,7 +13,7 @@ using SeoTools.Excel;
 using SeoTools.UI;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Paging
 {

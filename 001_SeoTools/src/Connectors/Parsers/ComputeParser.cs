@@ -14,7 +14,7 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers {
     public class ComputeParser : AbstractParser {

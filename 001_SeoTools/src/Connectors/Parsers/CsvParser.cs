@@ -14,7 +14,7 @@ using CsQuery.ExtensionMethods;
 using SeoTools.Razor;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers
 {

@@ -7,7 +7,7 @@ using SeoTools.Connectors.External;
 using SeoTools.Utils;
 using SeoTools.UI.TaskPaneWizard;
 using System;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 using System.Xml.Linq;
 
 namespace SeoTools.Connectors.Parsers

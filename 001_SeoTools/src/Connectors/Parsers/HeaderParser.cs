@@ -10,7 +10,7 @@ using SeoTools.Utils;
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers {
     public class HeaderParser : AbstractParser {

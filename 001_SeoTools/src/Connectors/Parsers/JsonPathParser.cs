@@ -17,7 +17,7 @@ using Newtonsoft.Json.Linq;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
 using SeoTools.Utils.JsonFlatObject;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers
 {

@@ -14,7 +14,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 using HtmlAgilityPack;
 
 namespace SeoTools.Connectors.Parsers

@@ -11,7 +11,7 @@ using System.Xml.Linq;
 using SeoTools.Connectors.Converters;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers
 {

@@ -9,7 +9,7 @@ using System.Linq;
 using System.Xml.Linq;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Connectors.Parsers
 {

@@ -16,7 +16,7 @@ using HtmlAgilityPack;
 using SeoTools.Connectors.Parsers.Exceptions;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO;

@@ -16,7 +16,7 @@ using SeoTools.Connectors.Parsers;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.UI.WPF.Controllers;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 using SeoToolsUI.Connectors;
 using SeoToolsUI.MVVM;
 

@@ -1,4 +1,4 @@
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Spider.Columns.Http {
 	/// <summary>

@@ -8,7 +8,7 @@ using SeoTools;
 using SeoTools.Networking;
 using SeoTools.Spider;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Spider.Columns.Http {
 	public class HttpStatusColumn : Column {

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using SeoTools.Analysis;
 using SeoTools.HTML;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 using SeoToolsUI.Spider.Columns.Html;
 
 namespace SeoTools.Spider.Columns.Seo

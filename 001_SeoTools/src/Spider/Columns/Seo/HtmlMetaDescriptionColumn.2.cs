@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using SeoTools.Analysis;
 using SeoTools.HTML;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 
 namespace SeoTools.Spider.Columns.Seo

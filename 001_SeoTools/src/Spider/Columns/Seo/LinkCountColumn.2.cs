@@ -5,7 +5,7 @@ using System.Web;
 using System.Xml.Linq;
 using SeoTools.Analysis;
 using SeoTools.Utils;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 
 namespace SeoTools.Spider.Columns.Seo

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using SeoTools.Analysis;
-using SeoToolsFetcher;
+using static SeoTools.SeoToolsFetcher;
 
 namespace SeoTools.Spider.Columns.Seo
 {
