@@ -21,7 +21,6 @@ using Microsoft.Win32;
 using SeoTools.UI.TaskPaneWizard;
 using CsQuery;
 using HtmlAgilityPack;
-using Exceptionless;
 
 #pragma warning disable CS1591, CS0612, CS3021
 
@@ -33,7 +32,7 @@ namespace SeoTools
         {
             try
             {
-                ValidateUrl(url, "url");
+                Required(url, "url");
                 numberOfKeywordPhrases = Math.Max(1, numberOfKeywordPhrases);
                 // A minimum below 1 resets to the default of 3 instead of clamping to 1 like the
                 // other two. Nothing forces the maximum to be at least the minimum.
@@ -43,13 +42,13 @@ namespace SeoTools
                 // Only the caller's token is passed here, so the add-in-wide token does not cancel
                 // this fetch.
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cancellationToken);
-                return TaskPaneWizardUtils.ToObjectGrid(HtmlTextAnalysis.KeywordDensity(fetchResult.HtmlDocument, numberOfKeywordPhrases, minimumKeywordPhraseSize, maximumKeywordPhraseSize), null, false);
+                return TaskPaneWizardUtils.ConvertToObjectArray(HtmlTextAnalysis.KeywordDensity(fetchResult.HtmlDocument, numberOfKeywordPhrases, minimumKeywordPhraseSize, maximumKeywordPhraseSize), null, false);
             }
             catch (Exception e)
             {
                 // Errors come back as the function's result instead of propagating, with the
                 // arguments passed along to the handler.
-                return ErrorManager.Instance.HandleError("AlnTextDensity", e, parameters: new { url, numberOfKeywordPhrases, minimumKeywordPhraseSize, maximumKeywordPhraseSize });
+                return ErrorManager.Instance.HandleError("AlnTextDensity", e, @params: new { url, numberOfKeywordPhrases, minimumKeywordPhraseSize, maximumKeywordPhraseSize });
             }
         }
 
@@ -60,8 +59,8 @@ namespace SeoTools
                 Tracking.Tracker.Track("AlnLinkCount");
                 // The linked source lets either the caller's token or the add-in-wide token cancel
                 // the fetch.
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, SeoToolsFunctions.CancellationToken);
-                ValidateUrl(url, "url");
+                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, null, null, null, cts.Token);
                 // A null type throws here and ends up in the error handler. Any value other than
                 // "internal" or "external", including empty, counts all links.
@@ -86,7 +85,7 @@ namespace SeoTools
             }
             catch (Exception e)
             {
-                return ErrorManager.Instance.HandleError("AlnLinkCount", e, parameters: new { url, type, includeNoFollow });
+                return ErrorManager.Instance.HandleError("AlnLinkCount", e, @params: new { url, type, includeNoFollow });
             }
         }
 
@@ -94,8 +93,8 @@ namespace SeoTools
         {
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, SeoToolsFunctions.CancellationToken);
-                ValidateUrl(url, "url");
+                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token);
                 // Sizes are counted in bytes under the page's own encoding, so multi-byte
                 // characters count per byte. Text size is measured with the same encoding, which
@@ -112,7 +111,7 @@ namespace SeoTools
             }
             catch (Exception e)
             {
-                return ErrorManager.Instance.HandleError("AlnHtmlTextRatio", e, parameters: new { url });
+                return ErrorManager.Instance.HandleError("AlnHtmlTextRatio", e, @params: new { url });
             }
         }
 
@@ -120,15 +119,15 @@ namespace SeoTools
         {
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, SeoToolsFunctions.CancellationToken);
-                ValidateUrl(url, "url");
+                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token);
                 Tracking.Tracker.Track("AlnHtmlTextSize");
                 return fetchResult.Encoding.GetBytes(fetchResult.Body).Length;
             }
             catch (Exception e)
             {
-                return ErrorManager.Instance.HandleError("AlnHtmlTextSize", e, parameters: new { url });
+                return ErrorManager.Instance.HandleError("AlnHtmlTextSize", e, @params: new { url });
             }
         }
 
@@ -136,8 +135,8 @@ namespace SeoTools
         {
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, SeoToolsFunctions.CancellationToken);
-                ValidateUrl(url, "url");
+                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token);
                 Tracking.Tracker.Track("AlnEncoding");
                 // Returns the encoding's web name, such as "utf-8".
@@ -145,7 +144,7 @@ namespace SeoTools
             }
             catch (Exception e)
             {
-                return ErrorManager.Instance.HandleError("AlnEncoding", e, parameters: new { url });
+                return ErrorManager.Instance.HandleError("AlnEncoding", e, @params: new { url });
             }
         }
 
@@ -153,8 +152,8 @@ namespace SeoTools
         {
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, SeoToolsFunctions.CancellationToken);
-                ValidateUrl(url, "url");
+                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token);
                 var length = fetchResult.Encoding.GetBytes(fetchResult.Body).Length;
                 var textLength = (int)HtmlTextAnalysis.CalculateTextSize(fetchResult.HtmlDocument, fetchResult.Encoding);
@@ -165,7 +164,7 @@ namespace SeoTools
             }
             catch (Exception e)
             {
-                return ErrorManager.Instance.HandleError("AlnHtmlTextSizeDifference", e, parameters: new { url });
+                return ErrorManager.Instance.HandleError("AlnHtmlTextSizeDifference", e, @params: new { url });
             }
         }
     }
