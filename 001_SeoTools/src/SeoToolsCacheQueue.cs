@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 
 namespace SeoTools
@@ -45,6 +46,15 @@ namespace SeoTools
         byte[] asBinary = bson.AsBinary;
         return asBinary == null ? new MemoryStream() : new MemoryStream(asBinary);
       }));
+      // Response headers are stored as a document of name and value, which LiteDB cannot do for a
+      // NameValueCollection by itself.
+      BsonMapper.Global.RegisterType<WebHeaderCollection>(headers => new BsonDocument(headers.AllKeys.ToDictionary(k => k, k => new BsonValue(headers[k]))), bson =>
+      {
+        var headers = new WebHeaderCollection();
+        foreach (var header in bson.AsDocument)
+          headers.Add(header.Key, header.Value.AsString);
+        return headers;
+      });
     }
 
     internal bool ContainsKey(string key)
