@@ -21,7 +21,7 @@ internal class PopupManager
   {
     if (!SeoTools.SeoToolsSettings.Instance.GlobalHttpSettings.ShowStatusbar)
       return;
-    string s = string.Format(Module1.adg<string>(4287036993U), (object) SeoTools.UrlProcessingMonitor.UrlCount, (object) url);
+    string s = string.Format(Module1.adg<string>(4287036993U), (object) SeoTools.UrlProcessingMonitor.Count, (object) url);
     lock (syncRoot)
     {
       if (popups.ContainsKey(SeoTools.SeoToolsFunctions.ActiveExcelHwnd) && popups[SeoTools.SeoToolsFunctions.ActiveExcelHwnd] != null)
@@ -139,7 +139,7 @@ internal class PopupManager
       if (!PopupManager.activeWindows.Contains(SeoTools.SeoToolsFunctions.ActiveExcelHwnd))
         continue;
       // Gets the next address before EndPopupSession sets currentUrl to null.
-      string nextUrl = SeoTools.UrlProcessingMonitor.FindUrl(PopupManager.currentUrl);
+      string nextUrl = SeoTools.UrlProcessingMonitor.GetNextRandomUrl(PopupManager.currentUrl);
       PopupManager.EndPopupSession(PopupManager.currentUrl);
       if (nextUrl == null)
         continue;
