@@ -1,3 +1,6 @@
+/*
+ * Date helpers: the empty date of the wizards (DateTime.MinValue) and Unix timestamps.
+ */
 using System;
 
 namespace SeoTools.Utils
@@ -6,20 +9,19 @@ namespace SeoTools.Utils
     {
         private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        /// <summary>
-        /// Seconds since 1970-01-01 UTC, as the local time of this machine.
-        /// </summary>
-        public static DateTime UnixTimeStampToDateTime(long unixTimeStamp)
+        public static bool IsNullDate(DateTime date)
         {
-            return UnixEpoch.AddSeconds(unixTimeStamp).ToLocalTime();
+            return date == DateTime.MinValue;
         }
 
-        /// <summary>
-        /// Milliseconds since 1970-01-01 UTC, as the local time of this machine.
-        /// </summary>
-        public static DateTime UnixMilliSecondsTimeStampToDateTime(long unixTimeStamp)
+        public static DateTime UnixTimeStampToDateTime(long seconds)
         {
-            return UnixEpoch.AddMilliseconds(unixTimeStamp).ToLocalTime();
+            return UnixEpoch.AddSeconds(seconds).ToLocalTime();
+        }
+
+        public static DateTime UnixMilliSecondsTimeStampToDateTime(long milliSeconds)
+        {
+            return UnixEpoch.AddMilliseconds(milliSeconds).ToLocalTime();
         }
     }
 }
