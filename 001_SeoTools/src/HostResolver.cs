@@ -65,7 +65,7 @@ internal static class HostResolver
 				}
 				else
 				{
-					awaiter = default(TaskAwaiter<IPHostEntry>);
+					State = -1;
 				}
 				IPHostEntry result = awaiter.GetResult();
 				// A missing entry or an empty address list gives null, not an exception.
@@ -139,7 +139,7 @@ internal static class HostResolver
 				}
 				else
 				{
-					awaiter = default(TaskAwaiter<IPHostEntry>);
+					State = -1;
 				}
 				IPHostEntry result = awaiter.GetResult();
 				// The canonical name is returned only when at least one address came back,

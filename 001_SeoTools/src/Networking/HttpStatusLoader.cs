@@ -45,7 +45,7 @@ namespace SeoTools.Networking
                 contract = SeoToolsNannyAsync.Instance.InitContract(contractName, settings.IntervalBetweenRequestsRandomFrom, settings.IntervalBetweenRequestsRandomTo);
             }
 
-            using (var result = contract != null ? await contract.Babysit(_ => HttpLoader.Load(url, settings, ct), ct) : await HttpLoader.Load(httpWebRequest, settings, ct))
+            using (var result = contract != null ? await contract.Babysit(_ => HttpLoader.Load(httpWebRequest, settings, ct), ct) : await HttpLoader.Load(httpWebRequest, settings, ct))
                 return result.Match(response =>
                 {
                     var status = string.Format("{0} {1}", (int) response.StatusCode, response.StatusDescription);

@@ -16,7 +16,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ExcelDna.Integration;
-using SeoTools.Excel;
 using SeoTools.Utils;
 using SeoTools.Utils.Linq;
 using SeoTools.Connectors;
@@ -275,7 +274,7 @@ namespace SeoTools.Networking
             // With no configured format, three fixed patterns are tried; a configured format
             // replaces them entirely.
             if (dateFormat == null) {
-                formats = new String[] { "d.M.yyyy", "dd-MMM-yyyy HH:mm:ss UTC", "ddd MMM d HH:mm:ss GMT yyyy"  };
+                formats = new String[] { "d.M.yyyy", "dd-MMM-yyyy HH:mm:ss UTC", "ddd MMM d HH:mm:ss 'GMT' yyyy"  };
             }
             else
             {
