@@ -56,15 +56,15 @@ namespace SeoTools
         /// <summary>
         /// Contains a {0} format placeholder, so it must pass through string.Format before use.
         /// </summary>
-        internal static readonly string URL_LATEST_VERSION = "https://vendor.example/api/latestversion.txt?v={0}";
+        internal static readonly string URL_LATEST_VERSION = Override("SEOTOOLS_LATEST_VERSION_URL", "https://vendor.example/api/latestversion.txt?v={0}");
 
         internal static readonly string URL_LATEST = "https://links.vendor.example/latest";
 
         internal static readonly string URL_NEW_VERSION_MATERIAL_INFO = "https://links.vendor.example/newversion";
 
-        internal static readonly string UrlLatestManual32 = "https://links.vendor.example/latestmanual32";
+        internal static readonly string UrlLatestManual32 = Override("SEOTOOLS_LATEST_MANUAL32_URL", "https://links.vendor.example/latestmanual32");
 
-        internal static readonly string UrlLatestManual64 = "https://links.vendor.example/latestmanual64";
+        internal static readonly string UrlLatestManual64 = Override("SEOTOOLS_LATEST_MANUAL64_URL", "https://links.vendor.example/latestmanual64");
 
         internal static readonly string URL_DOTNET = "https://links.vendor.example/dotnet";
 
@@ -117,7 +117,7 @@ namespace SeoTools
 
 
 #region endpoints
-        internal static string _STORE_DOMAIN = "https://store.vendor.example";
+        internal static string _STORE_DOMAIN = Override("SEOTOOLS_STORE_DOMAIN", "https://store.vendor.example");
         internal static string _STORE_DOMAIN_PLAYGROUND = "http://localhost:51320";
 
         /// <summary>

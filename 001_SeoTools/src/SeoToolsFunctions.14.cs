@@ -312,7 +312,7 @@ namespace SeoTools
 				UIAlertWindow window = CreateAlertWindow(model);
 				// Runs before ShowDialog so the window is prepared as an owned window before it
 				// becomes modal.
-				WindowFactory.PrepareOwnedWindow(window);
+				WindowFactory.SetupWindow(window);
 				ShowDialog(window);
 			}
 

@@ -26,7 +26,8 @@ namespace SeoTools.Store
 							_HasCheckedRequiredProForFeature.Add(verifyOnceKey);
 						}
 						var window = WindowFactory.BuildRegisterWindow(feature, null);
-						window.ShowDialog();
+						SeoToolsUtils.LicenseDialogOpen = true;
+						try { window.ShowDialog(); } finally { SeoToolsUtils.LicenseDialogOpen = false; }
 					}
 				}
 				return Instance.IsRegistered;

@@ -145,7 +145,7 @@ namespace SeoTools.UI.WPF.Controllers
         {
             // Returns null on cancel or when the window is closed, since ShowDialog then yields
             // false or null.
-            return WindowFactory.PrepareOwnedWindow(View).ShowDialog() == true ? GetCurrentSettings() : null;
+            return WindowFactory.SetupWindow(View).ShowDialog() == true ? GetCurrentSettings() : null;
         }
 
 
