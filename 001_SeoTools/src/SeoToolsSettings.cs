@@ -74,9 +74,9 @@ namespace SeoTools
             var result = ((IEnumerable)Instance.GetRoot().XPathEvaluate(expr));
             if (expr.Contains("@"))
             {
-                return result.Cast<XAttribute>().Select(e => e.Value).ToArray().Transpose();
+                return Adjust(result.Cast<XAttribute>().Select(e => e.Value).ToArray().Transpose());
             }
-            return result.Cast<XElement>().Select(e => e.Value).ToArray().Transpose();
+            return Adjust(result.Cast<XElement>().Select(e => e.Value).ToArray().Transpose());
         }
         
         /// <summary>

@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using ExcelDna.Integration;
+using Xunit;
+
+namespace SeoTools.Tests
+{
+    /// <summary>Settings, cache and version functions, and the update check against a version text served on 127.0.0.1.</summary>
+    [Collection("AddIn")]
+    public class StateTests
+    {
+        /// <summary>Runs the action while closing every message box it opens (none is answered Yes).</summary>
+        internal static void Dismissing(Action action)
+        {
+            int done = 0;
+            var closer = new Thread(() =>
+            {
+                while (Volatile.Read(ref done) == 0)
+                {
+                    foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                        form.BeginInvoke(new Action(form.Close));
+                    Thread.Sleep(100);
+                }
+            }) { IsBackground = true };
+            closer.Start();
+            try { action(); }
+            finally { Volatile.Write(ref done, 1); }
+        }
+
+        [Theory]
+        [InlineData("2.0", "", true)]        // newer than the installed 1.0
+        [InlineData("0.9", "", false)]       // older
+        [InlineData("1.0.0.0", "", false)]   // the same
+        [InlineData("2.0", "2.0", false)]    // newer, but not above PromptLatestVersionWhenGreaterThan
+        [InlineData("2.1", "2.0", true)]     // above it
+        [InlineData("2.0", "x", false)]      // a malformed threshold ends the check
+        [InlineData("not a version", "", false)]
+        public void UpdateCheckFlagsOnlyANewerVersion(string served, string promptAbove, bool available)
+        {
+            var settings = SeoToolsSettings.Instance;
+            AddInFixture.Updates.Answer = path => (200, served + "\r\n", null);
+            AddInHost.Calculate("SeoToolsSetConfig", "@CheckLatestVersionOnStartup", "true");
+            settings.PromptLatestVersionWhenGreaterThan = promptAbove;
+            settings.AddinUpdateAvailable = false;
+            try
+            {
+                SeoToolsFunctions.CheckLatestVersion().Wait();
+                Assert.Equal(available, settings.AddinUpdateAvailable);
+                Assert.Equal("/latestversion.txt", AddInFixture.Updates.Received.Last().Path);
+                Dismissing(ExcelAsyncUtil.RunQueuedMacros);   // the "New version available" prompt
+            }
+            finally
+            {
+                AddInHost.Calculate("SeoToolsSetConfig", "@CheckLatestVersionOnStartup", "false");
+                settings.PromptLatestVersionWhenGreaterThan = "";
+                settings.AddinUpdateAvailable = false;
+            }
+        }
+
+        [Fact]
+        public void UpdateCheckFetchesNothingWhenSwitchedOff()
+        {
+            int before = AddInFixture.Updates.Received.Count;
+            SeoToolsFunctions.CheckLatestVersion().Wait();
+            Assert.Equal(before, AddInFixture.Updates.Received.Count);
+        }
+
+        [Fact]
+        public void ClearCacheEmptiesWhatListCacheShows()
+        {
+            SeoToolsCache.Instance.GetCachedUrl("http://state.test/page", false, () => Task.FromResult("cached"), t => true, true, CancellationToken.None).Wait();
+
+            Assert.True((int)AddInHost.Calculate("SeoToolsClearCache", "") >= 1);
+            Assert.Equal("", AddInHost.Calculate("SeoToolsListCache", ""));
+        }
+
+        [Fact]
+        public void FingerPrintIsStable()
+        {
+            var first = (string)AddInHost.Calculate("SeoToolsFingerPrint");
+            Assert.False(string.IsNullOrEmpty(first));
+            Assert.Equal(first, AddInHost.Calculate("SeoToolsFingerPrint"));
+        }
+
+        [Fact]
+        public void SetConfigIsWrittenToTheFileAndReadBackAfterAReload()
+        {
+            AddInHost.Calculate("SeoToolsSetConfig", "@ShowStartWindowIfPro", "false");
+            try
+            {
+                Assert.Contains("ShowStartWindowIfPro=\"false\"", System.IO.File.ReadAllText(SeoToolsSettings.ConfigFilePath.FullName));
+                SeoToolsSettings.Instance.Init();
+                Assert.False(SeoToolsSettings.Instance.ShowStartWindowIfPro);
+            }
+            finally
+            {
+                AddInHost.Calculate("SeoToolsSetConfig", "@ShowStartWindowIfPro", "true");
+            }
+        }
+
+        [Fact]
+        public void GetConfigOfAMissingSettingIsEmpty()
+        {
+            Assert.Equal("", AddInHost.Calculate("SeoToolsGetConfig", "@NoSuchSetting"));
+        }
+
+        [Fact]
+        public void AMalformedSettingsFileIsReplacedByTheFactorySettings()
+        {
+            var file = SeoToolsSettings.ConfigFilePath.FullName;
+            var kept = System.IO.File.ReadAllText(file);
+            System.IO.File.WriteAllText(file, "<SeoTools");
+            try
+            {
+                Dismissing(() => SeoToolsSettings.Instance.Init());   // "Unable to load config file"
+                Assert.Contains("CheckLatestVersionOnStartup", System.IO.File.ReadAllText(file));
+                Assert.True(SeoToolsSettings.Instance.SendUsageStatistics);
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(file, kept);
+                SeoToolsSettings.Instance.Init();
+            }
+        }
+
+        [Fact]
+        public void StopCancelsTheRunningFunctionsAndGivesTheNextOnesAFreshToken()
+        {
+            var running = SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token;
+            SeoToolsFunctions.StopUdfProcessing();
+            Assert.True(running.IsCancellationRequested);
+            Assert.False(SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.IsCancellationRequested);
+        }
+    }
+}
