@@ -140,11 +140,17 @@ namespace ExcelDna.Integration
 
         internal static object RunFunction(Func<CancellationToken, object> function) => function(Calculation.Token);
 
-        /// <summary>The host's idle time: runs the macros queued so far, in order.</summary>
+        /// <summary>
+        /// The host's idle time: runs the macros queued so far, in order. As in Excel-DNA, a macro
+        /// that fails is logged (LogDisplay) and the next one runs.
+        /// </summary>
         public static void RunQueuedMacros()
         {
             while (Macros.TryDequeue(out var action))
-                action();
+            {
+                try { action(); }
+                catch (Exception ex) { ExcelDna.Logging.LogDisplay.WriteLine("{0}", ex); }
+            }
         }
     }
 

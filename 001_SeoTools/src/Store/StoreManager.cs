@@ -315,7 +315,8 @@ namespace SeoTools.Store
 				return new ApiException(ApiExceptionType.ServerError, "Server unavailable.");
 			}
 
-			if (response.ResponseStatus == ResponseStatus.Error) {
+			// RestSharp 106 completes a response with an error status (4xx, 5xx) as ResponseStatus.Completed.
+			if (!response.IsSuccessful) {
 				//Something went wrong with the connection
 				if (response.StatusCode == 0) {
 					return new ApiException(ApiExceptionType.ServerError, response.ErrorMessage);
