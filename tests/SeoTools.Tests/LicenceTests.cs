@@ -101,9 +101,10 @@ namespace SeoTools.Tests
             Assert.Null(SeoToolsSettings.Instance.StoreActivation);
         }
 
+        /// <summary>Waits up to 40 seconds: the analytics client sends its batch every 30 seconds.</summary>
         static bool Receives(Receiver receiver, string text)
         {
-            for (int i = 0; i < 100; i++, Thread.Sleep(100))
+            for (int i = 0; i < 400; i++, Thread.Sleep(100))
                 if (receiver.Received.Any(r => r.Body.Contains(text)))
                     return true;
             return false;
@@ -112,10 +113,9 @@ namespace SeoTools.Tests
         [Fact]
         public void TheStartAndFunctionEventsReachTheAnalyticsReceiver()
         {
-            Assert.True(Receives(AddInFixture.Analytics, "\"addin_opened\""));
-            AddInHost.Calculate("SeoToolsVersion");
             Tracker.Function("LicenceTestFunction");
             Assert.True(Receives(AddInFixture.Analytics, "LicenceTestFunction"));
+            Assert.True(Receives(AddInFixture.Analytics, "\"addin_opened\""));
             Assert.Equal("/batch/", AddInFixture.Analytics.Received.First().Path);
         }
 
