@@ -9,6 +9,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
+using Window = System.Windows.Window;
 
 namespace SeoTools
 {

@@ -76,6 +76,24 @@ namespace SeoTools.Tests
         }
 
         [Fact]
+        public void TheStoreRefusesToUnregisterAndTheActivationStays()
+        {
+            var expired = new StoreActivation { ActivationId = Guid.NewGuid(), Expires = DateTime.Now.AddDays(-1) };
+            StoreManager.Instance.Activation = expired;
+            try
+            {
+                var error = Assert.Throws<ApiException>(() => StoreManager.Instance.Unregister(SeoToolsSettings.Instance.StoreProxy));
+                Assert.Equal(ApiExceptionType.ActivationNotFound, error.Type);
+                Assert.Equal("/api/unregister", AddInFixture.Store.Received.Last().Path);
+                Assert.Same(expired, StoreManager.Instance.Activation);
+            }
+            finally
+            {
+                StoreManager.Instance.RemoveActivation();
+            }
+        }
+
+        [Fact]
         public void AnActivationIsKeptInTheSettingsFileAndAnExpiredOneIsFoundExpired()
         {
             var expired = new StoreActivation { ActivationId = Guid.NewGuid(), Email = "user@example.test", Expires = DateTime.Now.AddDays(-1), CustomerName = "Customer" };
