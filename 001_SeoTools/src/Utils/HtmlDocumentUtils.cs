@@ -28,11 +28,11 @@ namespace SeoTools.Utils
 			return String.Join("; ", join.Where(e => !String.IsNullOrEmpty(e)).ToArray());
 		}
 
-		// The node's own text without tags, decoded and with its whitespace normalised, e.g. the
+		// The node's own text without tags, decoded, trimmed and with its whitespace normalised, e.g. the
 		// anchor text of a link.
 		public static String GetInnerText(this HtmlNode node)
 		{
-			return StringUtils.NormalizeWhitespace(WebUtility.HtmlDecode(StringUtils.StripTags(node.InnerText)));
+			return StringUtils.NormalizeWhitespace(WebUtility.HtmlDecode(StringUtils.StripTags(node.InnerText))).Trim();
 		}
 
 		public static String[] GetInnerTexts(HtmlDocument doc, String xpath, String attribute = null, String mode = "text")
