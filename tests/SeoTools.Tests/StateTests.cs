@@ -86,14 +86,17 @@ namespace SeoTools.Tests
         }
 
         [Fact]
-        public void SetConfigIsWrittenToTheFileAndReadBackAfterAReload()
+        public void SetConfigWritesTheFileAndAReloadReadsAnEditedOne()
         {
+            var file = SeoToolsSettings.ConfigFilePath.FullName;
             AddInHost.Calculate("SeoToolsSetConfig", "@ShowStartWindowIfPro", "false");
             try
             {
-                Assert.Contains("ShowStartWindowIfPro=\"false\"", System.IO.File.ReadAllText(SeoToolsSettings.ConfigFilePath.FullName));
+                Assert.Contains("ShowStartWindowIfPro=\"false\"", System.IO.File.ReadAllText(file));
+                System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("ShowStartWindowIfPro=\"false\"", "ShowStartWindowIfPro=\"maybe\""));
                 SeoToolsSettings.Instance.Init();
-                Assert.False(SeoToolsSettings.Instance.ShowStartWindowIfPro);
+                Assert.Equal("maybe", ((object[,])AddInHost.Calculate("SeoToolsGetConfig", "@ShowStartWindowIfPro"))[0, 0]);
+                Assert.False(SeoToolsSettings.Instance.ShowStartWindowIfPro);   // on only when "true" or missing
             }
             finally
             {
