@@ -1,0 +1,6 @@
+namespace SeoToolsUI.TaskPaneWizard.Parameters.Lists.ComboBox
+{
+    public class UIComboBoxParameterModel : UIListParameterModel<UIListParameterItem>
+    {
+    }
+}

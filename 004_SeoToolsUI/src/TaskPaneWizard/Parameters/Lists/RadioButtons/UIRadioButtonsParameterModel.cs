@@ -1,0 +1,6 @@
+namespace SeoToolsUI.TaskPaneWizard.Parameters.Lists.RadioButtons
+{
+    public class UIRadioButtonsParameterModel : UIListParameterModel<UIListParameterItem>
+    {
+    }
+}
