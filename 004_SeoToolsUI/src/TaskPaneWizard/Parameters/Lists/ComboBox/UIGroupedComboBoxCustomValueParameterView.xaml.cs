@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace SeoToolsUI.TaskPaneWizard.Parameters.Lists.ComboBox
+{
+    public partial class UIGroupedComboBoxCustomValueParameterView : UserControl
+    {
+        public UIGroupedComboBoxCustomValueParameterView()
+        {
+            InitializeComponent();
+        }
+    }
+}
