@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace SeoToolsUI.RefEdit
+{
+    public partial class UIRefEditWindow : Window
+    {
+        public UIRefEditWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
