@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace SeoToolsUI.Connectors
+{
+    public partial class UIRazorEditorWindow : Window
+    {
+        public UIRazorEditorWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
