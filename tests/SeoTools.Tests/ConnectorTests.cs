@@ -7,6 +7,7 @@ using Xunit;
 
 namespace SeoTools.Tests
 {
+    [Collection("AddIn")]
     public class ConnectorTests
     {
         // A suite's <Column> element names its converter and options; the field built from it

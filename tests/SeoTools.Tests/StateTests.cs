@@ -74,6 +74,9 @@ namespace SeoTools.Tests
             SeoToolsCache.Instance.GetCachedUrl("http://state.test/page", false, () => Task.FromResult("cached"), t => true, true, CancellationToken.None).Wait();
 
             Assert.True((int)AddInHost.Calculate("SeoToolsClearCache", "") >= 1);
+            // Clearing everything drops the cache file in the background.
+            for (int i = 0; i < 50 && !"".Equals(AddInHost.Calculate("SeoToolsListCache", "")); i++)
+                Thread.Sleep(100);
             Assert.Equal("", AddInHost.Calculate("SeoToolsListCache", ""));
         }
 

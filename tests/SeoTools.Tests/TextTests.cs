@@ -19,6 +19,7 @@ namespace SeoTools.Tests
     /// parts that hold those functions are not in the build yet (they also hold web functions),
     /// so the classes are tested as the functions call them.
     /// </summary>
+    [Collection("AddIn")]
     public class TextTests
     {
         // NiceColors: the base colour first, then hues spread evenly round the wheel.
