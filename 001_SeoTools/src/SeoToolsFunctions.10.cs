@@ -2,52 +2,19 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Exceptionless.Json.Linq;
 using ExcelDna.Integration;
-using Google.Apis.Analytics.v3;
 using Newtonsoft.Json;
 using SeoTools.Analysis;
-using SeoTools.AWS;
-using SeoTools.Google;
-using SeoTools.StackExchange;
 using SeoTools.Utils;
 using System.Text.RegularExpressions;
 using HtmlAgilityPack;
-using SeoTools.Ads;
-using SeoTools.Integrations.SeoToolsConnectorApi;
-using SeoTools.Misc;
 
-using SeoTools.Offline.Csv;
 using SeoTools.Tracking;
 
 namespace SeoTools
 {
     public partial class SeoToolsFunctions : IExcelAddIn
     {
-        public static async Task<dynamic> PageTextSize(string url, CancellationToken token)
-        {
-            // A null URL throws here, outside the try, so it reaches the caller instead of
-            // becoming a sheet error value.
-            if (url == null) throw new ArgumentNullException(nameof(url));
-
-            try
-            {
-                // Linking means either the caller's token or TaskToken cancels the fetch.
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(token, TaskToken.Token);
-                RequireArgument(url, nameof(url));
-
-                var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token, false, false);
-
-                Tracker.Track(nameof(PageTextSize), null, 1);
-
-                return HtmlTextAnalysis.CalculateTextSize(fetchResult.HtmlDocument, fetchResult.Encoding);
-            }
-            catch (Exception error)
-            {
-                return ErrorManager.Instance.HandleError(nameof(PageTextSize), error, null, true, new { url });
-            }
-        }
-
         /// <summary>
         /// "Returns the content of a regexp group on a web page"
         /// Inputs:
@@ -60,20 +27,21 @@ namespace SeoTools
         /// <param name="useCache">Passed on as the pattern matching flag</param>     
         /// <returns>
         /// </returns>
+        [ExcelFunction(Description = "Returns the content of a regexp group on a web page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<dynamic> RegexpFindOnUrl(string url, string pattern, int maxResults, string settingsSpec, bool useCache)
         {
-            // Only TaskToken is linked here, so this call has no caller token to observe.
-            var cts = CancellationTokenSource.CreateLinkedTokenSource(new[] { TaskToken.Token });
+            // Only the add-in-wide source is linked here, so this call has no caller token to observe.
+            var cts = CancellationTokenSource.CreateLinkedTokenSource(new[] { ApplicationLevelUdfCancellationTokenSource.Token });
 
             try
             {
-                RequireArgument(url, nameof(url));
-                RequireArgument(pattern, nameof(pattern));
+                Required(url, nameof(url));
+                Required(pattern, nameof(pattern));
 
                 // maxResults is passed on as the group number and useCache as the case flag.
                 var found = await _RegexpFindOnUrl(url, pattern, maxResults, HttpSettings.Parse(settingsSpec), useCache, cts.Token);
 
-                return ToExcelValue<object>(found);
+                return Adjust<object>(found);
             }
             catch (Exception error)
             {
@@ -81,7 +49,7 @@ namespace SeoTools
             }
         }
 
-        private static async Task<object[,]> _RegexpFindOnUrl(string url, string pattern, int groupIndex, HttpSettings settings, bool ignoreCase, CancellationToken token)
+        public static async Task<object[,]> _RegexpFindOnUrl(string url, string pattern, int groupIndex, HttpSettings settings, bool ignoreCase, CancellationToken token)
         {
             var fetchResult = await SeoToolsFetcher.FetchAsync(url, null, settings, null, token, false, false);
 
@@ -92,27 +60,28 @@ namespace SeoTools
 
             var found = Regex.Matches(fetchResult.Body, pattern, options);
 
-            Tracker.Track("RegexFind", null, 1);
+            Tracker.Track("RegexFind", maxEvents: 1);
 
             // Yields one value per match, in page order. A group number the pattern does not
             // define gives an empty string, not an error.
             return ArrayUtils.Transpose(found.Cast<Match>().Where(m => m.Success).Select(m => m.Groups[groupIndex].Value).ToArray());
         }
 
-        public static async Task<dynamic> ResolveHostName(CancellationToken token, string url)
+        [ExcelFunction(Description = "Returns the host name of an IP address (reverse DNS)", Category = "SeoTools", IsMacroType = true)]
+        public static async Task<dynamic> ResolveHostName(string url, CancellationToken token)
         {
             try
             {
-                CancellationTokenSource.CreateLinkedTokenSource(token, TaskToken.Token);
-                RequireArgument(url, nameof(url));
+                CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(url, nameof(url));
 
-                Tracker.Track(nameof(ResolveHostName), null, 1);
+                Tracker.Track(nameof(ResolveHostName), maxEvents: 1);
 
                 var hostName = await HostResolver.GetHostNameAsync(url);
 
                 // A null host name is returned as the configured error value, not as an empty
                 // cell.
-                return hostName ?? (object)SeoToolsConfig.ErrorNullValue;
+                return hostName ?? (object)SeoToolsConfig.ERROR_VALUE_NOT_FOUND;
             }
             catch (Exception error)
             {
@@ -132,12 +101,13 @@ namespace SeoTools
         /// <param name="timeoutMs">Wait between tests in milliseconds</param>    
         /// <returns>
         /// </returns>
-        public static async Task<dynamic> RangeTestUrl(CancellationToken token, string url, int sampleCount, int timeoutMs)
+        [ExcelFunction(Description = "Computes the median response time in milliseconds over a number of tests. Default wait between tests is 1000(ms).", Category = "SeoTools", IsMacroType = true)]
+        public static async Task<dynamic> RangeTestUrl(string url, int sampleCount, int timeoutMs, CancellationToken token)
         {
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(token, TaskToken.Token);
-                RequireArgument(url, nameof(url));
+                var cts = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(url, nameof(url));
 
                 // A zero or negative count still makes one request.
                 if (sampleCount <= 0)
@@ -164,7 +134,7 @@ namespace SeoTools
                 }
 
                 // Tracking happens only after every sample has succeeded.
-                Tracker.Track("RangeTestUrl", null, 1);
+                Tracker.Track("RangeTestUrl", maxEvents: 1);
 
                 return MathUtils.Median(result);
             }

@@ -14,46 +14,43 @@ namespace SeoTools
 {
 	public partial class SeoToolsFunctions : IExcelAddIn
 	{
-		private static async Task<object> GetImgInfoAsync(string inputUrl, CancellationToken token, string selector, bool asImages)
+		[ExcelFunction(Description = "Returns the chosen properties (size, type, EXIF) of an image", Category = "SeoTools", IsMacroType = true)]
+		public static async Task<object> ImageProperties(string inputUrl, string selector, bool asImages, CancellationToken token)
 		{
-			// Created outside the try so the catch block can still report the requested URL.
-			ImageUrlContext imageUrl = new ImageUrlContext();
-			imageUrl.url = inputUrl;
 			object result;
 			try
 			{
-				FetchContext fetchContext = new FetchContext();
-				fetchContext.context = imageUrl;
 				// The linked source cancels when either the caller's token or the add-in-wide
 				// token is cancelled.
-				fetchContext.cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.SeoToolsFunctionsCancellationTokenSource.Token);
-				SeoToolsFunctions.ThrowIfUndefined(fetchContext.context.url, Module1.adh<string>(1457246120u));
-				SeoToolsFunctions.ThrowIfUndefined(selector, Module1.adh<string>(2521360715u));
-				Tracker.Track(Module1.adh<string>(2134010186u), null, new int?(1));
+				CancellationTokenSource cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				SeoToolsFunctions.Required(inputUrl, Module1.adh<string>(1457246120u));
+				SeoToolsFunctions.Required(selector, Module1.adh<string>(2521360715u));
+				Tracker.Track(Module1.adh<string>(2134010186u), maxEvents: 1);
 				List<ImageProperties> list = new List<ImageProperties>();
 				// Wrapped in a one-item list so the result goes through the same field selection
 				// used for lists of images.
-				list.Add(await SeoToolsFunctions.TaskQueue.RunAsync<ImageProperties>(fetchContext.GetCachedImageProperties));
+				list.Add(await SeoToolsFunctions.TaskQueue.RunAsync<ImageProperties>(() => SeoTools.ImageProperties.Get(inputUrl, cancellationSource.Token)));
 				result = ArrayUtils.SelectFields<ImageProperties>(list, selector, !asImages);
 			}
 			catch (Exception exception)
 			{
 				// The anonymous object passes the call's arguments along with the error so they
 				// can be reported.
-				result = ErrorManager.Instance.HandleError(Module1.ade<string>(3810783086u), exception, null, true, new { inputUrl = imageUrl.url, selector, asImages });
+				result = ErrorManager.Instance.HandleError(Module1.ade<string>(3810783086u), exception, null, true, new { inputUrl, selector, asImages });
 			}
 			return result;
 		}
 
-		private static async Task<object> GetIpPrefixAsync(CancellationToken token, string host)
+		[ExcelFunction(Description = "Returns the first three parts of the IP address of a host", Category = "SeoTools", IsMacroType = true)]
+		public static async Task<object> GetIpPrefixAsync(string host, CancellationToken token)
 		{
 			object result;
 			try
 			{
-				CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.SeoToolsFunctionsCancellationTokenSource.Token);
-				SeoToolsFunctions.ThrowIfUndefined(host, Module1.adg<string>(411534643u));
+				CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				SeoToolsFunctions.Required(host, Module1.adg<string>(411534643u));
 				string address = null;
-				Tracker.Track(Module1.adh<string>(3781349294u), null, new int?(1));
+				Tracker.Track(Module1.adh<string>(3781349294u), maxEvents: 1);
 				// A host that matches this pattern is used as it is, with no DNS lookup.
 				if (new Regex(Module1.ade<string>(969820231u)).IsMatch(host))
 				{
@@ -67,7 +64,7 @@ namespace SeoTools
 				// an error.
 				if (address == null)
 				{
-					result = SeoToolsConfig.ErrorNullValue;
+					result = SeoToolsConfig.ERROR_VALUE_NOT_FOUND;
 				}
 				else
 				{
@@ -81,18 +78,19 @@ namespace SeoTools
 			return result;
 		}
 
-		private static async Task<object> IsDomainRegisteredAsync(CancellationToken token, string domain)
+		[ExcelFunction(Description = "Returns whether a domain is registered (WHOIS)", Category = "SeoTools", IsMacroType = true)]
+		public static async Task<object> IsDomainRegistered(string domain, CancellationToken token)
 		{
 			object result;
 			try
 			{
-				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.SeoToolsFunctionsCancellationTokenSource.Token);
-				SeoToolsFunctions.ThrowIfUndefined(domain, Module1.adc<string>(2868850505u));
+				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				SeoToolsFunctions.Required(domain, Module1.adc<string>(2868850505u));
 				// Reassigning domain here means the error message below shows the normalized value
 				// if a later step fails.
 				domain = UriUtils.UrlProperty(domain, Module1.adg<string>(2813888745u), null, null, Module1.ade<string>(3176773319u));
-				Tracker.Track(Module1.adh<string>(5780996u), null, new int?(1));
-				result = await WhoIs.IsDomainRegistered(domain, cancellationTokenSource.Token);
+				Tracker.Track(Module1.adh<string>(5780996u), maxEvents: 1);
+				result = await Networking.WhoIs.IsDomainRegistered(domain, cancellationTokenSource.Token);
 			}
 			catch (Exception exception)
 			{
@@ -101,17 +99,18 @@ namespace SeoTools
 			return result;
 		}
 
-		private static async Task<object> CountTextOccurrencesInAsync(CancellationToken token, string url, string pattern, bool useHtmlText, bool ignoreCase)
+		[ExcelFunction(Description = "Counts the occurrences of a text on a web page", Category = "SeoTools", IsMacroType = true)]
+		public static async Task<object> CountTextOccurrencesInAsync(string url, string pattern, bool useHtmlText, bool ignoreCase, CancellationToken token)
 		{
 			object result;
 			try
 			{
-				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.SeoToolsFunctionsCancellationTokenSource.Token);
-				SeoToolsFunctions.ThrowIfUndefined(url, Module1.adf<string>(3457474732u));
-				SeoToolsFunctions.ThrowIfUndefined(pattern, Module1.adh<string>(844307569u));
+				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				SeoToolsFunctions.Required(url, Module1.adf<string>(3457474732u));
+				SeoToolsFunctions.Required(pattern, Module1.adh<string>(844307569u));
 				// The fetch comes before tracking, so a failed fetch is not tracked.
 				SeoToolsFetcher.FetchResult fetchResult = await SeoToolsFetcher.FetchAsync(url, cancellationTokenSource.Token, false, false);
-				Tracker.Track(Module1.ade<string>(685260675u), null, new int?(1));
+				Tracker.Track(Module1.ade<string>(685260675u), maxEvents: 1);
 				// Counts either in the text taken from the parsed HTML or in the raw response
 				// body.
 				result = (useHtmlText ? HtmlTextAnalysis.CountOccurrencesInText(fetchResult.HtmlDocument, pattern, ignoreCase) : StringUtils.CountOccurrences(fetchResult.Body, pattern, ignoreCase));
@@ -123,14 +122,15 @@ namespace SeoTools
 			return result;
 		}
 
-		private static async Task<object> JsonPathOnUrlAsync(string inputUrl, string jsonPath, string settings)
+		[ExcelFunction(Description = "Returns the values of a JSONPath in the JSON of a URL", Category = "SeoTools", IsMacroType = true)]
+		public static async Task<object> JsonPathOnUrl(string inputUrl, string jsonPath, string settings)
 		{
 			object result;
 			try
 			{
-				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(SeoToolsFunctions.SeoToolsFunctionsCancellationTokenSource.Token);
-				SeoToolsFunctions.ThrowIfUndefined(inputUrl, Module1.adf<string>(1736881628u));
-				result = SeoToolsFunctions.ToResult<object>(await SeoToolsFunctions._JsonPathOnUrl(inputUrl, jsonPath, HttpSettings.Parse(settings), cancellationTokenSource.Token));
+				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				SeoToolsFunctions.Required(inputUrl, Module1.adf<string>(1736881628u));
+				result = SeoToolsFunctions.Adjust<object>(await SeoToolsFunctions._JsonPathOnUrl(inputUrl, jsonPath, HttpSettings.Parse(settings), cancellationTokenSource.Token));
 			}
 			catch (Exception exception)
 			{
@@ -139,12 +139,15 @@ namespace SeoTools
 			return result;
 		}
 
-		private static async Task<object[,]> _JsonPathOnUrl(string url, string jsonPath, HttpSettings httpSettings, CancellationToken token)
+		public static async Task<object[,]> _JsonPathOnUrl(string url, string jsonPath, HttpSettings httpSettings, CancellationToken token)
 		{
 			SeoToolsFetcher.FetchResult fetchResult = await SeoToolsFetcher.FetchAsync(url, null, httpSettings, (SeoToolsNannyAsync.Contract)null, token, false, false);
 			IEnumerable<string> values = JsonPathUtils.GetValues(fetchResult.Body, jsonPath);
-			Tracker.Track(Module1.ade<string>(1370552158u), null, new int?(1));
+			Tracker.Track(Module1.ade<string>(1370552158u), maxEvents: 1);
 			return ArrayUtils.Transpose((IEnumerable<object>)values);
 		}
+
+		/// <summary>Runs the image downloads of ImageProperties, at most five at a time.</summary>
+		private static readonly RequestThrottlingDevice TaskQueue = new RequestThrottlingDevice(5);
 	}
 }
