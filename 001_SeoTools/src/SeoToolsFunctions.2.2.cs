@@ -9,11 +9,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.CSharp.RuntimeBinder;
-using SeoTools.Exceptions;
 using SeoTools.ExecutionHandlers;
-using SeoTools.Godaddy;
 using SeoTools.Razor;
-using SeoTools.Semrush.ApiVersion3;
 using SeoTools.Tracking;
 using SeoTools.Utils;
 using RestSharp;
@@ -64,13 +61,13 @@ namespace SeoTools
             {
                 // Tracking comes after the await, so only calls that complete are counted. The
                 // page functions below follow the same order.
-                payload = await BasicData.LinkCount(url, type, distinct, Instance.ApplicationService.DataService.UserProfile, ct);
+                payload = await BasicData.LinkCount(url, type, distinct, SeoToolsSettings.Instance.GlobalHttpSettings, ct);
                 Tracker.Track(MethodBase.GetCurrentMethod()?.DeclaringType?.Name);
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, returnExceptionAsString: true,
-                    inputParams: new { url, type, distinct });
+                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true,
+                    @params: new { url, type, distinct });
             }
 
             return payload;
@@ -156,8 +153,8 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, returnExceptionAsString: true,
-                    inputParams: new { pageUrl });
+                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true,
+                    @params: new { pageUrl });
             }
             return payload;
         }
@@ -174,8 +171,8 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, returnExceptionAsString: true,
-                    inputParams: new {pageUrl});
+                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true,
+                    @params: new {pageUrl});
             }
 
             return payload;
@@ -193,7 +190,7 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, returnExceptionAsString: true, inputParams: new { pageUrl });
+                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true, @params: new { pageUrl });
             }
             return payload;
         }
@@ -210,7 +207,7 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, returnExceptionAsString: true, inputParams: new { pageUrl });
+                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true, @params: new { pageUrl });
             }
             return payload;
         }
@@ -219,19 +216,26 @@ namespace SeoTools
         [SuppressInDialog]
         public static async Task<object> PageTextSize([ExcelArgument(Description = "Page url")] string pageUrl, CancellationToken ct)
         {
-            object payload;
+            // A null URL throws here, outside the try, so it reaches the caller instead of
+            // becoming a sheet error value.
+            if (pageUrl == null) throw new ArgumentNullException(nameof(pageUrl));
+
             try
             {
-                payload = await BasicData.PageTextSize(pageUrl, ct);
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                // Linking means either the caller's token or the add-in-wide token cancels the fetch.
+                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(pageUrl, nameof(pageUrl));
+
+                var fetchResult = await SeoToolsFetcher.FetchAsync(pageUrl, cts.Token, false, false);
+
+                Tracker.Track(nameof(PageTextSize), maxEvents: 1);
+
+                return Analysis.HtmlTextAnalysis.CalculateTextSize(fetchResult.HtmlDocument, fetchResult.Encoding);
             }
-            catch (Exception ex)
+            catch (Exception error)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, returnExceptionAsString: true, inputParams: new { pageUrl });
+                return ErrorManager.Instance.HandleError(nameof(PageTextSize), error, null, true, new { url = pageUrl });
             }
-
-            return payload;
-
         }
 
         [ExcelFunction(Description = "Parse a string and convert it into a number.", Category = "SeoTools")]

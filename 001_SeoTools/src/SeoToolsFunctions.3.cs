@@ -13,7 +13,6 @@ using NVelocityTemplateEngine;
 using SeoTools.Checks;
 using SeoTools.ExecutionHandlers;
 using SeoTools.ExternalServices.WhoIs;
-using SeoTools.Positioning.Searchers;
 using SeoTools.Tracking;
 using SeoTools.Utils;
 using log4net;
@@ -166,8 +165,10 @@ namespace SeoTools {
                 Range resultRange = application.Range[XlCall.Excel(XlCall.xlfReftext, oCaller, true), Type.Missing];
 
                 // A range's Parent is its worksheet, and the worksheet's Parent is the workbook
-                // whose model receives the dump.
-                var workbookModel = Models.GetWorkbookModel((Workbook)((dynamic)resultRange.Parent).Parent);
+                // whose model receives the dump; the first dump into a workbook creates its model.
+                var workbook = (Workbook)((dynamic)resultRange.Parent).Parent;
+                Models.AddIfNotPresent(workbook);
+                var workbookModel = Models.GetWorkbookModel(workbook);
 
                 if (workbookModel == null)
                     return Module1.adf<string>(36518929u);
@@ -344,7 +345,31 @@ namespace SeoTools {
         [SuppressInDialog]
         public static async Task<object> WhoIsDomainExpires([ExcelArgument(Description = "Domain")]string domain, CancellationToken ct)
         {
-            return (await WhoIsUtil.RetreiveFreshWhoisInformation(domain, ct)).DomainExpires;
+            object result;
+
+            try
+            {
+                // Either Excel's cancellation or the add-in-wide source stops the lookup.
+                var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+
+                Required(domain, "Domain");
+
+                // Reducing the URL to its domain name
+                domain = UriUtils.UrlProperty(domain, "DomainName", null, null, "DomainNameNonWww");
+
+                DateTime? date = await Networking.WhoIs.GetDomainExpires(domain, linkedTokenSource.Token);
+
+                Tracker.Track("Who Is Domain Expires", maxEvents: 1);
+
+                // A missing date becomes the not-found value instead of an empty cell.
+                result = date.HasValue ? (object)date.ToString() : SeoToolsConfig.ERROR_VALUE_NOT_FOUND;
+            }
+            catch (Exception ex)
+            {
+                result = ErrorManager.Instance.HandleError("WhoIsDomainExpires", ex, "URL: " + domain + " XPath: " + "domain expires" , true, new { domain });
+            }
+
+            return result;
         }
 
         /// <summary>
@@ -357,7 +382,31 @@ namespace SeoTools {
         [SuppressInDialog]
         public static async Task<object> WhoIsDomainUpdated([ExcelArgument(Description = "Domain")]string domain, CancellationToken ct)
         {
-            return (await WhoIsUtil.RetreiveFreshWhoisInformation(domain, ct)).DomainUpdated;
+            object result;
+            try
+            {
+                // Linking lets either Excel's cancellation or the add-in-wide source stop the
+                // lookup.
+                var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(domain, "Domain");
+                // domain is reassigned here, so if a later step fails, the error text and domain
+                // field report the reduced name rather than the input.
+                domain = UriUtils.UrlProperty(domain, "DomainName", null, null, "DomainNameNonWww");
+                DateTime? date = await Networking.WhoIs.GetDomainUpdated(domain, linkedTokenSource.Token);
+
+                // Tracking runs only after a successful lookup, so failed calls are not counted.
+                Tracker.Track("Who Is Domain Updated", maxEvents: 1);
+
+                // A missing date becomes the configured not-found value instead of an empty cell;
+                // a present date is formatted with the current culture.
+                result = date.HasValue ? (object)date.ToString() : SeoToolsConfig.ERROR_VALUE_NOT_FOUND;
+            }
+            catch (Exception ex)
+            {
+                result = ErrorManager.Instance.HandleError("WhoIsDomainUpdated", ex, "URL: " + domain + " XPath: " + "domain last update", true, new { domain });
+            }
+
+            return result;
         }
 
         /// <summary>

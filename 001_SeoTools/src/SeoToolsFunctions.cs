@@ -9,15 +9,8 @@
  * functions fetch through SeoToolsFetcher and read the result with HTML.HtmlScraping.
  */
 using ExcelDna.Integration;
-using ExcelDna.IntelliSense;
 using HtmlAgilityPack;
 using Newtonsoft.Json;
-using NVelocity.App;
-using SeoTools.Job;
-using SeoTools.RuleEngine;
-using SeoToolsConnectorApi.OAuthClient;
-using SeoToolsNannyAsync;
-using SeoToolsSettings;
 using SeoToolsUI;
 using System;
 using System.Collections.Generic;
@@ -798,5 +791,11 @@ namespace SeoTools
                 return ErrorManager.Instance.HandleError("HttpHeader", e, null, true, new {pageUrl, headerName});
             }
         }
+
+        /// <summary>
+        /// Queues DownloadFile calls beyond five at a time, the number of downloads the fetcher
+        /// itself runs at once.
+        /// </summary>
+        private static readonly RequestThrottlingDevice DownloadFileThrottler = new RequestThrottlingDevice(5);
     }
 }
