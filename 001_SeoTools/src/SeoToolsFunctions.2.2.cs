@@ -31,12 +31,12 @@ namespace SeoTools
 
                 // Tracking comes after the null checks, so rejected input is not counted. Errors
                 // give the value that the error rules of HandleError set for this function.
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                Tracker.Track(nameof(LCS));
                 payload = StringUtils.LCS(s1, s2);
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true,
+                payload = ErrorManager.Instance.HandleError(nameof(LCS), ex, allowOptOut: true,
                     @params: new { s1, s2 });
             }
 
@@ -62,11 +62,11 @@ namespace SeoTools
                 // Tracking comes after the await, so only calls that complete are counted. The
                 // page functions below follow the same order.
                 payload = await BasicData.LinkCount(url, type, distinct, SeoToolsSettings.Instance.GlobalHttpSettings, ct);
-                Tracker.Track(MethodBase.GetCurrentMethod()?.DeclaringType?.Name);
+                Tracker.Track(nameof(LinkCount));
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true,
+                payload = ErrorManager.Instance.HandleError(nameof(LinkCount), ex, allowOptOut: true,
                     @params: new { url, type, distinct });
             }
 
@@ -87,12 +87,12 @@ namespace SeoTools
             try
             {
                 var md5 = StringUtils.Md5(input);
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                Tracker.Track(nameof(MdFive));
                 result = md5;
             }
             catch (Exception ex)
             {
-                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true, 
+                result = ErrorManager.Instance.HandleError(nameof(MdFive), ex, allowOptOut: true, 
                     @params: new { input });
             }
 
@@ -102,7 +102,7 @@ namespace SeoTools
         [ExcelFunction(Description = "Generates a global unique identifier.", Category = "SeoTools")]
         public static string NewGuid()
         {
-            Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+            Tracker.Track(nameof(NewGuid));
             // Each call returns a fresh value as 32 hex digits with hyphens in 8-4-4-4-12 groups.
             return Guid.NewGuid().ToString();
         }
@@ -117,12 +117,12 @@ namespace SeoTools
                 baseColor.CheckNull(nameof(baseColor));
                 howMany = howMany.IfLess(1);
 
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                Tracker.Track(nameof(NiceColors));
                 result = ColorUtils.NiceColors(baseColor, howMany, skipHash);
             }
             catch (Exception ex)
             {
-                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true, @params: new { baseColor, howMany, skipHash });
+                result = ErrorManager.Instance.HandleError(nameof(NiceColors), ex, allowOptOut: true, @params: new { baseColor, howMany, skipHash });
             }
 
             return result;
@@ -137,7 +137,7 @@ namespace SeoTools
             {
                 return string.Empty;
             }
-            Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+            Tracker.Track(nameof(NormalizeWhitespace));
             return StringUtils.NormalizeWhitespace(text);
         }
 
@@ -149,11 +149,11 @@ namespace SeoTools
             try
             {
                 payload = await BasicData.PageCodeSize(pageUrl, ct);
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                Tracker.Track(nameof(PageCodeSize));
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true,
+                payload = ErrorManager.Instance.HandleError(nameof(PageCodeSize), ex, allowOptOut: true,
                     @params: new { pageUrl });
             }
             return payload;
@@ -167,11 +167,11 @@ namespace SeoTools
             try
             {
                 payload = await BasicData.PageCodeToTextRatio(pageUrl, ct);
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                Tracker.Track(nameof(PageCodeToTextRatio));
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true,
+                payload = ErrorManager.Instance.HandleError(nameof(PageCodeToTextRatio), ex, allowOptOut: true,
                     @params: new {pageUrl});
             }
 
@@ -186,11 +186,11 @@ namespace SeoTools
             try
             {
                 payload = await BasicData.PageEncoding(pageUrl, ct);
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                Tracker.Track(nameof(PageEncoding));
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true, @params: new { pageUrl });
+                payload = ErrorManager.Instance.HandleError(nameof(PageEncoding), ex, allowOptOut: true, @params: new { pageUrl });
             }
             return payload;
         }
@@ -203,11 +203,11 @@ namespace SeoTools
             try
             {
                 payload = await BasicData.PageSize(pageUrl, ct);
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                Tracker.Track(nameof(PageSize));
             }
             catch (Exception ex)
             {
-                payload = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, ex, allowOptOut: true, @params: new { pageUrl });
+                payload = ErrorManager.Instance.HandleError(nameof(PageSize), ex, allowOptOut: true, @params: new { pageUrl });
             }
             return payload;
         }
@@ -257,7 +257,7 @@ namespace SeoTools
             }
             // Tracking happens before parsing, so failed parses are counted too, unlike in the
             // other functions here.
-            Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+            Tracker.Track(nameof(ParseNumber));
             object returnValue;
             try
             {
@@ -276,13 +276,13 @@ namespace SeoTools
                 {
                     // A failed parse goes through the same error path as an exception, so the cell
                     // shows the error result rather than a number.
-                    returnValue = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name,
+                    returnValue = ErrorManager.Instance.HandleError(nameof(ParseNumber),
                         new ArgumentException($"Can not parse number {spaced} with culture {locale}"), allowOptOut: true, @params: new { spaced, locale});
                 }
             }
             catch (Exception e)
             {
-                returnValue = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, allowOptOut: true, 
+                returnValue = ErrorManager.Instance.HandleError(nameof(ParseNumber), e, allowOptOut: true, 
                     @params: new { spaced, locale });
             }
             return returnValue;
@@ -322,14 +322,14 @@ namespace SeoTools
                     // keeps the small padding GDI+ adds around text.
                     var widthF = graphics.MeasureString(text, font, int.MaxValue, StringFormat.GenericDefault);
 
-                    Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                    Tracker.Track(nameof(PixelWidth));
                     // Rounding up means the width is never understated, so 101.2 becomes 102.
                     result = (int) Math.Ceiling(widthF.Width);
                 }
             }
             catch (Exception e)
             {
-                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, allowOptOut: true,
+                result = ErrorManager.Instance.HandleError(nameof(PixelWidth), e, allowOptOut: true,
                     @params: new {text, fontFamily, fontSize, fontBold, fontItalics});
             }
 
@@ -359,12 +359,12 @@ namespace SeoTools
 
                 string html = RazorMethods.ProcessTemplate(template, expando);
 
-                Tracker.Track(MethodBase.GetCurrentMethod().DeclaringType?.Name);
+                Tracker.Track(nameof(Razor));
                 result = html;
             }
             catch (Exception e)
             {
-                result = ErrorManager.Instance.HandleError(MethodBase.GetCurrentMethod().DeclaringType?.Name, e, allowOptOut: true,
+                result = ErrorManager.Instance.HandleError(nameof(Razor), e, allowOptOut: true,
                     @params: new {template, vector});
             }
 
