@@ -13,7 +13,7 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using com.seotools;
+using SeoTools.Utils;
 using SeoTools.UI.WPF.Controllers;
 
 namespace SeoTools.Tools

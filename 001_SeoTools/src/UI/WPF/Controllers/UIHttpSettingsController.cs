@@ -38,7 +38,7 @@ namespace SeoTools.UI.WPF.Controllers
                 new DelegateCommand(_ => LoadFromFile(), null),
                 new DelegateCommand(_ => Reset(), null),
                 new DelegateCommand(_ => AddCurrentProxySettingsFromIE(), null),
-                new DelegateCommand(_ => SeoToolsUtils.OpenURL(SeoToolsConfig.ReportKey), null),
+                new DelegateCommand(_ => SeoToolsUtils.OpenWebpage(SeoToolsConfig.URL_PURCHASE_PROXIES), null),
                 new DelegateCommand(item => AdjustRandomRequestInterval((string) item), null),
                 new DelegateCommand(_ => HttpUtils.OpenLocalProxySettings(Model.ProxySettings), null)
             )
@@ -241,7 +241,7 @@ namespace SeoTools.UI.WPF.Controllers
 
         void AddCurrentProxySettingsFromIE()
         {
-            var inputBox = new UITextController("Add proxy string", "Works only with WinInet proxy settings! Format: ip:port:user:pass i.e. '127.0.0.1:8888:user:pass' (without quotes) or just 'ip:port'.");
+            var inputBox = new UITextController("Works only with WinInet proxy settings! Format: ip:port:user:pass i.e. '127.0.0.1:8888:user:pass' (without quotes) or just 'ip:port'.", "Add proxy string");
             string text = inputBox.ShowDialog("", null); 
             Model.Proxies.AddRange(
                 text.Split(new[] { Environment.NewLine }, StringSplitOptions.None)

@@ -95,7 +95,7 @@ namespace SeoTools.UI.WPF.Controllers
 				if (!string.IsNullOrEmpty(Model.TestDomain))
 				{
 					string result = Model.TestWhoIs = await Networking.WhoIs.LookupAsync(
-						Model.TestDomain, Networking.WhoIs.RecordType.Domain);
+						Model.TestDomain, Networking.WhoIs.RecordType.Domain, System.Threading.CancellationToken.None);
 					Model.TestCreated = Networking.WhoIs.ParseDomainCreated(
 							Model.TestDomain, tld, result)
 						?.ToString("yyyy-MM-dd") ?? "null";
@@ -112,7 +112,7 @@ namespace SeoTools.UI.WPF.Controllers
 				if (!string.IsNullOrEmpty(Model.TestDomainNotFound))
 				{
 					string result = Model.TestWhoIsNotFound = await Networking.WhoIs.LookupAsync(
-						Model.TestDomainNotFound, Networking.WhoIs.RecordType.Domain);
+						Model.TestDomainNotFound, Networking.WhoIs.RecordType.Domain, System.Threading.CancellationToken.None);
 					// Negated, so a true flag means the not-found domain was seen as unregistered.
 					Model.TestNotIsDomainRegistered = !Networking.WhoIs.ParseIsDomainRegistered(
 						Model.TestDomainNotFound, tld, result);
