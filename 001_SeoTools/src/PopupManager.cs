@@ -127,7 +127,7 @@ internal class PopupManager
 
   private static void StartUpdateLoop()
   {
-    Task.Run((Action) PopupManager.RunUpdateLoop, SeoTools.SeoToolsFunctions.ayc.Token);
+    Task.Run((Action) PopupManager.RunUpdateLoop, SeoTools.SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
   }
 
   private static void RunUpdateLoop()

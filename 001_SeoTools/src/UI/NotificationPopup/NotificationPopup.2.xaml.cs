@@ -66,7 +66,7 @@ namespace SeoTools.UI.NotificationPopup
                 return;
             }
 
-            var cancellationToken = SeoToolsFunctions.ayc.Token;
+            var cancellationToken = SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token;
             // A token that is already cancelled runs the callback at once. The callback may run on
             // the cancelling thread, which is why HideWindow dispatches.
             cancellationToken.Register(this.HideWindow);
