@@ -5,7 +5,6 @@ using ExcelDna.Integration;
 using SeoTools.Tools;
 using SeoToolsUI.ViewModels;
 using Xunit;
-using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace SeoTools.Tests
 {
