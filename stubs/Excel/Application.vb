@@ -16,6 +16,13 @@ Namespace Microsoft.Office.Interop.Excel
         Private _bookCount As Integer
         Private _statusBar As Object = False
 
+        ''' <summary>Raised when a range is selected (Range.Select).</summary>
+        Public Event SheetSelectionChange As AppEvents_SheetSelectionChangeEventHandler Implements Application.SheetSelectionChange
+
+        Friend Sub OnSheetSelectionChange(sheet As Object, target As Range)
+            RaiseEvent SheetSelectionChange(sheet, target)
+        End Sub
+
         Public ReadOnly Property ActiveWorkbook As Workbook Implements _Application.ActiveWorkbook
             Get
                 Return ActiveBook

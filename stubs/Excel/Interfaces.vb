@@ -52,7 +52,10 @@ Namespace Microsoft.Office.Interop.Excel
     <ComImport, Guid("000208D5-0000-0000-C000-000000000046")>
     Public Interface Application
         Inherits _Application
+        Event SheetSelectionChange As AppEvents_SheetSelectionChangeEventHandler
     End Interface
+
+    Public Delegate Sub AppEvents_SheetSelectionChangeEventHandler(Sh As Object, Target As Range)
 
     <ComImport, Guid("000208DB-0000-0000-C000-000000000046")>
     Public Interface Workbooks

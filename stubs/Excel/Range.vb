@@ -434,6 +434,7 @@ Namespace Microsoft.Office.Interop.Excel
             Sheet.Book.ActiveSheetClass = Sheet
             Sheet.Selection = Me
             Sheet.ActiveCell = CellAt(Row, Column)
+            Sheet.Book.App.OnSheetSelectionChange(Sheet, Me)
             Return True
         End Function
     End Class

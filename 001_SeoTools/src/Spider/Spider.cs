@@ -8,13 +8,9 @@
  * stage so that no partial row is written.
  */
 using HtmlAgilityPack;
-using SeoTools.Scraping.AnalyticsAccount.Interface;
 using SeoTools.Spider.Columns;
 using SeoTools.Store;
 using SeoTools.UI.WPF.Controllers;
-using SeoTools.UI.WPF.Forms.SpiderSettings;
-using SeoTools.UI.WPF.Spider;
-using SeoTools.UI.WPF.Spider.Columns.GoogleAnalytics;
 using SeoTools.Utils;
 using System;
 using System.Collections.Concurrent;
@@ -202,7 +198,7 @@ namespace SeoTools.Spider
             {
                 try
                 {
-                    fetchResult = await SeoToolsFetcher.FetchAsync(food.Url.AbsoluteUri, false, httpSettings, cancelToken: cancelToken).ConfigureAwait(false);
+                    fetchResult = await SeoToolsFetcher.FetchAsync(food.Url.AbsoluteUri, false, httpSettings, contract: null, ct: cancelToken).ConfigureAwait(false);
                 }
                 catch (Exception ex)
                 {
@@ -240,7 +236,7 @@ namespace SeoTools.Spider
                     {
                         try
                         {
-                            fetchResult = await SeoToolsFetcher.FetchAsync(food.Url.AbsoluteUri, false, httpSettings, cancelToken: cancelToken)
+                            fetchResult = await SeoToolsFetcher.FetchAsync(food.Url.AbsoluteUri, false, httpSettings, contract: null, ct: cancelToken)
                                 .ConfigureAwait(false);
                         }
                         catch (Exception ex) when (!(ex is TaskCanceledException))

@@ -280,7 +280,7 @@ namespace SeoTools.Spider
             // Pushes the settings into the model and the column list; it runs after construction,
             // Load and Reset.
             this._model.ReportName = this._spiderSettings.ReportName;
-            this._model.Mode = this._spiderSettings.CurrentMode;
+            this._model.Mode = (SeoToolsUI.Spider.SpiderMode)this._spiderSettings.CurrentMode;
             this._model.SpiderMode.Url = this._spiderSettings.Url;
             this._model.SpiderMode.IsLimitSearchTotalEnabled = this._spiderSettings.SearchTotal.HasValue;
             // A missing limit shows as an unchecked box with a fallback value. SearchTotal null
@@ -299,7 +299,7 @@ namespace SeoTools.Spider
             // Filters and HTTP settings are not copied here, because their commands write into the
             // settings directly.
             this._spiderSettings.ReportName = this._model.ReportName;
-            this._spiderSettings.CurrentMode = this._model.Mode;
+            this._spiderSettings.CurrentMode = (SpiderMode)this._model.Mode;
 
             this._spiderSettings.Url = this._model.SpiderMode.Url;
             // A limit whose box is unchecked becomes null and its typed value is dropped.

@@ -17,7 +17,7 @@ namespace SeoTools.Utils
 
     public static class ExcelUtils
     {
-        public static string GetAvailableTabName(string name)
+        public static string GetAvailableTabName(this string name)
         {
             var excelApp = SeoToolsFunctions.ExcelApplication;
             int worksheetsCount = excelApp.ActiveWorkbook.Worksheets.Count;
@@ -250,7 +250,7 @@ namespace SeoTools.Utils
         /// <summary>
         /// The argument must be a boxed ExcelError, or the cast throws.
         /// </summary>
-        public static object ToComError(object excelError) => ToComError((ExcelError)excelError);
+        public static object ToComError(this object excelError) => ToComError((ExcelError)excelError);
 
         public static object ToComError(ExcelError excelError)
         {

@@ -41,6 +41,8 @@ namespace SeoTools.Spider.Columns
         /// Preps the column for processing. Await this method before calculating
         /// or output to the spreadsheet, or misery ensues.
         /// </summary>
+        string Name { get; }
+
         Task<bool> Prepare();
         
         /// <summary>

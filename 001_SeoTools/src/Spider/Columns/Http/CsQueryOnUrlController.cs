@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using SeoTools.Spider.Columns.Misc;
 using SeoTools.UI;
 using SeoToolsUI.Spider.Columns.Misc;
 using UICsQueryOnUrlColumn = SeoToolsUI.Spider.Columns.Misc.UICsQueryOnUrlColumn;

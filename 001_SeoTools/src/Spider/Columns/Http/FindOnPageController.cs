@@ -22,7 +22,7 @@ namespace SeoTools.Spider.Columns.Http
                 Header = "FindOnPage.Email.All",
                 Separator = ",",
                 ShowSeparator = "Hidden",
-                OutputMode = Column.OutputMode,
+                OutputMode = (UIFindOnPageColumn.Mode)Column.OutputMode,
                 Items = new ObservableCollection<string>(Column.Items),
                 SelectedItem = Column.Item
             };
@@ -39,7 +39,7 @@ namespace SeoTools.Spider.Columns.Http
             Column.Separator = !String.IsNullOrWhiteSpace(separator) ? separator : null;
             Column.ShowSeparator = Model.ShowSeparator;
             Column.Item = Model.SelectedItem;
-            Column.OutputMode = Model.OutputMode;
+            Column.OutputMode = (FindOnPageColumn.Mode)Model.OutputMode;
 
             return Column;
         }
@@ -52,7 +52,7 @@ namespace SeoTools.Spider.Columns.Http
             {
                 // The separator box is visible only in Delimited mode.
                 Model.ShowSeparator = Model.OutputMode.ToString() == "Delimited" ? "Visible" : "Hidden";
-                Column.OutputMode = Model.OutputMode;
+                Column.OutputMode = (FindOnPageColumn.Mode)Model.OutputMode;
                 Column.Item = Model.SelectedItem;
            
                 // OutputMode and Item are assigned first so the column rebuilds its header; the

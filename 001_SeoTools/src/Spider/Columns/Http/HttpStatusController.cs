@@ -19,7 +19,7 @@ namespace SeoTools.Spider.Columns.Http
             {
                 DisplayHeader = Column.GetHeader(true),
                 Header = Column.Header,
-                StatusMode = Column.StatusMode,
+                StatusMode = (UIHttpStatusColumn.Mode)Column.StatusMode,
                 Parts = new ObservableCollection<string>(Column.Parts),
                 SelectedPart = Column.Part
             };
@@ -30,7 +30,7 @@ namespace SeoTools.Spider.Columns.Http
             // Header is assigned first. The mode and part setters then regenerate it only when
             // their value changes and the header is still a default or generated name.
             Column.Header = Model.Header;
-            Column.StatusMode = Model.StatusMode;
+            Column.StatusMode = (HttpStatusColumn.Mode)Model.StatusMode;
             Column.Part = Model.SelectedPart;
             return Column;
         }
@@ -41,7 +41,7 @@ namespace SeoTools.Spider.Columns.Http
 
             if (e.PropertyName == "StatusMode" || e.PropertyName == "SelectedPart")
             {
-                Column.StatusMode = Model.StatusMode;
+                Column.StatusMode = (HttpStatusColumn.Mode)Model.StatusMode;
                 Column.Part = Model.SelectedPart;
                 // Shows the header the column produced for the new mode and part.
                 Model.Header = Column.GetHeader(true);

@@ -1,5 +1,4 @@
 using System.Windows;
-using SeoTools.Spider.Columns.Misc;
 using SeoTools.UI;
 using SeoToolsUI.Spider.Columns.Misc;
 using UIJsonPathOnUrlColumn = SeoToolsUI.Spider.Columns.Misc.UIJsonPathOnUrlColumn;

@@ -10,7 +10,6 @@ using System.Xml.Linq;
 
 using SeoTools.HTML;
 
-using SeoToolsConfig = SeoTools.Config.SeoToolsConfig;
 
 namespace SeoTools.Spider.Columns.Http
 {

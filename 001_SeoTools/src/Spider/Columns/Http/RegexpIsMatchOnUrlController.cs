@@ -3,7 +3,6 @@
  * copied into the model on construction and back onto the same column in GetColumn. Nothing reacts
  * to edits in between, so changes take effect only when GetColumn is called.
  */
-using SeoToolsUI = SeoTools.UI;
 
 namespace SeoTools.Spider.Columns.Http
 {

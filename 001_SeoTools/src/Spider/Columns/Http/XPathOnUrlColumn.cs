@@ -69,9 +69,9 @@ namespace SeoTools.Spider.Columns.Http
         {
             // The missing-query check comes before the fetch-error check, so an unconfigured
             // column reports the Alt error even after a failed fetch.
-            if (string.IsNullOrEmpty(XPath)) return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ErrorValueFifteenAlt }));
+            if (string.IsNullOrEmpty(XPath)) return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ERROR_ARGUMENT }));
             if (fetchException != null)
-                return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ErrorValueFifteen }));
+                return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ERROR_EXCEPTION }));
 
             // Works on the parsed HtmlDocument rather than the raw Body. "\n" is the separator
             // handed to GetInnerTexts.

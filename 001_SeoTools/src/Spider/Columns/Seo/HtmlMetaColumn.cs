@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 
 using SeoTools.Utils;
 
-using SeoToolsConfig = SeoTools.Config.SeoToolsConfig;
 
 namespace SeoTools.Spider.Columns.Seo
 {

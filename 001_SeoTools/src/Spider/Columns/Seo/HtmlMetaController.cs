@@ -3,7 +3,6 @@
  * model, and GetColumn writes edits back. Picking a new Meta in the editor refreshes the header
  * shown right away.
  */
-using SeoToolsUI = SeoTools.UI;
 
 namespace SeoTools.Spider.Columns.Seo
 {

@@ -4,7 +4,6 @@
  */
 using System.Threading;
 using System.Threading.Tasks;
-using SeoToolsConfig = SeoTools.Config.SeoToolsConfig;
 
 namespace SeoTools.Spider.Columns.Seo
 {

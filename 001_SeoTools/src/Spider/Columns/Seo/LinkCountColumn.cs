@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using SeoTools.Analysis;
 using SeoTools.Utils;
-using SeoToolsConfig = SeoTools.Config.SeoToolsConfig;
 
 namespace SeoTools.Spider.Columns.Seo
 {

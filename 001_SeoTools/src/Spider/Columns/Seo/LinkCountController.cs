@@ -3,7 +3,6 @@
  * both directions. A link type changed in the editor goes to the column first, so the column's
  * setter can rename a generated header. That header is then shown in the model.
  */
-using SeoToolsUI = SeoTools.UI;
 
 namespace SeoTools.Spider.Columns.Seo
 {
@@ -16,7 +15,7 @@ namespace SeoTools.Spider.Columns.Seo
 			{
 				DisplayHeader = Column.GetHeader(asLabel: true),
 				Header = Column.Header,
-				LinksType = Column.LinksType,
+				LinksType = (SeoToolsUI.Spider.Columns.Misc.UILinkCountColumn.Type)Column.LinksType,
 				Distinct = Column.Distinct
 			};
 		}
@@ -24,7 +23,7 @@ namespace SeoTools.Spider.Columns.Seo
 		public override LinkCountColumn GetColumn()
 		{
 			Column.Header = Model.Header;
-			Column.LinksType = Model.LinksType;
+			Column.LinksType = (LinkCountColumn.Type)Model.LinksType;
 			Column.Distinct = Model.Distinct;
 			return Column;
 		}
@@ -35,7 +34,7 @@ namespace SeoTools.Spider.Columns.Seo
 
 			if (e.PropertyName == "LinksType")
 			{
-				Column.LinksType = Model.LinksType;
+				Column.LinksType = (LinkCountColumn.Type)Model.LinksType;
 				Model.Header = Column.GetHeader(asLabel: true);
 			}
 		}

@@ -5,7 +5,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using SeoTools.Analysis;
-using SeoToolsConfig = SeoTools.Config.SeoToolsConfig;
 
 namespace SeoTools.Spider.Columns.Seo
 {

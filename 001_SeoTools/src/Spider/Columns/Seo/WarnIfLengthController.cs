@@ -4,7 +4,6 @@
  * column instance. Nothing here handles property changes, so the header is never regenerated while
  * editing.
  */
-using SeoToolsUI = SeoTools.UI;
 
 namespace SeoTools.Spider.Columns.Seo
 {

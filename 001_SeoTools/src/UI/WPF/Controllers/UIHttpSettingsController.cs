@@ -38,7 +38,7 @@ namespace SeoTools.UI.WPF.Controllers
                 new DelegateCommand(_ => LoadFromFile(), null),
                 new DelegateCommand(_ => Reset(), null),
                 new DelegateCommand(_ => AddCurrentProxySettingsFromIE(), null),
-                new DelegateCommand(_ => SeoToolsUtils.OpenURL(SeoToolsConfig.ReportKey), null),
+                new DelegateCommand(_ => SeoToolsUtils.OpenWebpage(SeoToolsConfig.URL_PURCHASE_PROXIES), null),
                 new DelegateCommand(item => AdjustRandomRequestInterval((string) item), null),
                 new DelegateCommand(_ => HttpUtils.OpenLocalProxySettings(Model.ProxySettings), null)
             )
