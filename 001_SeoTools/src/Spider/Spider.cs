@@ -80,71 +80,11 @@ namespace SeoTools.Spider
                 if (!StoreManager.RequireRegistration(SeoToolsConfig.STORE_FEATURE_DEFAULT))
                     return;
 
-                _output = new SpiderOutput(_spiderSettings.ReportName);
-
-                // Outside Spider mode there is no count limit and the depth is 0; seed items are
-                // level 0, and 0 < 0 is false, so their links are never followed.
-                _searchTotal = _spiderSettings.CurrentMode == SpiderMode.Spider ? _spiderSettings.SearchTotal : (int?)null;
-                _searchDepth = _spiderSettings.CurrentMode == SpiderMode.Spider ? _spiderSettings.SearchDepth : 0;
-
-                _fetchNeeded = _spiderSettings.SelectedColumns.Any(e => e.NeedsFetchToCalculate());
-
-                // The header uses the same column order that FetchColumns returns, so cells line
-                // up with their headings.
-                _output.WriteHeader(_spiderSettings.SelectedColumns.ToArray());
-
-                AddInitialFood();
+                Prepare();
 
                 var cancelSource = new CancellationTokenSource();
                 var controller = new UIProgressController<SpiderProgress>(
-                    async (cancelToken, progress) =>
-                    {
-                        var tasks = new HashSet<Task>();
-                        var maxDepth = 0;
-
-                        do
-                        {
-                            var pending = new List<SpiderFood>();
-                            // Fills pending from the queue only while the number in flight plus
-                            // the number pending stays within MaxParallelProcessing.
-                            while ((tasks.Count + pending.Count) <= MaxParallelProcessing && _queue.TryDequeue(out var food))
-                                pending.Add(food);
-
-                            tasks.AddRange(pending.Select(food => ProcessFood(food, cancelToken)));
-
-                            // maxDepth tracks the deepest level taken from the queue so far; it is
-                            // shown as Depth in the progress stats.
-                            if (pending.Any())
-                                maxDepth = Math.Max(maxDepth, pending.Max(food => food.Level));
-
-                            if (tasks.Count > 0)
-                            {
-                                // Wait for one to finish.
-                                var task = await Task.WhenAny(tasks);
-
-                                // observe exceptions...
-                                if (task.Exception != null)
-                                    throw task.Exception;
-
-                                // Only checked after a task completes; the thrown
-                                // OperationCanceledException ends the loop and is ignored by the
-                                // error handler below.
-                                cancelToken.ThrowIfCancellationRequested();
-
-                                // remove it from the set.
-                                tasks.Remove(task);
-
-                                ProgressWithStats<SpiderProgress> prog;
-                                // Taken under the same lock GetNewFood uses, so the found count is
-                                // not read while a link is being added.
-                                lock (_found)
-                                    prog = GetProgress(_queue.Count + tasks.Count, maxDepth);
-
-                                // report results
-                                progress.Report(prog);
-                            }
-                        } while (tasks.Any() || !_queue.IsEmpty);
-                    },
+                    Crawl,
                     exception =>
                     {
                         if (exception != null)
@@ -176,6 +116,84 @@ namespace SeoTools.Spider
             {
                 Cursor.Current = Cursors.Default;
             }
+        }
+
+        #endregion
+        #region "Internal Methods"
+
+        /// <summary>
+        /// What Run does after the licence check and before the progress window: the output sheet,
+        /// the limits of the mode, the header row and the first items of the queue.
+        /// </summary>
+        internal void Prepare()
+        {
+            _output = new SpiderOutput(_spiderSettings.ReportName);
+
+            // Outside Spider mode there is no count limit and the depth is 0; seed items are
+            // level 0, and 0 < 0 is false, so their links are never followed.
+            _searchTotal = _spiderSettings.CurrentMode == SpiderMode.Spider ? _spiderSettings.SearchTotal : (int?)null;
+            _searchDepth = _spiderSettings.CurrentMode == SpiderMode.Spider ? _spiderSettings.SearchDepth : 0;
+
+            _fetchNeeded = _spiderSettings.SelectedColumns.Any(e => e.NeedsFetchToCalculate());
+
+            // The header uses the same column order that FetchColumns returns, so cells line
+            // up with their headings.
+            _output.WriteHeader(_spiderSettings.SelectedColumns.ToArray());
+
+            AddInitialFood();
+        }
+
+        /// <summary>
+        /// The crawl the progress window runs: keeps a few ProcessFood tasks in flight until the
+        /// queue is empty, and reports progress after each one finishes.
+        /// </summary>
+        internal async Task Crawl(CancellationToken cancelToken, IProgress<ProgressWithStats<SpiderProgress>> progress)
+        {
+            var tasks = new HashSet<Task>();
+            var maxDepth = 0;
+
+            do
+            {
+                var pending = new List<SpiderFood>();
+                // Fills pending from the queue only while the number in flight plus
+                // the number pending stays within MaxParallelProcessing.
+                while ((tasks.Count + pending.Count) <= MaxParallelProcessing && _queue.TryDequeue(out var food))
+                    pending.Add(food);
+
+                tasks.AddRange(pending.Select(food => ProcessFood(food, cancelToken)));
+
+                // maxDepth tracks the deepest level taken from the queue so far; it is
+                // shown as Depth in the progress stats.
+                if (pending.Any())
+                    maxDepth = Math.Max(maxDepth, pending.Max(food => food.Level));
+
+                if (tasks.Count > 0)
+                {
+                    // Wait for one to finish.
+                    var task = await Task.WhenAny(tasks);
+
+                    // observe exceptions...
+                    if (task.Exception != null)
+                        throw task.Exception;
+
+                    // Only checked after a task completes; the thrown
+                    // OperationCanceledException ends the loop and is ignored by the
+                    // error handler below.
+                    cancelToken.ThrowIfCancellationRequested();
+
+                    // remove it from the set.
+                    tasks.Remove(task);
+
+                    ProgressWithStats<SpiderProgress> prog;
+                    // Taken under the same lock GetNewFood uses, so the found count is
+                    // not read while a link is being added.
+                    lock (_found)
+                        prog = GetProgress(_queue.Count + tasks.Count, maxDepth);
+
+                    // report results
+                    progress.Report(prog);
+                }
+            } while (tasks.Any() || !_queue.IsEmpty);
         }
 
         #endregion
