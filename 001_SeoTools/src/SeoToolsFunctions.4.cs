@@ -12,16 +12,17 @@ namespace SeoTools
 {
     public partial class SeoToolsFunctions : IExcelAddIn
     {
+        [ExcelFunction(Description = "Returns the redirect chain of the url: every location it redirects to, in order.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> HttpStatusFinalLocation(string url, CancellationToken token = default(CancellationToken))
         {
             try
             {
-                // The linked token cancels when either the caller's token or ayc.Token is
+                // The linked token cancels when either the caller's token or ApplicationLevelUdfCancellationTokenSource.Token is
                 // cancelled.
-                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
+                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 
-                azl(url, Module1.adh<string>(3244235241u));
-                Tracker.Track(Module1.adf<string>(4098080506u), null, 1);
+                Required(url, Module1.adh<string>(3244235241u));
+                Tracker.Track(Module1.adf<string>(4098080506u), maxEvents: 1);
 
                 var result = await HttpStatusLoader.GetHttpStatusFinalLocation(url, SeoToolsSettings.Instance.GlobalHttpSettings, cancellationTokenSource.Token);
 
@@ -32,24 +33,25 @@ namespace SeoTools
                     result.RemoveAt(0);
                 }
 
-                return azj<object>(ArrayUtils.Transpose(result));
+                return Adjust(ArrayUtils.Transpose(result));
             }
             catch (Exception ex)
             {
                 // Failures are returned as a cell value, along with the url, rather than thrown to
                 // Excel.
-                return ErrorManager.Instance.HandleError(Module1.adg<string>(1473072316u), ex, null, true, new UrlBox<string>(url));
+                return ErrorManager.Instance.HandleError(Module1.adg<string>(1473072316u), ex, null, true, new { url });
             }
         }
 
+        [ExcelFunction(Description = "Returns the number of redirects before the url reaches its final location.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> HttpStatusFinalHop(string url, CancellationToken token = default(CancellationToken))
         {
             try
             {
-                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
+                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 
-                azl(url, Module1.adc<string>(3466165284u));
-                Tracker.Track(Module1.adh<string>(1405419588u), null, 1);
+                Required(url, Module1.adc<string>(3466165284u));
+                Tracker.Track(Module1.adh<string>(1405419588u), maxEvents: 1);
 
                 var result = await HttpStatusLoader.GetHttpStatusFinalLocation(url, SeoToolsSettings.Instance.GlobalHttpSettings, cancellationTokenSource.Token);
 
@@ -66,41 +68,43 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                return ErrorManager.Instance.HandleError(Module1.adh<string>(3533648778u), ex, null, true, new UrlBox<string>(url));
+                return ErrorManager.Instance.HandleError(Module1.adh<string>(3533648778u), ex, null, true, new { url });
             }
         }
 
+        [ExcelFunction(Description = "Returns the IP address of the url's host.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> IpAddress(string url, CancellationToken token = default(CancellationToken))
         {
             try
             {
-                CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
+                CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 
-                azl(url, Module1.adf<string>(1736881628u));
+                Required(url, Module1.adf<string>(1736881628u));
 
                 var host = UriUtils.UrlProperty(url, Module1.ade<string>(3958773255u), null, null, Module1.adf<string>(3861147097u));
-                Tracker.Track(Module1.adc<string>(199276623u), null, 1);
+                Tracker.Track(Module1.adc<string>(199276623u), maxEvents: 1);
 
                 var address = await HostResolver.GetFirstAddressAsync(host);
                 // A host that resolves to no address returns the configured error value instead of
                 // an empty result.
-                return address ?? SeoToolsConfig.ErrorNullValue;
+                return address ?? SeoToolsConfig.ERROR_VALUE_NOT_FOUND;
             }
             catch (Exception ex)
             {
-                return ErrorManager.Instance.HandleError(Module1.adf<string>(3886129121u), ex, null, true, new UrlBox<string>(url));
+                return ErrorManager.Instance.HandleError(Module1.adf<string>(3886129121u), ex, null, true, new { url });
             }
         }
 
+        [ExcelFunction(Description = "Returns true when the page of the url matches the regular expression.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> RegexMatch(string url, string regex, bool caseSensetive = false)
         {
             try
             {
-                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(new[] { ayc.Token });
+                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(new[] { ApplicationLevelUdfCancellationTokenSource.Token });
 
-                Tracker.Track(Module1.adf<string>(1518954695u), null, 1);
-                azl(url, Module1.adc<string>(3309906068u));
-                azl(regex, Module1.adf<string>(2754953814u));
+                Tracker.Track(Module1.adf<string>(1518954695u), maxEvents: 1);
+                Required(url, Module1.adc<string>(3309906068u));
+                Required(regex, Module1.adf<string>(2754953814u));
 
                 var response = await SeoToolsFetcher.FetchAsync(url, cancellationTokenSource.Token, false, false);
 
@@ -117,7 +121,7 @@ namespace SeoTools
             }
             catch (Exception ex)
             {
-                return ErrorManager.Instance.HandleError(Module1.ade<string>(1351699377u), ex, null, true, new UrlExpressionFilter<string, string, bool>(url, regex, caseSensetive));
+                return ErrorManager.Instance.HandleError(Module1.ade<string>(1351699377u), ex, null, true, new { url, regex, caseSensetive });
             }
         }
     }

@@ -3,34 +3,32 @@ using ExcelDna.Integration;
 using ExcelDna.Registration;
 using System.IO;
 using System.Threading.Tasks;
-using SeoTools.Exceptions;
 using SeoTools.Networking;
 using SeoTools.Tracking;
 using SeoTools.Utils;
-using SeoTools.Utils.ApiConnectors;
 using System.Threading;
 using HtmlAgilityPack;
-using static SeoTools.Module1;
 
 namespace SeoTools
 {
     public partial class SeoToolsFunctions : IExcelAddIn
     {
+        [ExcelFunction(Description = "Returns the texts or attribute values of the elements that a CSS selector finds on the page of the url.", Category = "SeoTools", IsMacroType = true)]
         public async static Task<object> CsQueryOnUrl(string url, string selector, string valuesType, string httpSettings, string proxy)
         {
             object result;
             try
             {
                 // Linked to the global token so a global cancel also stops this fetch.
-                CancellationTokenSource tmpToken = CancellationTokenSource.CreateLinkedTokenSource(new CancellationToken[] { GlobalCancellation.Token });
+                CancellationTokenSource tmpToken = CancellationTokenSource.CreateLinkedTokenSource(new CancellationToken[] { ApplicationLevelUdfCancellationTokenSource.Token });
                 // Validation runs inside the try, so a missing argument is also routed through the
                 // error handler.
-                ValidateRequired(url, Module1.adf<string>(1736881628u));
-                ValidateRequired(selector, Module1.ade<string>(916672319u));
+                Required(url, Module1.adf<string>(1736881628u));
+                Required(selector, Module1.ade<string>(916672319u));
                 // A null proxy is replaced with a default before fetching.
                 proxy = proxy ?? Module1.adf<string>(2594190406u);
                 object[,] values = await _CsQueryOnUrl(url, selector, valuesType, HttpSettings.Parse(httpSettings), proxy, tmpToken.Token);
-                result = ToExcelValue<object>(values);
+                result = Adjust(values);
             }
             catch (Exception generalExcepiton)
             {
@@ -52,47 +50,10 @@ namespace SeoTools
         {
             SeoToolsFetcher.FetchResult fetchResult = await SeoToolsFetcher.FetchAsync(url, null, httpSettings, null, token, false, false);
             string[] values = fetchResult.CsQuery.GetInnerTexts(selector, valuesType, proxy);
-            Tracker.Track(Module1.adg<string>(3898790783u), null, 1);
+            Tracker.Track(Module1.adg<string>(3898790783u), maxEvents: 1);
             // The one-dimensional result is transposed so the values fill a single column rather
             // than a row.
             return ArrayUtils.Transpose(values);
-        }
-
-        public async static Task<object> DomainAge(string domain, CancellationToken token = default(CancellationToken))
-        {
-            // The linked source lets either the caller's token or the global cancellation stop the
-            // WHOIS lookup.
-            CancellationTokenSource tmpToken = CancellationTokenSource.CreateLinkedTokenSource(token, GlobalCancellation.Token);
-            object result;
-            try
-            {
-                ValidateRequired(domain, Module1.adg<string>(3454967222u));
-                domain = UriUtils.UrlProperty(domain, Module1.ade<string>(3306232668u), null, null, Module1.adf<string>(3861147097u));
-                Nullable<DateTime> created = await WhoIs.GetDomainCreated(domain, tmpToken.Token);
-                Tracker.Track(Module1.adf<string>(4248116747u), null, 1);
-                if (created.HasValue)
-                {
-                    // Local time minus the registration date, rounded to whole days with
-                    // Math.Round's default to-even rule: 365.6 days gives 366, and 364.5 gives
-                    // 364.
-                    TimeSpan age = DateTime.Now - created.Value;
-                    result = (int)Math.Round(age.TotalDays);
-                }
-                else
-                {
-                    // A missing creation date returns 0, the same value a domain registered within
-                    // the last half day would get.
-                    result = 0;
-                }
-            }
-            catch (Exception generalExcepiton)
-            {
-                result = ErrorManager.Instance.HandleError(Module1.adh<string>(2601582652u), generalExcepiton, Module1.adc<string>(3012438457u), true, new
-                {
-                    url = domain
-                });
-            }
-            return result;
         }
 
         public async static Task<object> DownloadFileAsync(string url, string uploadDirectory, string guid, CancellationToken token = default(CancellationToken))
@@ -100,17 +61,17 @@ namespace SeoTools
             object result;
             try
             {
-                CancellationTokenSource tmpToken = CancellationTokenSource.CreateLinkedTokenSource(token, GlobalCancellation.Token);
-                ValidateRequired(url, Module1.adf<string>(1736881628u));
-                ValidateRequired(uploadDirectory, Module1.adf<string>(422264650u));
+                CancellationTokenSource tmpToken = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                Required(url, Module1.adf<string>(1736881628u));
+                Required(uploadDirectory, Module1.adf<string>(422264650u));
                 DirectoryInfo directory = new DirectoryInfo(uploadDirectory);
                 // The folder must exist before the download starts, so it is created on first use.
                 if (!directory.Exists)
                 {
                     directory.Create();
                 }
-                result = await TaskQueue.RunAsync<string>(() => SeoToolsFetcher.DownloadFileAsync(url, uploadDirectory, guid, tmpToken.Token));
-                Tracker.Track(Module1.adg<string>(4036889099u), null, 1);
+                result = await DownloadFileThrottler.RunAsync<string>(() => SeoToolsFetcher.DownloadFileAsync(url, uploadDirectory, guid, tmpToken.Token));
+                Tracker.Track(Module1.adg<string>(4036889099u), maxEvents: 1);
             }
             catch (Exception e)
             {

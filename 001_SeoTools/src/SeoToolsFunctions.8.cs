@@ -2,10 +2,7 @@ using ExcelDna.Integration;
 using ExcelDna.Registration;
 using HtmlAgilityPack;
 using Microsoft.Win32;
-using SeoTools.Testing;
-using SeoTools.Themes;
 using SeoTools.Tracking;
-using SeoTools.Windows;
 using System;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
@@ -21,14 +18,9 @@ using Exceptionless;
 using System.Runtime.Caching;
 using System.Net.Http.Headers;
 using System.Windows;
-using ExcelDna.IntelliSense;
-using SeoErrorHandling;
 using SeoTools;
-using SeoTools.FeedDetection;
 using SeoTools.HTML;
-using SeoTools.Marketing;
 using SeoTools.Networking;
-using SeoTools.SitemapGenerator;
 
 
 namespace SeoTools {
@@ -37,29 +29,29 @@ namespace SeoTools {
 		/// The preset functions differ only in the fixed pattern they pass to HtmlMeta.
 		/// </summary>
 		public static async Task<object> HtmlMetaPresetA(string url, CancellationToken cancellationToken) {
-			Tracker.Track(nameof(HtmlMetaPresetA), null, 1);
+			Tracker.Track(nameof(HtmlMetaPresetA), maxEvents: 1);
 			return await HtmlMeta(url, "PRESET_A_PATTERN", cancellationToken);
 		}
 
 		public static async Task<object> HtmlMetaPresetB(string url, CancellationToken cancellationToken) {
-			Tracker.Track(nameof(HtmlMetaPresetB), null, 1);
+			Tracker.Track(nameof(HtmlMetaPresetB), maxEvents: 1);
 			return await HtmlMeta(url, "PRESET_B_PATTERN", cancellationToken);
 		}
 
 		public static async Task<object> HtmlMetaPresetC(string url, CancellationToken cancellationToken) {
-			Tracker.Track(nameof(HtmlMetaPresetC), null, 1);
+			Tracker.Track(nameof(HtmlMetaPresetC), maxEvents: 1);
 			return await HtmlMeta(url, "PRESET_C_PATTERN", cancellationToken);
 		}
 
 		public static async Task<object> PageTitle(string url, CancellationToken token) {
 			try {
 				// Linking lets either the cell's own token or the global source cancel the fetch.
-				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, GlobalCancellationSource.Token);
+				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 				// Validation runs inside the try, so a bad url becomes an error value in the cell
 				// instead of an exception. Tracking comes after it, so rejected urls are not
 				// counted.
-				ValidateUrl(url, nameof(PageTitle));
-				Tracker.Track(nameof(PageTitle), null, 1);
+				Required(url, nameof(PageTitle));
+				Tracker.Track(nameof(PageTitle), maxEvents: 1);
 				var res = await SeoToolsFetcher.FetchAsync(url, linkedSource.Token, false, false);
 				return HtmlScraping.GetHtmlTitle(res);
 			} catch (Exception e) {
@@ -74,8 +66,8 @@ namespace SeoTools {
 			[ExcelArgument(AllowReference = true, Name = "headers", Description = "Optional http headers")] CancellationToken
 				token) {
 			try {
-				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, GlobalCancellationSource.Token);
-				ValidateUrl(url, nameof(HttpHeaderFunc));
+				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+				Required(url, nameof(HttpHeaderFunc));
 				var res = await SeoToolsFetcher.FetchAsync(url, linkedSource.Token, false, false);
 				// A null or empty header name returns every header as a two-column array of name
 				// and value, one row per header key.
@@ -90,18 +82,18 @@ namespace SeoTools {
 						cnt++;
 					}
 
-					return Try(dataSource);
+					return Adjust(dataSource);
 				}
 
 				// A missing header is returned as the configured null-value error instead of null.
 				// Usage is tracked only when the header exists, and listing all headers is never
 				// tracked.
 				if (res.Headers[http_header] != null) {
-					Tracker.Track(nameof(HttpHeaderFunc), null, 1);
+					Tracker.Track(nameof(HttpHeaderFunc), maxEvents: 1);
 					return res.Headers[http_header];
 				}
 
-				return SeoToolsConfig.ErrorNullValue;
+				return SeoToolsConfig.ERROR_VALUE_NOT_FOUND;
 			} catch (Exception e) {
 				return ErrorManager.Instance.HandleError(nameof(HttpHeaderFunc), e, null, true,
 					new {url = url, http_header = http_header});
@@ -116,16 +108,16 @@ namespace SeoTools {
 			IsMacroType = true, IsVolatile = true)]
 		public static async Task<object> HttpStatusFunc(string url,
 			[ExcelArgument(Name = "http request method")] [Optional, DefaultParameterValue(null)] string customMethod,
-			string customUa = null, CancellationToken token = default(CancellationToken)) {
+			string part = null, CancellationToken token = default(CancellationToken)) {
 			try {
-				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, GlobalCancellationSource.Token);
-				ValidateUrl(url, nameof(HttpStatusFunc));
-				// A null or empty method or user agent falls back to the defaults.
-				customMethod = string.IsNullOrEmpty(customMethod) ? "DEFAULT_HTTP_METHOD" : customMethod;
-				customUa = string.IsNullOrEmpty(customUa) ? "DEFAULT_USER_AGENT" : customUa;
-				Tracker.Track(nameof(HttpStatusFunc), null, 1);
+				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+				Required(url, nameof(HttpStatusFunc));
+				// A null or empty method or part falls back to the defaults.
+				customMethod = string.IsNullOrEmpty(customMethod) ? "GET" : customMethod;
+				part = string.IsNullOrEmpty(part) ? "all" : part;
+				Tracker.Track(nameof(HttpStatusFunc), maxEvents: 1);
 				return await HttpStatusLoader.GetHttpStatus(url, SeoToolsSettings.Instance.GlobalHttpSettings,
-					customMethod, linkedSource.Token, customUa);
+					customMethod, linkedSource.Token, part);
 			} catch (Exception e) {
 				return ErrorManager.Instance.HandleError(nameof(HttpStatusFunc), e, null, true, new {url = url});
 			}
