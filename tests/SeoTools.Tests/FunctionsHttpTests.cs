@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using ExcelDna.Integration;
+using ExcelDna.Registration;
 using Xunit;
 
 namespace SeoTools.Tests
@@ -20,6 +21,14 @@ namespace SeoTools.Tests
             return server.Page("a", "", status: 301, location: server.Url("b"))
                 .Page("b", "", status: 302, location: "/c")
                 .Page("c", "<html><body>Alpha beta</body></html>");
+        }
+
+        [Fact]
+        public void TheFunctionsAreRegistered()
+        {
+            var names = new[] { "HttpStatusFinalLocation", "HttpStatusFinalHop", "FinalLocationAsync", "IpAddress", "RegexMatch", "SqlQueryAsync", "ConvertTableAsync" };
+
+            Assert.Empty(names.Except(ExcelRegistration.RegisteredNames));
         }
 
         [Fact]
