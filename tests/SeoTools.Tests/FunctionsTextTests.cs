@@ -203,6 +203,7 @@ namespace SeoTools.Tests
             const string server = "Tlds/Tld[@Name='com']/@WhoIsServer";
             var shipped = (string)((object[,])SeoToolsSettings.ExternalGet(server))[0, 0];
             var listener = new TcpListener(IPAddress.Loopback, 43);
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             var serving = Task.Run(() =>
             {

@@ -61,6 +61,7 @@ namespace SeoTools.Tests
             var shipped = (string)((object[,])SeoToolsSettings.ExternalGet(server))[0, 0];
             var queries = new List<string>();
             var listener = new TcpListener(IPAddress.Loopback, 43);
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             var serving = Task.Run(() =>
             {
