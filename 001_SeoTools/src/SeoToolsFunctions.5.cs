@@ -119,7 +119,7 @@ namespace SeoTools
 
                 cancellationSource = null;
 
-                var excelResult = TaskPaneWizardUtils.ToObjectGridFromBlocks(resultGrids, null, false);
+                var excelResult = TaskPaneWizardUtils.ConvertToObjectArray(resultGrids, null, false);
 
                 result = Adjust(excelResult);
             }
@@ -221,7 +221,7 @@ namespace SeoTools
                     }
                 }
 
-                Tracker.Track("CheckBacklink", null, 1);
+                Tracker.Track("CheckBacklink", maxEvents: 1);
 
                 if (foundLink == null)
                 {

@@ -16,6 +16,12 @@ Namespace Microsoft.Office.Interop.Excel
         Private _bookCount As Integer
         Private _statusBar As Object = False
 
+        Public Event SheetSelectionChange As AppEvents_SheetSelectionChangeEventHandler Implements AppEvents_Event.SheetSelectionChange
+
+        Friend Sub OnSheetSelectionChange(sheet As Object, target As Range)
+            RaiseEvent SheetSelectionChange(sheet, target)
+        End Sub
+
         Public ReadOnly Property ActiveWorkbook As Workbook Implements _Application.ActiveWorkbook
             Get
                 Return ActiveBook

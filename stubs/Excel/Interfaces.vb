@@ -49,9 +49,15 @@ Namespace Microsoft.Office.Interop.Excel
         Function Intersect(Arg1 As Range, Arg2 As Range) As Range
     End Interface
 
+    Public Delegate Sub AppEvents_SheetSelectionChangeEventHandler(Sh As Object, Target As Range)
+
+    Public Interface AppEvents_Event
+        Event SheetSelectionChange As AppEvents_SheetSelectionChangeEventHandler
+    End Interface
+
     <ComImport, Guid("000208D5-0000-0000-C000-000000000046")>
     Public Interface Application
-        Inherits _Application
+        Inherits _Application, AppEvents_Event
     End Interface
 
     <ComImport, Guid("000208DB-0000-0000-C000-000000000046")>

@@ -428,12 +428,13 @@ Namespace Microsoft.Office.Interop.Excel
         ' Selection.
 
         ''' <summary>Makes this range the selection (its top-left the active cell) and its sheet and
-        ''' workbook active.</summary>
+        ''' workbook active, and raises the application's SheetSelectionChange.</summary>
         Public Function [Select]() As <Dynamic> Object Implements Range.Select
             Sheet.Book.App.ActiveBook = Sheet.Book
             Sheet.Book.ActiveSheetClass = Sheet
             Sheet.Selection = Me
             Sheet.ActiveCell = CellAt(Row, Column)
+            Sheet.Book.App.OnSheetSelectionChange(Sheet, Me)
             Return True
         End Function
     End Class

@@ -252,7 +252,7 @@ namespace SeoTools.Utils
         /// </summary>
         public static object ToComError(object excelError) => ToComError((ExcelError)excelError);
 
-        public static object ToComError(ExcelError excelError)
+        public static object ToComError(this ExcelError excelError)
         {
             const int ErrNull = -2146826288;
             const int ErrDiv0 = -2146826281;
@@ -423,5 +423,24 @@ namespace SeoTools.Utils
         }
 
         #endregion
+
+        /// <summary>
+        /// Brings forward, on Excel's main thread, the window (and so the workbook) with the given
+        /// handle; nothing happens when no window has it.
+        /// </summary>
+        public static void AsyncActivateAssociatedWorkbook(IntPtr hwnd)
+        {
+            SeoToolsUtils.RunOnMainThread(() =>
+            {
+                foreach (Window window in SeoToolsFunctions.ExcelApplication.Windows)
+                {
+                    if (window.Hwnd == hwnd.ToInt32())
+                    {
+                        window.Activate();
+                        return;
+                    }
+                }
+            });
+        }
     }
 }

@@ -46,6 +46,19 @@ namespace SeoTools.UI.RefEdit
             return SelectRangeAsync();
         }
 
+        public Task<string> SelectRangeAsync()
+        {
+            _completion = new TaskCompletionSource<string>();
+            SeoToolsFunctions.ExcelApplication.SheetSelectionChange += OnSheetSelectionChange;
+            View.Show();
+            return _completion.Task;
+        }
+
+        public void Dispose()
+        {
+            SeoToolsFunctions.ExcelApplication.SheetSelectionChange -= OnSheetSelectionChange;
+        }
+
         private void OnSheetSelectionChange(object sh, Range target)
         {
             try

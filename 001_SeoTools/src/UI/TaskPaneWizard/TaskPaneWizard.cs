@@ -9,7 +9,6 @@
  */
 using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
-using Microsoft.Threading.Tasks;
 using SeoTools.UI.TaskPaneWizard.Parameters;
 using SeoTools.UI.TaskPaneWizard.Parameters.Date;
 using SeoTools.UI.TaskPaneWizard.Views;
@@ -84,7 +83,7 @@ namespace SeoTools.UI.TaskPaneWizard
             {
                 // The status bar is cleared in finally, so it also happens when the login fails or
                 // is cancelled.
-                SeoToolsUtils.ExcelClearStatusBar();
+                SeoToolsUtils.ClearStatusBar();
             }
         }
 

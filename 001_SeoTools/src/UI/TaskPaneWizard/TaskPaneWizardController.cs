@@ -24,7 +24,6 @@ using SeoTools.Connectors.Wizard;
 using SeoTools.Connectors.Wizard.UI;
 using SeoTools.Networking;
 using SeoTools.Store;
-using SeoTools.UI.Services;
 using SeoTools.UI.TaskPaneWizard.Parameters;
 using SeoTools.UI.TaskPaneWizard.TaskPane;
 using SeoTools.UI.TaskPaneWizard.Views;
@@ -208,9 +207,9 @@ namespace SeoTools.UI.TaskPaneWizard
             // HasUpdates is a comma-separated list of wizard identifiers. With "A,B", wizard B
             // gets "Visible" and wizard C gets "Collapsed"; these are visibility strings for
             // binding.
-            Model.HasUpdate = string.IsNullOrEmpty(Connectors.Suite.HasUpdates)
+            Model.HasUpdate = string.IsNullOrEmpty(SeoTools.Connectors.Suite.HasUpdates)
                 ? "Collapsed"
-                : Connectors.Suite.HasUpdates.Split(',').Contains(Wizard.Identifier) ? "Visible" : "Collapsed";
+                : SeoTools.Connectors.Suite.HasUpdates.Split(',').Contains(Wizard.Identifier) ? "Visible" : "Collapsed";
 
             Model.Registration = new UIRegistrationModel(
                     new DelegateCommand(_ => { PurchasePro(); })
@@ -327,12 +326,12 @@ namespace SeoTools.UI.TaskPaneWizard
             _wizardConnectorRepository = new WizardConnectorRepository(Wizard.Title);
             var wizardConnectorController = new UIConnectorsController(_wizardConnectorRepository);
             wizardConnectorController.Show();
-            if (!Connectors.Suite.HasUpdates.Split(',').Contains(Wizard.Identifier))
+            if (!SeoTools.Connectors.Suite.HasUpdates.Split(',').Contains(Wizard.Identifier))
                 ReloadIfConnectorUpdated();
 
             await Ribbon.UpdateCountImgSuffixOnMainThread(
-                !string.IsNullOrEmpty(Connectors.Suite.HasUpdates)
-                    ? Connectors.Suite.HasUpdates.Split(',').Count().ToString()
+                !string.IsNullOrEmpty(SeoTools.Connectors.Suite.HasUpdates)
+                    ? SeoTools.Connectors.Suite.HasUpdates.Split(',').Count().ToString()
                     : "0");
         }
 

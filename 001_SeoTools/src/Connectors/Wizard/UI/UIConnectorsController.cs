@@ -7,13 +7,7 @@
  * WizardErrorHandler.
  */
 using ExcelDna.Integration;
-using SeoTools.Connectors.External;
 using SeoTools.Connectors.Parsers;
-using SeoTools.Services;
-using SeoTools.UI.Connectors.Editor;
-using SeoTools.UI.Connectors.Editor.Macro;
-using SeoTools.UI.Connectors.Editor.Visual;
-using SeoTools.UI.Model;
 using SeoTools.UI.TaskPaneWizard;
 using SeoTools.UI.WPF.Controllers;
 using System;

@@ -11,6 +11,7 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters
         string HelpTooltip { get; set; }
         string HelpUrl { get; set; }
         bool Required { get; set; }
+        string DefaultSettings { get; set; }
 
         XElement SaveConfig();
         void LoadConfig(XElement parent);
@@ -31,5 +32,8 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters
         void ValidateValues(List<ValidationError> errors, object[] values);
 
         IEnumerable<ValidationError> Validate();
+
+        void UpdateDefaultValue(IParameter Setting);
+        void UpdateHelpText();
     }
 }

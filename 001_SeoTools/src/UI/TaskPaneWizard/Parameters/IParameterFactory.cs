@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Xml.Linq;
 
 namespace SeoTools.UI.TaskPaneWizard.Parameters
@@ -6,8 +7,9 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters
     {
         IParameter Create(XElement xElement);
         /// <summary>
-        /// This overload lets callers supply the builder for the value-picker callback.
+        /// This overload lets callers supply the builder for the value-picker callback, and the
+        /// parameters built so far.
         /// </summary>
-        IParameter Create(XElement xElement, BuildSelectValueDelegate buildSelectValueDelegate);
+        IParameter Create(XElement xElement, BuildSelectValueDelegate buildSelectValueDelegate, List<IParameter> Settings = null);
     }
 }

@@ -30,8 +30,8 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Date
             // Each item computes its dates from today when asked; only Custom allows manual
             // editing, and Null shows no dates.
             _rangesMap = Parameter.Ranges.ToMap(range => new UIDateRangeItem(
-                    () => range.StartDate(DateTime.Today),
-                    () => range.EndDate(DateTime.Today))
+                    () => range.StartDate(DateTime.Today).GetValueOrDefault(),
+                    () => range.EndDate(DateTime.Today).GetValueOrDefault())
                 {
                     Name = range.Name,
                     AllowManualEdit = range == DateRanges.Custom,

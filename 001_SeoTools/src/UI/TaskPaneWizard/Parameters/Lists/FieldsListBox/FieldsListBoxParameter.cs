@@ -5,7 +5,6 @@
  * the checked list, as one string. Items must be set before loading, because parsing matches the
  * text against it.
  */
-using SeoTools.Enums;
 using SeoTools.Utils;
 using SeoToolsUI.TaskPaneWizard.Parameters;
 using SeoToolsUI.TaskPaneWizard.Parameters.Lists;

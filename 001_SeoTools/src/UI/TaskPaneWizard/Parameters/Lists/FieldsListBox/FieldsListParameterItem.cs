@@ -1,7 +1,6 @@
 /*
  * Plain data for one field entry: identifier, display title, help text and checked state.
  */
-using SeoTools.Enums;
 
 namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
 {
