@@ -22,6 +22,7 @@ namespace SeoTools
         {
             StoreManager.Instance.Init();
             Tracker.Init();
+            _ = Connectors.ConnectorManager.Instance.Value;
             ExcelRegistration.GetExcelFunctions()
                 .ProcessAsyncRegistrations(nativeAsyncIfAvailable: false)
                 .ProcessParameterConversions(_GetPostAsyncReturnConversionConfig())

@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
+using SeoTools.Connectors;
 using SeoTools.UI.TaskPaneWizard;
 using Xunit;
 
@@ -66,6 +71,48 @@ namespace SeoTools.Tests
             var field = ResultField.Build(XElement.Parse("<Column Id='price' Converter='double' />"));
             var ex = Assert.Throws<Exception>(() => field.Converter.Convert("ten", field.Identifier));
             Assert.Equal("Invalid Double converter (Id: price)", ex.Message);
+        }
+
+        // What =Connector("Suite.Connector", …) runs once its licence check has passed (the
+        // connector is not sponsored): the connector comes from the suites the start loaded from
+        // the connectors folder, and each page of its answer joins one grid.
+        static async Task<object[,]> RunConnector(string name, params object[] args)
+        {
+            var connector = ConnectorManager.Instance.Value.GetInitializedConnector(name);
+            Assert.True(connector.RequirePro);
+            var values = connector.ValidateArgs(args.Concat(Enumerable.Repeat((object)null, 21 - args.Length)).ToArray());
+            Assert.True(connector.Suite.ValidateSettings());
+            var cursor = connector.Paging?.GetPageCursor();
+            Assert.True(await connector.Suite.Authenticate(new CancellationTokenSource()));
+            var grids = new List<ResultCell[,]>();
+            do
+            {
+                var page = await connector.GetResult(values, false, cursor, null, CancellationToken.None);
+                if (page == null) break;
+                if (page.Length > 0) grids.Add(page);
+            } while (cursor != null && cursor.IncrPage());
+            return TaskPaneWizardUtils.ConvertToObjectArray(grids, null, false);
+        }
+
+        // Writes a suite into the connectors folder the settings point at and loads the folder again.
+        static void InstallSuite(string id, string connectors)
+        {
+            var folder = ConnectorManager.Instance.Value.WizardConnectors.Directory;
+            File.WriteAllText(Path.Combine(folder, id + ".xml"), $"<Suite Id='{id}'>{connectors}</Suite>");
+            ConnectorManager.Instance.Value.Init();
+        }
+
+        [Fact]
+        public async Task ARestConnectorReturnsTheGridParsedFromItsApi()
+        {
+            using (var server = new LocalServer().Page("items", "{\"items\":[{\"name\":\"a\",\"n\":1},{\"name\":\"b\",\"n\":2}]}", "application/json"))
+            {
+                InstallSuite("Local", $@"<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters>
+                    <Fetch Url='{server.Url("items")}?q=@Model.q' />
+                    <Parse><JsonPath Expr='$.items[*]'><JsonPath Id='Name' Expr='$.name' /><JsonPath Id='N' Expr='$.n' Converter='int' /></JsonPath></Parse></RestConnector>");
+                var grid = await RunConnector("Local.Items", "x", "Name,N", false);
+                Assert.Equal(new object[,] { { "Name", "N" }, { "a", 1L }, { "b", 2L } }, grid);
+            }
         }
     }
 }
