@@ -114,5 +114,38 @@ namespace SeoTools.Tests
                 Assert.Equal(new object[,] { { "Name", "N" }, { "a", 1L }, { "b", 2L } }, grid);
             }
         }
+
+        // The connector directory (U14) against a directory served on 127.0.0.1, named in the
+        // settings' Connectors/@Api: a revision installs into the connectors folder, a newer
+        // revision shows as an update and replaces it, and removing deletes it.
+        [Fact]
+        public async Task TheDirectoryInstallsUpdatesAndRemovesASuite()
+        {
+            string Suite(string title) => $"<Suite Id='Dir'><RestConnector Id='C' Title='{title}'><Fetch Url='http://127.0.0.1:9/' /><Parse><Regex Id='X' Expr='.' /></Parse></RestConnector></Suite>";
+            using (var server = new LocalServer()
+                .Page("versions", "[]", "application/json")
+                .Page("versions/latest", "[{\"SuiteId\":\"Dir\",\"RevisionHash\":\"h2\",\"RevisionNumber\":2}]", "application/json")
+                .Page("suites/Dir/revisions/h1", Suite("First"), "text/xml")
+                .Page("suites/Dir/revisions/h2", Suite("Second"), "text/xml"))
+            {
+                SeoToolsSettings.Instance.Connectors.SetAttributeValue("Api", server.BaseUrl);
+                var repository = new SeoTools.Connectors.Wizard.WizardConnectorRepository();
+                await repository.Initialize();
+                var suite = new SeoTools.Connectors.Wizard.WizardSuite { Suite = new SeoToolsConnectorApi.Common.Suite { Id = "Dir" } };
+                var manager = ConnectorManager.Instance.Value;
+
+                await repository.Install(suite, new SeoToolsConnectorApi.Common.Revision { Number = 1, Hash = "h1" });
+                Assert.Equal("First", manager.Connectors["Dir.C"].Title);
+                Assert.Equal(1, await repository.GetUpdatedCount());
+
+                await repository.Install(suite, new SeoToolsConnectorApi.Common.Revision { Number = 2, Hash = "h2" });
+                Assert.Equal("Second", manager.Connectors["Dir.C"].Title);
+                Assert.Equal(0, await repository.GetUpdatedCount());
+
+                repository.Remove("Dir");
+                Assert.False(manager.Suites.ContainsKey("Dir"));
+                Assert.False(File.Exists(Path.Combine(manager.WizardConnectors.Directory, "Dir.xml")));
+            }
+        }
     }
 }
