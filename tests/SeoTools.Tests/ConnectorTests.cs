@@ -115,6 +115,47 @@ namespace SeoTools.Tests
             }
         }
 
+        // REST paging: the Paging parsers read the next-page value from each answer; an empty one
+        // stops, and the pages join one grid.
+        [Fact]
+        public async Task RestPagingFetchesPagesUntilTheNextValueIsEmpty()
+        {
+            using (var server = new LocalServer()
+                .Page("page0", "{\"next\":\"1\",\"items\":[{\"name\":\"a\"},{\"name\":\"b\"}]}", "application/json")
+                .Page("page1", "{\"next\":\"\",\"items\":[{\"name\":\"c\"},{\"name\":\"d\"}]}", "application/json")
+                .Page("page2", "{\"next\":\"\",\"items\":[{\"name\":\"e\"},{\"name\":\"f\"}]}", "application/json"))
+            {
+                InstallSuite("Paged", $@"<RestConnector Id='Items'>
+                    <Fetch Url='{server.BaseUrl}page@(Model.PageCursor.Page)' />
+                    <Paging PageSize='2'><Parse><JsonPath Id='next' Expr='$.next' /></Parse></Paging>
+                    <Parse><JsonPath Expr='$.items[*]'><JsonPath Id='Name' Expr='$.name' /></JsonPath></Parse></RestConnector>");
+                var grid = await RunConnector("Paged.Items");
+                Assert.Equal(new object[,] { { "a" }, { "b" }, { "c" }, { "d" } }, grid);
+                Assert.Equal(2, server.Requests);
+            }
+        }
+
+        // The Fail rules on an answer that holds an error: the message rule fails with its text, the
+        // empty rule gives no rows, the retry rule fetches again and then fails.
+        [Theory]
+        [InlineData("Fail.Message='API said: {0}'", "API said: quota", 1)]
+        [InlineData("Fail.Action='EmptyResult'", null, 1)]
+        [InlineData("Fail.Action='Retry' Fail.RetryTimes='2' Fail.RetryAfter='1'", "Failed to retrieve values.", 3)]
+        public async Task FailRulesTurnAnErrorAnswerIntoAMessageNoRowsOrRetries(string rule, string message, int requests)
+        {
+            using (var server = new LocalServer().Page("err", "{\"error\":\"quota\",\"items\":[]}", "application/json"))
+            {
+                InstallSuite("Failing", $@"<RestConnector Id='Items'><Fetch Url='{server.Url("err")}' />
+                    <Fail><JsonPath Expr='$.error' {rule} /></Fail>
+                    <Parse><JsonPath Expr='$.items[*]'><JsonPath Id='Name' Expr='$.name' /></JsonPath></Parse></RestConnector>");
+                if (message == null)
+                    Assert.Equal(0, (await RunConnector("Failing.Items")).Length);
+                else
+                    Assert.Equal(message, (await Assert.ThrowsAsync<Exception>(() => RunConnector("Failing.Items"))).Message);
+                Assert.Equal(requests, server.Requests);
+            }
+        }
+
         // The connector directory (U14) against a directory served on 127.0.0.1, named in the
         // settings' Connectors/@Api: a revision installs into the connectors folder, a newer
         // revision shows as an update and replaces it, and removing deletes it.
