@@ -156,6 +156,32 @@ namespace SeoTools.Tests
             }
         }
 
+        // Each parser kind of a REST connector on the answer it reads; a grid is written as rows
+        // joined by ";" of cells joined by ",".
+        [Theory]
+        [InlineData("<html><body><li>a</li><li>b</li></body></html>", "<XPath Expr='//li'><XPath Id='Item' Expr='.' /></XPath>", "a;b")]
+        [InlineData("{\"list\":{\"v\":\"x\"}}", "<XPath Id='V' Expr='//list/v' />", "x")]
+        [InlineData("id=7 id=8", "<Regex Expr='(id=\\d+)'><Regex Id='N' Expr='(\\d+)' /></Regex>", "7;8")]
+        [InlineData("name;n\na;1\nb;2", "<Csv><Field Id='n' /><Field Id='name' /></Csv>", "n,name;1,a;2,b")]
+        [InlineData("<th>x</th><th>y</th><td>1</td><td>2</td><td>3</td><td>4</td>", "<Table><XPath Id='Headers' Expr='//th'><XPath Id='H' Expr='.' /></XPath><XPath Id='Cells' Expr='//td'><XPath Id='C' Expr='.' /></XPath></Table>", "x,y;1,2;3,4")]
+        [InlineData("{}", "<Header Id='Type' Name='Content-Type' />", "application/json")]
+        [InlineData("{\"a\":2}", "<Compute Id='Twice' Expr='@(Model.a * 2)'><JsonPath Id='a' Expr='$.a' Converter='int' /></Compute>", "4")]
+        [InlineData("{\"a\":\"z\"}", "<Try Id='V'><JsonPath Id='V' Expr='$.a' Converter='datetime' /><JsonPath Id='V' Expr='$.a' /></Try>", "z")]
+        [InlineData("{\"a\":\"q\"}", "<Array Id='A' Expr='@{ Model.ArrayParser.Array = new string[,] { { Model.a, \"r\" } }; }'><JsonPath Id='a' Expr='$.a' /></Array>", "q,r")]
+        public async Task ParsersReadTheirPartOfTheAnswer(string body, string parse, string expected)
+        {
+            using (var server = new LocalServer().Page("answer", body, body.StartsWith("{") ? "application/json" : "text/html"))
+            {
+                InstallSuite("Parsers", $"<RestConnector Id='P'><Fetch Url='{server.Url("answer")}' /><Parse>{parse}</Parse></RestConnector>");
+                var connector = ConnectorManager.Instance.Value.GetInitializedConnector("Parsers.P");
+                // As the wizard's formula passes them: every field, headers included.
+                var args = connector.Parameters.Select(p => p.Identifier == "Fields" ? string.Join(",", connector.GetHeaders().Select(h => h.Identifier)) : (object)false).ToArray();
+                var grid = await RunConnector("Parsers.P", args);
+                Assert.Equal(expected, string.Join(";", Enumerable.Range(0, grid.GetLength(0))
+                    .Select(r => string.Join(",", Enumerable.Range(0, grid.GetLength(1)).Select(c => grid[r, c])))));
+            }
+        }
+
         // The connector directory (U14) against a directory served on 127.0.0.1, named in the
         // settings' Connectors/@Api: a revision installs into the connectors folder, a newer
         // revision shows as an update and replaces it, and removing deletes it.
