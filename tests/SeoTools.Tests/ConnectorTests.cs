@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using ExcelDna.Integration;
 using SeoTools.Connectors;
 using SeoTools.UI.TaskPaneWizard;
 using Xunit;
@@ -113,6 +114,14 @@ namespace SeoTools.Tests
                 var grid = await RunConnector("Local.Items", "x", "Name,N", false);
                 Assert.Equal(new object[,] { { "Name", "N" }, { "a", 1L }, { "b", 2L } }, grid);
             }
+        }
+
+        // =Connector is registered free (its own check guards non-sponsored connectors); a name no
+        // suite holds gives the error rules' value.
+        [Fact]
+        public void TheConnectorFunctionGivesAnErrorForAConnectorNotInstalled()
+        {
+            Assert.Equal(ExcelError.ExcelErrorValue, AddInHost.Calculate("Connector", "Nowhere.Nothing"));
         }
 
         // REST paging: the Paging parsers read the next-page value from each answer; an empty one
