@@ -144,6 +144,23 @@ namespace SeoTools.Tests
             }
         }
 
+        // Batch paging: one request per line of the batch parameter, the answers joined in order.
+        [Fact]
+        public async Task BatchPagingFetchesOncePerLineOfItsParameter()
+        {
+            using (var server = new LocalServer()
+                .Page("one", "{\"v\":\"1\"}", "application/json")
+                .Page("two", "{\"v\":\"2\"}", "application/json"))
+            {
+                InstallSuite("Batched", $@"<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters>
+                    <Fetch Url='{server.BaseUrl}@Model.q' /><Batch Parameter='q' />
+                    <Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+                var grid = await RunConnector("Batched.Items", "one\ntwo");
+                Assert.Equal(new object[,] { { "1" }, { "2" } }, grid);
+                Assert.Equal(2, server.Requests);
+            }
+        }
+
         // The Fail rules on an answer that holds an error: the message rule fails with its text, the
         // empty rule gives no rows, the retry rule fetches again and then fails.
         [Theory]
