@@ -124,6 +124,21 @@ namespace SeoTools.Tests
             Assert.Equal(ExcelError.ExcelErrorValue, AddInHost.Calculate("Connector", "Nowhere.Nothing"));
         }
 
+        // The connector wizard's pane writes its values as a =Connector formula and reads a
+        // formula back into values; another connector's formula is not its own.
+        [Fact]
+        public void TheConnectorWizardWritesAndReadsItsFormula()
+        {
+            InstallSuite("Formula", "<RestConnector Id='Items'><Parameters><Text Id='q' /><Checkbox Id='all' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+            var view = ConnectorManager.Instance.Value.GetInitializedConnector("Formula.Items").GetWizardView();
+            view.Parameters[0].SetValues(new object[] { "seo tools" });
+            view.Parameters[1].SetValues(new object[] { true });
+            var formula = view.GetFormula(false, false);
+            Assert.Equal("=Connector(\"Formula.Items\",\"seo tools\",TRUE)", formula);
+            Assert.Equal(new object[] { "seo tools", true }, view.ReadFormula(formula, out _, out _));
+            Assert.Null(view.ReadFormula("=Connector(\"Other.Items\",\"x\",TRUE)", out _, out _));
+        }
+
         // REST paging: the Paging parsers read the next-page value from each answer; an empty one
         // stops, and the pages join one grid.
         [Fact]
