@@ -16,8 +16,7 @@ Namespace Microsoft.Office.Interop.Excel
         Private _bookCount As Integer
         Private _statusBar As Object = False
 
-        ''' <summary>Raised when a range is selected (Range.Select).</summary>
-        Public Event SheetSelectionChange As AppEvents_SheetSelectionChangeEventHandler Implements Application.SheetSelectionChange
+        Public Event SheetSelectionChange As AppEvents_SheetSelectionChangeEventHandler Implements AppEvents_Event.SheetSelectionChange
 
         Friend Sub OnSheetSelectionChange(sheet As Object, target As Range)
             RaiseEvent SheetSelectionChange(sheet, target)

@@ -1,7 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
+using ExcelDna.Integration;
+using SeoTools.Connectors;
 using SeoTools.UI.TaskPaneWizard;
 using Xunit;
 
@@ -66,6 +72,188 @@ namespace SeoTools.Tests
             var field = ResultField.Build(XElement.Parse("<Column Id='price' Converter='double' />"));
             var ex = Assert.Throws<Exception>(() => field.Converter.Convert("ten", field.Identifier));
             Assert.Equal("Invalid Double converter (Id: price)", ex.Message);
+        }
+
+        // What =Connector("Suite.Connector", …) runs once its licence check has passed (the
+        // connector is not sponsored): the connector comes from the suites the start loaded from
+        // the connectors folder, and each page of its answer joins one grid.
+        static async Task<object[,]> RunConnector(string name, params object[] args)
+        {
+            var connector = ConnectorManager.Instance.Value.GetInitializedConnector(name);
+            Assert.True(connector.RequirePro);
+            var values = connector.ValidateArgs(args.Concat(Enumerable.Repeat((object)null, 21 - args.Length)).ToArray());
+            Assert.True(connector.Suite.ValidateSettings());
+            var cursor = connector.Paging?.GetPageCursor();
+            Assert.True(await connector.Suite.Authenticate(new CancellationTokenSource()));
+            var grids = new List<ResultCell[,]>();
+            do
+            {
+                var page = await connector.GetResult(values, false, cursor, null, CancellationToken.None);
+                if (page == null) break;
+                if (page.Length > 0) grids.Add(page);
+            } while (cursor != null && cursor.IncrPage());
+            return TaskPaneWizardUtils.ConvertToObjectArray(grids, null, false);
+        }
+
+        // Writes a suite into the connectors folder the settings point at and loads the folder again.
+        static void InstallSuite(string id, string connectors)
+        {
+            var folder = ConnectorManager.Instance.Value.WizardConnectors.Directory;
+            File.WriteAllText(Path.Combine(folder, id + ".xml"), $"<Suite Id='{id}'>{connectors}</Suite>");
+            ConnectorManager.Instance.Value.Init();
+        }
+
+        [Fact]
+        public async Task ARestConnectorReturnsTheGridParsedFromItsApi()
+        {
+            using (var server = new LocalServer().Page("items", "{\"items\":[{\"name\":\"a\",\"n\":1},{\"name\":\"b\",\"n\":2}]}", "application/json"))
+            {
+                InstallSuite("Local", $@"<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters>
+                    <Fetch Url='{server.Url("items")}?q=@Model.q' />
+                    <Parse><JsonPath Expr='$.items[*]'><JsonPath Id='Name' Expr='$.name' /><JsonPath Id='N' Expr='$.n' Converter='int' /></JsonPath></Parse></RestConnector>");
+                var grid = await RunConnector("Local.Items", "x", "Name,N", false);
+                Assert.Equal(new object[,] { { "Name", "N" }, { "a", 1L }, { "b", 2L } }, grid);
+            }
+        }
+
+        // =Connector is registered free (its own check guards non-sponsored connectors); a name no
+        // suite holds gives the error rules' value.
+        [Fact]
+        public void TheConnectorFunctionGivesAnErrorForAConnectorNotInstalled()
+        {
+            Assert.Equal(ExcelError.ExcelErrorValue, AddInHost.Calculate("Connector", "Nowhere.Nothing"));
+        }
+
+        // The connector wizard's pane writes its values as a =Connector formula and reads a
+        // formula back into values; another connector's formula is not its own.
+        [Fact]
+        public void TheConnectorWizardWritesAndReadsItsFormula()
+        {
+            InstallSuite("Formula", "<RestConnector Id='Items'><Parameters><Text Id='q' /><Checkbox Id='all' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+            var view = ConnectorManager.Instance.Value.GetInitializedConnector("Formula.Items").GetWizardView();
+            view.Parameters[0].SetValues(new object[] { "seo tools" });
+            view.Parameters[1].SetValues(new object[] { true });
+            var formula = view.GetFormula(false, false);
+            Assert.Equal("=Connector(\"Formula.Items\",\"seo tools\",TRUE)", formula);
+            Assert.Equal(new object[] { "seo tools", true }, view.ReadFormula(formula, out _, out _));
+            Assert.Null(view.ReadFormula("=Connector(\"Other.Items\",\"x\",TRUE)", out _, out _));
+        }
+
+        // REST paging: the Paging parsers read the next-page value from each answer; an empty one
+        // stops, and the pages join one grid.
+        [Fact]
+        public async Task RestPagingFetchesPagesUntilTheNextValueIsEmpty()
+        {
+            using (var server = new LocalServer()
+                .Page("page0", "{\"next\":\"1\",\"items\":[{\"name\":\"a\"},{\"name\":\"b\"}]}", "application/json")
+                .Page("page1", "{\"next\":\"\",\"items\":[{\"name\":\"c\"},{\"name\":\"d\"}]}", "application/json")
+                .Page("page2", "{\"next\":\"\",\"items\":[{\"name\":\"e\"},{\"name\":\"f\"}]}", "application/json"))
+            {
+                InstallSuite("Paged", $@"<RestConnector Id='Items'>
+                    <Fetch Url='{server.BaseUrl}page@(Model.PageCursor.Page)' />
+                    <Paging PageSize='2'><Parse><JsonPath Id='next' Expr='$.next' /></Parse></Paging>
+                    <Parse><JsonPath Expr='$.items[*]'><JsonPath Id='Name' Expr='$.name' /></JsonPath></Parse></RestConnector>");
+                var grid = await RunConnector("Paged.Items");
+                Assert.Equal(new object[,] { { "a" }, { "b" }, { "c" }, { "d" } }, grid);
+                Assert.Equal(2, server.Requests);
+            }
+        }
+
+        // Batch paging: one request per line of the batch parameter, the answers joined in order.
+        [Fact]
+        public async Task BatchPagingFetchesOncePerLineOfItsParameter()
+        {
+            using (var server = new LocalServer()
+                .Page("one", "{\"v\":\"1\"}", "application/json")
+                .Page("two", "{\"v\":\"2\"}", "application/json"))
+            {
+                InstallSuite("Batched", $@"<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters>
+                    <Fetch Url='{server.BaseUrl}@Model.q' /><Batch Parameter='q' />
+                    <Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+                var grid = await RunConnector("Batched.Items", "one\ntwo");
+                Assert.Equal(new object[,] { { "1" }, { "2" } }, grid);
+                Assert.Equal(2, server.Requests);
+            }
+        }
+
+        // The Fail rules on an answer that holds an error: the message rule fails with its text, the
+        // empty rule gives no rows, the retry rule fetches again and then fails.
+        [Theory]
+        [InlineData("Fail.Message='API said: {0}'", "API said: quota", 1)]
+        [InlineData("Fail.Action='EmptyResult'", null, 1)]
+        [InlineData("Fail.Action='Retry' Fail.RetryTimes='2' Fail.RetryAfter='1'", "Failed to retrieve values.", 3)]
+        public async Task FailRulesTurnAnErrorAnswerIntoAMessageNoRowsOrRetries(string rule, string message, int requests)
+        {
+            using (var server = new LocalServer().Page("err", "{\"error\":\"quota\",\"items\":[]}", "application/json"))
+            {
+                InstallSuite("Failing", $@"<RestConnector Id='Items'><Fetch Url='{server.Url("err")}' />
+                    <Fail><JsonPath Expr='$.error' {rule} /></Fail>
+                    <Parse><JsonPath Expr='$.items[*]'><JsonPath Id='Name' Expr='$.name' /></JsonPath></Parse></RestConnector>");
+                if (message == null)
+                    Assert.Equal(0, (await RunConnector("Failing.Items")).Length);
+                else
+                    Assert.Equal(message, (await Assert.ThrowsAsync<Exception>(() => RunConnector("Failing.Items"))).Message);
+                Assert.Equal(requests, server.Requests);
+            }
+        }
+
+        // Each parser kind of a REST connector on the answer it reads; a grid is written as rows
+        // joined by ";" of cells joined by ",".
+        [Theory]
+        [InlineData("<html><body><li>a</li><li>b</li></body></html>", "<XPath Expr='//li'><XPath Id='Item' Expr='.' /></XPath>", "a;b")]
+        [InlineData("{\"list\":{\"v\":\"x\"}}", "<XPath Id='V' Expr='//list/v' />", "x")]
+        [InlineData("id=7 id=8", "<Regex Expr='(id=\\d+)'><Regex Id='N' Expr='(\\d+)' /></Regex>", "7;8")]
+        [InlineData("name;n\na;1\nb;2", "<Csv><Field Id='n' /><Field Id='name' /></Csv>", "n,name;1,a;2,b")]
+        [InlineData("<th>x</th><th>y</th><td>1</td><td>2</td><td>3</td><td>4</td>", "<Table><XPath Id='Headers' Expr='//th'><XPath Id='H' Expr='.' /></XPath><XPath Id='Cells' Expr='//td'><XPath Id='C' Expr='.' /></XPath></Table>", "x,y;1,2;3,4")]
+        [InlineData("{}", "<Header Id='Type' Name='Content-Type' />", "application/json")]
+        [InlineData("{\"a\":2}", "<Compute Id='Twice' Expr='@(Model.a * 2)'><JsonPath Id='a' Expr='$.a' Converter='int' /></Compute>", "4")]
+        [InlineData("{\"a\":\"z\"}", "<Try Id='V'><JsonPath Id='V' Expr='$.a' Converter='datetime' /><JsonPath Id='V' Expr='$.a' /></Try>", "z")]
+        [InlineData("{\"a\":\"q\"}", "<Array Id='A' Expr='@{ Model.ArrayParser.Array = new string[,] { { Model.a, \"r\" } }; }'><JsonPath Id='a' Expr='$.a' /></Array>", "q,r")]
+        public async Task ParsersReadTheirPartOfTheAnswer(string body, string parse, string expected)
+        {
+            using (var server = new LocalServer().Page("answer", body, body.StartsWith("{") ? "application/json" : "text/html"))
+            {
+                InstallSuite("Parsers", $"<RestConnector Id='P'><Fetch Url='{server.Url("answer")}' /><Parse>{parse}</Parse></RestConnector>");
+                var connector = ConnectorManager.Instance.Value.GetInitializedConnector("Parsers.P");
+                // As the wizard's formula passes them: every field, headers included.
+                var args = connector.Parameters.Select(p => p.Identifier == "Fields" ? string.Join(",", connector.GetHeaders().Select(h => h.Identifier)) : (object)false).ToArray();
+                var grid = await RunConnector("Parsers.P", args);
+                Assert.Equal(expected, string.Join(";", Enumerable.Range(0, grid.GetLength(0))
+                    .Select(r => string.Join(",", Enumerable.Range(0, grid.GetLength(1)).Select(c => grid[r, c])))));
+            }
+        }
+
+        // The connector directory (U14) against a directory served on 127.0.0.1, named in the
+        // settings' Connectors/@Api: a revision installs into the connectors folder, a newer
+        // revision shows as an update and replaces it, and removing deletes it.
+        [Fact]
+        public async Task TheDirectoryInstallsUpdatesAndRemovesASuite()
+        {
+            string Suite(string title) => $"<Suite Id='Dir'><RestConnector Id='C' Title='{title}'><Fetch Url='http://127.0.0.1:9/' /><Parse><Regex Id='X' Expr='.' /></Parse></RestConnector></Suite>";
+            using (var server = new LocalServer()
+                .Page("versions", "[]", "application/json")
+                .Page("versions/latest", "[{\"SuiteId\":\"Dir\",\"RevisionHash\":\"h2\",\"RevisionNumber\":2}]", "application/json")
+                .Page("suites/Dir/revisions/h1", Suite("First"), "text/xml")
+                .Page("suites/Dir/revisions/h2", Suite("Second"), "text/xml"))
+            {
+                SeoToolsSettings.Instance.Connectors.SetAttributeValue("Api", server.BaseUrl);
+                var repository = new SeoTools.Connectors.Wizard.WizardConnectorRepository();
+                await repository.Initialize();
+                var suite = new SeoTools.Connectors.Wizard.WizardSuite { Suite = new SeoToolsConnectorApi.Common.Suite { Id = "Dir" } };
+                var manager = ConnectorManager.Instance.Value;
+
+                await repository.Install(suite, new SeoToolsConnectorApi.Common.Revision { Number = 1, Hash = "h1" });
+                Assert.Equal("First", manager.Connectors["Dir.C"].Title);
+                Assert.Equal(1, await repository.GetUpdatedCount());
+
+                await repository.Install(suite, new SeoToolsConnectorApi.Common.Revision { Number = 2, Hash = "h2" });
+                Assert.Equal("Second", manager.Connectors["Dir.C"].Title);
+                Assert.Equal(0, await repository.GetUpdatedCount());
+
+                repository.Remove("Dir");
+                Assert.False(manager.Suites.ContainsKey("Dir"));
+                Assert.False(File.Exists(Path.Combine(manager.WizardConnectors.Directory, "Dir.xml")));
+            }
         }
     }
 }
