@@ -758,7 +758,7 @@ namespace SeoTools.UI
         {
             var controller = new UIHttpSettingsController(
                 SeoToolsSettings.Instance.GlobalHttpSettings, false, true, true, true, true,
-                result: SeoToolsUIViewModels.UIHttpSettings.UIResultMode.UIResultModeXmlString);
+                resultMode: SeoToolsUIViewModels.UIHttpSettings.UIResultMode.UIResultModeXmlString);
             HttpSettings res = controller.Show();
             if (res != null)
                 SeoToolsSettings.Instance.GlobalHttpSettings = res;

@@ -5,7 +5,6 @@
  * token. The awaited two-dimensional array is converted into result cells. Without SimpleValue,
  * this view lets the controller offer dump and transpose.
  */
-using SeoTools.UI.TaskPaneWizard.Extras;
 using SeoTools.UI.TaskPaneWizard.Parameters;
 using SeoTools.UI.TaskPaneWizard.Parameters.Button;
 using SeoTools.UI.TaskPaneWizard.Parameters.Lists;
@@ -75,7 +74,7 @@ namespace SeoTools.UI.TaskPaneWizard.Wizards
                 HelpUrl = "",
                 Required = false,
                 OnSelect = (s, e) => {
-                    var frmHttpSettings = new UIHttpSettingsController((HttpSettings)((ButtonParameter)s).Value ?? new HttpSettings(), false, true, true, false, false, UIHttpSettings.UIResultMode.Default);
+                    var frmHttpSettings = new UIHttpSettingsController((HttpSettings)((ButtonParameter)s).Value ?? new HttpSettings(), false, true, true, false, false, SeoToolsUI.ViewModels.UIHttpSettings.UIResultMode.Default);
                     var httpSettings = frmHttpSettings.Show();
                     if (httpSettings != null)
                         ((ButtonParameter)s).Value = httpSettings;

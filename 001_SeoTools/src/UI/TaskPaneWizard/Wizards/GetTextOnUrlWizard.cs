@@ -3,7 +3,6 @@
  * Its result comes from invoking the _GetTextOnUrl method by reflection. SimpleValue is set, so
  * the controller disables dump and transpose for this view.
  */
-using SeoTools.UI.TaskPaneWizard.Extras;
 using SeoTools.UI.TaskPaneWizard.Parameters;
 using SeoTools.UI.TaskPaneWizard.Parameters.Button;
 using SeoTools.UI.TaskPaneWizard.Parameters.TextBox;
@@ -52,7 +51,7 @@ namespace SeoTools.UI.TaskPaneWizard.Wizards
                 HelpUrl = "",
                 Required = false,
                 OnSelect = (s, e) => {
-                    var frmHttpSettings = new UIHttpSettingsController((HttpSettings)((ButtonParameter)s).Value ?? new HttpSettings(), false, true, true, false, false, UIHttpSettings.UIResultMode.Text);
+                    var frmHttpSettings = new UIHttpSettingsController((HttpSettings)((ButtonParameter)s).Value ?? new HttpSettings(), false, true, true, false, false, SeoToolsUI.ViewModels.UIHttpSettings.UIResultMode.Text);
                     var httpSettings = frmHttpSettings.Show();
                     if (httpSettings != null)
                         ((ButtonParameter)s).Value = httpSettings;
