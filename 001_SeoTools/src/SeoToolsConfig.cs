@@ -152,6 +152,7 @@ namespace SeoTools
         /// environment variable later has no effect within the running process.
         /// </summary>
         internal static string POSTHOG_HOST = Override("SEOTOOLS_POSTHOG_HOST", "https://eu.i.posthog.com");
+        internal static string URL_CONNECTOR_API = Override("SEOTOOLS_CONNECTOR_API_URL", "https://connectors.addin-service.example/");
 
         /// <summary>
         /// Unset, empty or whitespace-only values count as missing; for example, a variable set to

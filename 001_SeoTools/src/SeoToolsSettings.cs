@@ -1126,7 +1126,7 @@ namespace SeoTools
 
                 if (urlValue == null)
                 {
-                    return _connectorApiUrl = new Uri("https://connectors.addin-service.example/");
+                    return _connectorApiUrl = new Uri(SeoToolsConfig.URL_CONNECTOR_API);
                 }
 
                 var urlString = urlValue.Value;

@@ -237,6 +237,9 @@ namespace SeoTools.Tests
                 .Page("suites/Dir/revisions/h2", Suite("Second"), "text/xml"))
             {
                 SeoToolsSettings.Instance.Connectors.SetAttributeValue("Api", server.BaseUrl);
+                // The ribbon read the API URL at the start; a reload of the saved settings reads it anew.
+                SeoToolsSettings.Instance.Save();
+                SeoToolsSettings.Instance.Init();
                 var repository = new SeoTools.Connectors.Wizard.WizardConnectorRepository();
                 await repository.Initialize();
                 var suite = new SeoTools.Connectors.Wizard.WizardSuite { Suite = new SeoToolsConnectorApi.Common.Suite { Id = "Dir" } };
