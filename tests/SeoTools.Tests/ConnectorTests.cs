@@ -139,6 +139,31 @@ namespace SeoTools.Tests
             Assert.Null(view.ReadFormula("=Connector(\"Other.Items\",\"x\",TRUE)", out _, out _));
         }
 
+        // The connector wizard saves its view's values under a name in the settings and loads
+        // them back over other values.
+        [Fact]
+        public void TheConnectorWizardSavesAndLoadsANamedConfiguration()
+        {
+            InstallSuite("Saved", "<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+            var wizard = new ConnectorWizard();
+            wizard.Init(ConnectorManager.Instance.Value.GetInitializedConnector("Saved.Items").Suite);
+            wizard.Init();
+            var view = wizard.Views.Single();
+            var storage = new TaskPaneWizardConfigurationStorage();
+
+            view.Parameters[0].SetValues(new object[] { "kept" });
+            wizard.Transpose = true;
+            storage.Save(wizard, view, "mine");
+            view.Parameters[0].SetValues(new object[] { "changed" });
+            wizard.Transpose = false;
+
+            Assert.Equal(new[] { "mine" }, storage.GetConfigurations(wizard, view));
+            storage.Load(wizard, view, 0);
+            Assert.Equal(new object[] { "kept" }, view.GetValues());
+            Assert.True(wizard.Transpose);
+            Assert.Contains("Name=\"mine\"", File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".config", "SeoTools", "SeoTools.config.xml")));
+        }
+
         // REST paging: the Paging parsers read the next-page value from each answer; an empty one
         // stops, and the pages join one grid.
         [Fact]
