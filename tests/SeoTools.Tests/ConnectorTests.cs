@@ -124,21 +124,6 @@ namespace SeoTools.Tests
             Assert.Equal(ExcelError.ExcelErrorValue, AddInHost.Calculate("Connector", "Nowhere.Nothing"));
         }
 
-        // The connector wizard's pane writes its values as a =Connector formula and reads a
-        // formula back into values; another connector's formula is not its own.
-        [Fact]
-        public void TheConnectorWizardWritesAndReadsItsFormula()
-        {
-            InstallSuite("Formula", "<RestConnector Id='Items'><Parameters><Text Id='q' /><Checkbox Id='all' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
-            var view = ConnectorManager.Instance.Value.GetInitializedConnector("Formula.Items").GetWizardView();
-            view.Parameters[0].SetValues(new object[] { "seo tools" });
-            view.Parameters[1].SetValues(new object[] { true });
-            var formula = view.GetFormula(false, false);
-            Assert.Equal("=Connector(\"Formula.Items\",\"seo tools\",TRUE)", formula);
-            Assert.Equal(new object[] { "seo tools", true }, view.ReadFormula(formula, out _, out _));
-            Assert.Null(view.ReadFormula("=Connector(\"Other.Items\",\"x\",TRUE)", out _, out _));
-        }
-
         // The connector wizard saves its view's values under a name in the settings and loads
         // them back over other values.
         [Fact]
@@ -162,6 +147,33 @@ namespace SeoTools.Tests
             Assert.Equal(new object[] { "kept" }, view.GetValues());
             Assert.True(wizard.Transpose);
             Assert.Contains("Name=\"mine\"", File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".config", "SeoTools", "SeoTools.config.xml")));
+        }
+
+        // Behind the pane's licence check, the connector wizard in formula mode inserts its
+        // =Connector formula into the active cell, and reads that cell's formula back into its
+        // parameters; another connector's formula is not its own.
+        [Fact]
+        public void TheConnectorWizardInsertsItsFormulaAndReadsItBackFromTheActiveCell()
+        {
+            InstallSuite("Inserted", "<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+            var wizard = new ConnectorWizard();
+            wizard.Init(ConnectorManager.Instance.Value.GetInitializedConnector("Inserted.Items").Suite);
+            wizard.Init();
+            wizard.CurrentView = wizard.Views.Single();
+            var app = (Microsoft.Office.Interop.Excel.Application)ExcelDnaUtil.Application;
+            app.Workbooks.Add();
+            app.Range["B2"].Select();
+
+            wizard.CurrentView.Parameters[0].SetValues(new object[] { "from pane" });
+            wizard.ValuesMode = false;
+            wizard.Insert();
+            Assert.Equal("=Connector(\"Inserted.Items\",\"from pane\")", app.Range["B2"].Formula);
+
+            wizard.Reset();
+            wizard.ReadFromCurrentCellFormula();
+            Assert.Equal(new object[] { "from pane" }, wizard.CurrentView.GetValues());
+            Assert.True(wizard.FormulaMode);
+            Assert.Null(wizard.CurrentView.ReadFormula("=Connector(\"Other.Items\",\"x\")", out _, out _));
         }
 
         // REST paging: the Paging parsers read the next-page value from each answer; an empty one
