@@ -137,7 +137,8 @@ namespace SeoTools
             return result;
         }
 
-        private static async Task<object> CheckBacklinkAsync(string url, string baseUrl, string urlPattern, bool IsVerbose, CancellationToken CancellationToken)
+        [ExcelFunction(Name = "CheckBacklink", Description = "Checks whether the page links to the base URL, with anchor text matching the pattern", Category = "SeoTools", IsMacroType = true)]
+        public static async Task<object> CheckBacklinkAsync(string url, string baseUrl, string urlPattern, bool IsVerbose, CancellationToken CancellationToken)
         {
             object result;
 
@@ -194,7 +195,7 @@ namespace SeoTools
                         {
                             // Anchor text is read only when a pattern is given; otherwise it stays
                             // null and is never tested.
-                            text = HtmlDocumentUtils.GetInnerText(link, " ", null).Trim();
+                            text = link.GetInnerText();
                         }
 
                         if (!baseUrlRegex.IsMatch(href))

@@ -292,5 +292,18 @@ namespace SeoTools.Tests
                 Assert.False(File.Exists(Path.Combine(manager.WizardConnectors.Directory, "Dir.xml")));
             }
         }
+
+        // CheckBacklink (gated, called behind the check): a link to the base URL is found, a
+        // pattern the anchor text misses is named, and a missing URL gives its error text.
+        [Fact]
+        public async Task CheckBacklinkFindsTheLinkAndItsAnchorText()
+        {
+            using (var server = new LocalServer().Page("page", "<html><body><a href='http://site.example/'>Best tools</a></body></html>"))
+            {
+                Assert.Equal("Link found", await SeoToolsFunctions.CheckBacklinkAsync(server.Url("page"), "http://site.example", "best*", false, CancellationToken.None));
+                Assert.Equal("Anchor text mismatch: \"Best tools\"", await SeoToolsFunctions.CheckBacklinkAsync(server.Url("page"), "http://site.example", "other*", false, CancellationToken.None));
+                Assert.StartsWith("#ERROR: ", (string)await SeoToolsFunctions.CheckBacklinkAsync("", "http://site.example", null, false, CancellationToken.None));
+            }
+        }
     }
 }
