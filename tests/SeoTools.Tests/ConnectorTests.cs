@@ -116,6 +116,35 @@ namespace SeoTools.Tests
             }
         }
 
+        // Suites load from the connectors folder and from each folder the settings list (the
+        // connectors folder listed there is not read twice); of two suites with one id, the
+        // connectors folder's wins.
+        [Fact]
+        public void SuitesOfTheConnectorsFolderWinOverListedFolders()
+        {
+            var manager = ConnectorManager.Instance.Value;
+            var folder = Path.Combine(Path.GetTempPath(), "suites-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "a.xml"), "<Suite Id='Shared' Title='Listed' />");
+            File.WriteAllText(Path.Combine(folder, "b.xml"), "<Suite Id='OnlyListed' />");
+            File.WriteAllText(Path.Combine(manager.WizardConnectors.Directory, "Shared.xml"), "<Suite Id='Shared' Title='Installed' />");
+            var paths = new XElement("Paths", new XElement("Path", folder), new XElement("Path", manager.WizardConnectors.Directory));
+            SeoToolsSettings.Instance.Connectors.Add(paths);
+            try
+            {
+                manager.Init();
+                Assert.Equal("Installed", manager.Suites["Shared"].Title);
+                Assert.True(manager.Suites.ContainsKey("OnlyListed"));
+                Assert.Equal(1, manager.PathConnectors.Suites.Count(s => s.Identifier == "Shared"));
+            }
+            finally
+            {
+                paths.Remove();
+                File.Delete(Path.Combine(manager.WizardConnectors.Directory, "Shared.xml"));
+                manager.Init();
+            }
+        }
+
         // =Connector is registered free (its own check guards non-sponsored connectors); a name no
         // suite holds gives the error rules' value.
         [Fact]
