@@ -116,6 +116,35 @@ namespace SeoTools.Tests
             }
         }
 
+        // Suites load from the connectors folder and from each folder the settings list (the
+        // connectors folder listed there is not read twice); of two suites with one id, the
+        // connectors folder's wins.
+        [Fact]
+        public void SuitesOfTheConnectorsFolderWinOverListedFolders()
+        {
+            var manager = ConnectorManager.Instance.Value;
+            var folder = Path.Combine(Path.GetTempPath(), "suites-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "a.xml"), "<Suite Id='Shared' Title='Listed' />");
+            File.WriteAllText(Path.Combine(folder, "b.xml"), "<Suite Id='OnlyListed' />");
+            File.WriteAllText(Path.Combine(manager.WizardConnectors.Directory, "Shared.xml"), "<Suite Id='Shared' Title='Installed' />");
+            var paths = new XElement("Paths", new XElement("Path", folder), new XElement("Path", manager.WizardConnectors.Directory));
+            SeoToolsSettings.Instance.Connectors.Add(paths);
+            try
+            {
+                manager.Init();
+                Assert.Equal("Installed", manager.Suites["Shared"].Title);
+                Assert.True(manager.Suites.ContainsKey("OnlyListed"));
+                Assert.Equal(1, manager.PathConnectors.Suites.Count(s => s.Identifier == "Shared"));
+            }
+            finally
+            {
+                paths.Remove();
+                File.Delete(Path.Combine(manager.WizardConnectors.Directory, "Shared.xml"));
+                manager.Init();
+            }
+        }
+
         // =Connector is registered free (its own check guards non-sponsored connectors); a name no
         // suite holds gives the error rules' value.
         [Fact]
@@ -124,19 +153,56 @@ namespace SeoTools.Tests
             Assert.Equal(ExcelError.ExcelErrorValue, AddInHost.Calculate("Connector", "Nowhere.Nothing"));
         }
 
-        // The connector wizard's pane writes its values as a =Connector formula and reads a
-        // formula back into values; another connector's formula is not its own.
+        // The connector wizard saves its view's values under a name in the settings and loads
+        // them back over other values.
         [Fact]
-        public void TheConnectorWizardWritesAndReadsItsFormula()
+        public void TheConnectorWizardSavesAndLoadsANamedConfiguration()
         {
-            InstallSuite("Formula", "<RestConnector Id='Items'><Parameters><Text Id='q' /><Checkbox Id='all' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
-            var view = ConnectorManager.Instance.Value.GetInitializedConnector("Formula.Items").GetWizardView();
-            view.Parameters[0].SetValues(new object[] { "seo tools" });
-            view.Parameters[1].SetValues(new object[] { true });
-            var formula = view.GetFormula(false, false);
-            Assert.Equal("=Connector(\"Formula.Items\",\"seo tools\",TRUE)", formula);
-            Assert.Equal(new object[] { "seo tools", true }, view.ReadFormula(formula, out _, out _));
-            Assert.Null(view.ReadFormula("=Connector(\"Other.Items\",\"x\",TRUE)", out _, out _));
+            InstallSuite("Saved", "<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+            var wizard = new ConnectorWizard();
+            wizard.Init(ConnectorManager.Instance.Value.GetInitializedConnector("Saved.Items").Suite);
+            wizard.Init();
+            var view = wizard.Views.Single();
+            var storage = new TaskPaneWizardConfigurationStorage();
+
+            view.Parameters[0].SetValues(new object[] { "kept" });
+            wizard.Transpose = true;
+            storage.Save(wizard, view, "mine");
+            view.Parameters[0].SetValues(new object[] { "changed" });
+            wizard.Transpose = false;
+
+            Assert.Equal(new[] { "mine" }, storage.GetConfigurations(wizard, view));
+            storage.Load(wizard, view, 0);
+            Assert.Equal(new object[] { "kept" }, view.GetValues());
+            Assert.True(wizard.Transpose);
+            Assert.Contains("Name=\"mine\"", File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".config", "SeoTools", "SeoTools.config.xml")));
+        }
+
+        // Behind the pane's licence check, the connector wizard in formula mode inserts its
+        // =Connector formula into the active cell, and reads that cell's formula back into its
+        // parameters; another connector's formula is not its own.
+        [Fact]
+        public void TheConnectorWizardInsertsItsFormulaAndReadsItBackFromTheActiveCell()
+        {
+            InstallSuite("Inserted", "<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+            var wizard = new ConnectorWizard();
+            wizard.Init(ConnectorManager.Instance.Value.GetInitializedConnector("Inserted.Items").Suite);
+            wizard.Init();
+            wizard.CurrentView = wizard.Views.Single();
+            var app = (Microsoft.Office.Interop.Excel.Application)ExcelDnaUtil.Application;
+            app.Workbooks.Add();
+            app.Range["B2"].Select();
+
+            wizard.CurrentView.Parameters[0].SetValues(new object[] { "from pane" });
+            wizard.ValuesMode = false;
+            wizard.Insert();
+            Assert.Equal("=Connector(\"Inserted.Items\",\"from pane\")", app.Range["B2"].Formula);
+
+            wizard.Reset();
+            wizard.ReadFromCurrentCellFormula();
+            Assert.Equal(new object[] { "from pane" }, wizard.CurrentView.GetValues());
+            Assert.True(wizard.FormulaMode);
+            Assert.Null(wizard.CurrentView.ReadFormula("=Connector(\"Other.Items\",\"x\")", out _, out _));
         }
 
         // REST paging: the Paging parsers read the next-page value from each answer; an empty one
@@ -256,6 +322,19 @@ namespace SeoTools.Tests
                 repository.Remove("Dir");
                 Assert.False(manager.Suites.ContainsKey("Dir"));
                 Assert.False(File.Exists(Path.Combine(manager.WizardConnectors.Directory, "Dir.xml")));
+            }
+        }
+
+        // CheckBacklink (gated, called behind the check): a link to the base URL is found, a
+        // pattern the anchor text misses is named, and a missing URL gives its error text.
+        [Fact]
+        public async Task CheckBacklinkFindsTheLinkAndItsAnchorText()
+        {
+            using (var server = new LocalServer().Page("page", "<html><body><a href='http://site.example/'>Best tools</a></body></html>"))
+            {
+                Assert.Equal("Link found", await SeoToolsFunctions.CheckBacklinkAsync(server.Url("page"), "http://site.example", "best*", false, CancellationToken.None));
+                Assert.Equal("Anchor text mismatch: \"Best tools\"", await SeoToolsFunctions.CheckBacklinkAsync(server.Url("page"), "http://site.example", "other*", false, CancellationToken.None));
+                Assert.StartsWith("#ERROR: ", (string)await SeoToolsFunctions.CheckBacklinkAsync("", "http://site.example", null, false, CancellationToken.None));
             }
         }
     }
