@@ -26,7 +26,8 @@ namespace SeoTools.Tests
                     .Where(m => m.GetParameters().Length == 1 && new[] { typeof(IRibbonControl), typeof(IRibbonUI), typeof(object) }.Contains(m.GetParameters()[0].ParameterType))
                     .Select(m => m.Name).Distinct().ToList();
 
-                Assert.Empty(callbacks.Except(named));
+                // OpenConnector is the action of the buttons that the dynamic menus build for each connector.
+                Assert.Empty(callbacks.Except(named).Except(new[] { "OpenConnector" }));
                 Assert.Empty(named.Except(callbacks));
             }
             finally
