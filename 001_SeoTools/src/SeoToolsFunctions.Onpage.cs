@@ -28,6 +28,7 @@ namespace SeoTools
 {
     public partial class SeoToolsFunctions : IExcelAddIn
     {
+        [ExcelFunction(Description = "Returns the keyword density of a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnTextDensity(string url, int numberOfKeywordPhrases = 1, int minimumKeywordPhraseSize = 3, int maximumKeywordPhraseSize = 3, CancellationToken cancellationToken = default(CancellationToken))
         {
             try
@@ -52,6 +53,7 @@ namespace SeoTools
             }
         }
 
+        [ExcelFunction(Description = "Returns the number of links on a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnLinkCount(string url, string type = "", bool includeNoFollow = false, CancellationToken cancellationToken = default(CancellationToken))
         {
             try
@@ -89,6 +91,7 @@ namespace SeoTools
             }
         }
 
+        [ExcelFunction(Description = "Returns the ratio of text to code on a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnHtmlTextRatio(string url, CancellationToken cancellationToken = default(CancellationToken))
         {
             try
@@ -115,6 +118,7 @@ namespace SeoTools
             }
         }
 
+        [ExcelFunction(Description = "Returns the size of the text on a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnHtmlTextSize(string url, CancellationToken cancellationToken = default(CancellationToken))
         {
             try
@@ -131,6 +135,7 @@ namespace SeoTools
             }
         }
 
+        [ExcelFunction(Description = "Returns the encoding of a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnEncoding(string url, CancellationToken cancellationToken = default(CancellationToken))
         {
             try
@@ -148,6 +153,7 @@ namespace SeoTools
             }
         }
 
+        [ExcelFunction(Description = "Returns the size of the code minus the size of the text on a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnHtmlTextSizeDifference(string url, CancellationToken cancellationToken = default(CancellationToken))
         {
             try
