@@ -175,5 +175,15 @@ namespace SeoTools.Tests
             Assert.Equal(ExcelError.ExcelErrorValue, await SeoToolsFunctions.GetIpPrefixAsync("", CancellationToken.None));
             Assert.Equal(ExcelError.ExcelErrorValue, await SeoToolsFunctions.IsDomainRegistered("", CancellationToken.None));
         }
+
+        [Fact]
+        public async Task CsQueryOnUrlMatchesNothingOrAMalformedSelectorWithItsOwnResultsAndItsWorkerGivesTheSameCells()
+        {
+            const string page = "<html><body><ul><li class='x'>one</li><li class='y'>two</li></ul></body></html>";
+            Assert.Equal("", await On(page, url => SeoToolsFunctions.CsQueryOnUrl(url, "table td", null, null, null)));
+            Assert.Equal(ExcelError.ExcelErrorValue, await On(page, url => SeoToolsFunctions.CsQueryOnUrl(url, "li[", null, null, null)));
+            var cells = await On(page, url => Worker("_CsQueryOnUrl", url, "li", "class", null, null));
+            Assert.Equal(new object[] { "x", "y" }, Column(cells));
+        }
     }
 }
