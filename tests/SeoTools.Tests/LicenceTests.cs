@@ -113,7 +113,8 @@ namespace SeoTools.Tests
             }
             finally
             {
-                StoreManager.Instance.RemoveActivation();
+                // The debug menu's button that clears the activation.
+                AddInHost.Press("DebugStoreClear_Click");
             }
             Assert.Equal("none", StoreManager.Instance.LicenseStatus);
             Assert.Null(SeoToolsSettings.Instance.StoreActivation);

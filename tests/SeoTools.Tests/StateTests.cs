@@ -97,7 +97,7 @@ namespace SeoTools.Tests
             {
                 Assert.Contains("ShowStartWindowIfPro=\"false\"", System.IO.File.ReadAllText(file));
                 System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("ShowStartWindowIfPro=\"false\"", "ShowStartWindowIfPro=\"maybe\""));
-                SeoToolsSettings.Instance.Init();
+                AddInHost.Press("ReloadSettingsButton_Click");
                 Assert.Equal("maybe", ((object[,])AddInHost.Calculate("SeoToolsGetConfig", "@ShowStartWindowIfPro"))[0, 0]);
                 Assert.False(SeoToolsSettings.Instance.ShowStartWindowIfPro);   // on only when "true" or missing
             }
