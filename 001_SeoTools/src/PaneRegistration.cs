@@ -1,7 +1,7 @@
 using SeoToolsUI.TaskPaneWizard.Components;
 
 /// <summary>
-/// One map entry in TaskPaneNavigator. The controller's instanceId decides whether re-registering
+/// One map entry in TaskPaneNavigator. The controller's CtpId decides whether re-registering
 /// releases the old pane.
 /// </summary>
 internal class PaneRegistration

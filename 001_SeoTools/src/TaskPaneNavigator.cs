@@ -29,7 +29,7 @@ internal class TaskPaneNavigator
                 // When the same controller instance registers again, its pane is not released,
                 // because it goes on using it. A pane from a different controller is released
                 // first.
-                bool sameController = registrations.ContainsKey(key) && registrations[key].Controller.instanceId == controller.instanceId;
+                bool sameController = registrations.ContainsKey(key) && registrations[key].Controller.CtpId == controller.CtpId;
                 // ClosePane takes syncRoot again. Monitor is re-entrant on one thread, so this
                 // does not block.
                 ClosePane(key, !sameController);
@@ -52,7 +52,7 @@ internal class TaskPaneNavigator
 
         if (!IsEmpty(previousKey) && !IsEmpty(key))
         {
-            // The previous pane is only forgotten, without ReleasePane, and this happens outside
+            // The previous pane is only forgotten, without DetachAndDelete, and this happens outside
             // the lock.
             ClosePane(previousKey, false);
         }
@@ -78,7 +78,7 @@ internal class TaskPaneNavigator
             {
                 if (release)
                 {
-                    registrations[key].Controller.ReleasePane();
+                    registrations[key].Controller.DetachAndDelete();
                 }
 
                 registrations.Remove(key);
