@@ -65,7 +65,7 @@ namespace SeoTools.Utils {
 
                 // Create the UI
                 OauthWindow = new UIOAuthController(title);
-                SeoToolsUtils.OpenInDefaultBrowser(browserUrl);
+                SeoToolsUtils.OpenWebpage(browserUrl);
 
                 // ShowDialog blocks this thread until the window closes, so listening has to run
                 // on its own thread.
@@ -77,7 +77,7 @@ namespace SeoTools.Utils {
                 _httpListener.Close();
             } catch (Exception ex) {
                 ErrorManager.ReportException(ex);
-                SeoToolsUtils.ShowErrorMessageBox(Module1.ade<string>(1052597784u), null, ex, null, true);
+                SeoToolsUtils.Error(Module1.ade<string>(1052597784u), null, ex, null, true);
             }
 
             // Error, incomplete, cancelled or failed sign-ins leave every value empty, and all of
@@ -99,7 +99,7 @@ namespace SeoTools.Utils {
             var context = listener.EndGetContext(result);
             var request = context.Request;
 
-            var baseUri = Module1.adc<string>(1981484319u) + SeoToolsConfig.HomeLabel + Module1.adc<string>(2125072271u);
+            var baseUri = Module1.adc<string>(1981484319u) + SeoToolsConfig.URL_LOGO + Module1.adc<string>(2125072271u);
 
             // Requests for any other path get no reply, and the loop keeps waiting.
             if (request.Url.LocalPath != Module1.adg<string>(2517012121u)) {
@@ -113,7 +113,7 @@ namespace SeoTools.Utils {
             if (!string.IsNullOrEmpty(UriUtils.GetQueryParam(request.Url, Module1.adf<string>(1735369505u)))) {
                 SendResponse(Module1.adc<string>(1899924142u), context);
                 // The window belongs to the UI thread, so it is closed through its dispatcher.
-                OauthWindow.Dispatcher.BeginInvoke(new Action(() => {
+                OauthWindow.GetWindow().Dispatcher.BeginInvoke(new Action(() => {
                     OauthWindow.Close();
                 }));
                 return;
@@ -123,7 +123,7 @@ namespace SeoTools.Utils {
             if (tokens.Count != Tokens.Count) {
                 var incompleteResponse = string.Format(baseUri, Module1.ade<string>(684616753u));
                 SendResponse(incompleteResponse, context);
-                OauthWindow.Dispatcher.BeginInvoke(new Action(() => {
+                OauthWindow.GetWindow().Dispatcher.BeginInvoke(new Action(() => {
                     OauthWindow.Close();
                 }));
                 return;
@@ -134,7 +134,7 @@ namespace SeoTools.Utils {
             Tokens = UriUtils.GetQueryOrFragmentParams(request.Url, Tokens.Keys.ToArray());
             // send response
             SendResponse(response, context);
-            OauthWindow.Dispatcher.BeginInvoke(new Action(() => {
+            OauthWindow.GetWindow().Dispatcher.BeginInvoke(new Action(() => {
                 OauthWindow.Close();
             }));
         }
