@@ -452,7 +452,7 @@ namespace SeoTools.GoogleAdwords
 					// is counted once.
 					if (num != 0)
 					{
-						Tracker.Track(Module1.adg<string>(890852317u), null, 1);
+						Tracker.Track(Module1.adg<string>(890852317u), maxEvents: 1);
 						// The report runs on a new AdWords user built from the shared user's
 						// refresh token and this call's refreshToken, not on adWordsUser itself.
 						// The shared requestThrottle still paces it with the other functions.
@@ -545,7 +545,7 @@ namespace SeoTools.GoogleAdwords
 					TaskAwaiter<ResultCell[,]> taskAwaiter;
 					if (num != 0)
 					{
-						Tracker.Track(Module1.ade<string>(1484956688u), null, 1);
+						Tracker.Track(Module1.ade<string>(1484956688u), maxEvents: 1);
 						// Both nullable filters are passed on unchanged. Any handling of null is
 						// left to KeywordSearchVolumes.
 						taskAwaiter = new Functions.KeywordSearchVolumes(adwordsManager.adWordsUser, LOCATIONS, LANGUAGES, keywords, filterOne, filterTwo, flagOne, text, flagTwo, adwordsManager.requestThrottle).GetResultAsync(cancellationToken).GetAwaiter();
@@ -623,7 +623,7 @@ namespace SeoTools.GoogleAdwords
 					TaskAwaiter<ResultCell[,]> taskAwaiter;
 					if (num != 0)
 					{
-						Tracker.Track(Module1.ade<string>(716243730u), null, 1);
+						Tracker.Track(Module1.ade<string>(716243730u), maxEvents: 1);
 						taskAwaiter = new Functions.KeywordIdeas(adwordsManager.adWordsUser, LOCATIONS, LANGUAGES, keyword, filterOne, filterTwo, text, flag, count, pageCursor, adwordsManager.requestThrottle).GetResultAsync(cancellationToken).GetAwaiter();
 						if (!taskAwaiter.IsCompleted)
 						{

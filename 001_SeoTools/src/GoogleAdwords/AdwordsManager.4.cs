@@ -29,7 +29,7 @@ namespace SeoTools.GoogleAdwords
 					{
 						// Tracking runs before the fetch, so a request is counted even when the
 						// fetch later fails or is cancelled.
-						Tracker.Track(Module1.adh<string>(1057830965u), null, 1);
+						Tracker.Track(Module1.adh<string>(1057830965u), maxEvents: 1);
 						awaiter = new Functions.Keywords(owner.adWordsUser, AdwordsManager.GETKEYWORDSFIELDS, KeywordFilter, LanguageCode, LocationCode, SearchUrl, StartDate, EndDate, IncludeZeroImpressions, PageSize, Cursor, owner.requestThrottle).GetResultAsync(CancellationToken).GetAwaiter();
 						if (!awaiter.IsCompleted)
 						{
@@ -101,7 +101,7 @@ namespace SeoTools.GoogleAdwords
 					TaskAwaiter<ResultCell[,]> awaiter;
 					if (state != 0)
 					{
-						Tracker.Track(Module1.adg<string>(2518205374u), null, 1);
+						Tracker.Track(Module1.adg<string>(2518205374u), maxEvents: 1);
 						awaiter = new Functions.Campaigns(owner.adWordsUser, AdwordsManager.GETCAMPAIGNFIELDS, NameFilter, StatusFilter, LanguageCode, StartDate, EndDate, IncludeZeroImpressions, PageSize, Cursor, owner.requestThrottle).GetResultAsync(CancellationToken).GetAwaiter();
 						if (!awaiter.IsCompleted)
 						{
@@ -210,7 +210,7 @@ namespace SeoTools.GoogleAdwords
 				{
 					Value = campaign.conversionOptimizerEligibility != null && campaign.conversionOptimizerEligibility.rejectionReasons != null
 						? (object)string.Join(Module1.adh<string>(3014249780u), campaign.conversionOptimizerEligibility.rejectionReasons.Select(RejectionReasonToString).ToArray())
-						: SeoToolsConfig.ErrorNullValue
+						: SeoToolsConfig.ERROR_VALUE_NOT_FOUND
 				};
 			}
 
@@ -289,7 +289,7 @@ namespace SeoTools.GoogleAdwords
 				object value = criterion != null ? criterion.approvalStatus.ToString() : null;
 				if (value == null)
 				{
-					value = SeoToolsConfig.ErrorNullValue;
+					value = SeoToolsConfig.ERROR_VALUE_NOT_FOUND;
 				}
 				cell.Value = value;
 				return cell;
@@ -303,8 +303,8 @@ namespace SeoTools.GoogleAdwords
 					Value = entry is BiddableAdGroupCriterion
 						? ((BiddableAdGroupCriterion)entry).disapprovalReasons != null
 							? (object)string.Join(Module1.ade<string>(2843087419u), ((BiddableAdGroupCriterion)entry).disapprovalReasons.Select(DisapprovalReasonText).ToArray())
-							: SeoToolsConfig.ErrorNullValue
-						: SeoToolsConfig.ErrorNullValue
+							: SeoToolsConfig.ERROR_VALUE_NOT_FOUND
+						: SeoToolsConfig.ERROR_VALUE_NOT_FOUND
 				};
 			}
 
@@ -320,8 +320,8 @@ namespace SeoTools.GoogleAdwords
 					Value = entry is BiddableAdGroupCriterion
 						? ((BiddableAdGroupCriterion)entry).firstPageCpc != null
 							? (object)(((BiddableAdGroupCriterion)entry).firstPageCpc.amount.microAmount / 1e+06)
-							: SeoToolsConfig.ErrorNullValue
-						: SeoToolsConfig.ErrorNullValue,
+							: SeoToolsConfig.ERROR_VALUE_NOT_FOUND
+						: SeoToolsConfig.ERROR_VALUE_NOT_FOUND,
 					NumberFormat = Module1.adc<string>(2498844999u)
 				};
 			}
@@ -334,8 +334,8 @@ namespace SeoTools.GoogleAdwords
 					Value = entry is BiddableAdGroupCriterion
 						? ((BiddableAdGroupCriterion)entry).qualityInfo != null
 							? (object)((BiddableAdGroupCriterion)entry).qualityInfo.qualityScore
-							: SeoToolsConfig.ErrorNullValue
-						: SeoToolsConfig.ErrorNullValue
+							: SeoToolsConfig.ERROR_VALUE_NOT_FOUND
+						: SeoToolsConfig.ERROR_VALUE_NOT_FOUND
 				};
 			}
 
@@ -343,12 +343,12 @@ namespace SeoTools.GoogleAdwords
 			{
 				// The placeholder appears only for non-biddable entries; the status itself is
 				// always written out as text.
-				return new ResultCell { Value = entry is BiddableAdGroupCriterion ? (object)((BiddableAdGroupCriterion)entry).userStatus.ToString() : SeoToolsConfig.ErrorNullValue };
+				return new ResultCell { Value = entry is BiddableAdGroupCriterion ? (object)((BiddableAdGroupCriterion)entry).userStatus.ToString() : SeoToolsConfig.ERROR_VALUE_NOT_FOUND };
 			}
 
 			internal ResultCell SystemServingStatusCell(object entry)
 			{
-				return new ResultCell { Value = entry is BiddableAdGroupCriterion ? (object)((BiddableAdGroupCriterion)entry).systemServingStatus.ToString() : SeoToolsConfig.ErrorNullValue };
+				return new ResultCell { Value = entry is BiddableAdGroupCriterion ? (object)((BiddableAdGroupCriterion)entry).systemServingStatus.ToString() : SeoToolsConfig.ERROR_VALUE_NOT_FOUND };
 			}
 
 			internal string ResultFieldIdentifier(AdwordsManager.ResultField field)

@@ -43,7 +43,7 @@ namespace SeoTools.GoogleAdwords
                 byte[] secret = Encoding.Unicode.GetBytes(RefreshToken);
                 // The entropy and the UTF-16 encoding must match Load, or the saved token cannot
                 // be read back.
-                byte[] protectedSecret = ProtectedData.Protect(secret, SeoToolsSettings.ProtectionEntropy, DataProtectionScope.CurrentUser);
+                byte[] protectedSecret = ProtectedData.Protect(secret, SeoToolsSettings.ProtectEntropy, DataProtectionScope.CurrentUser);
 
                 oauthNode.SetValue(Convert.ToBase64String(protectedSecret));
             }
@@ -85,7 +85,7 @@ namespace SeoTools.GoogleAdwords
                         {
                             // Decrypt the data and store it as the refresh token.
                             byte[] secret = Convert.FromBase64String(tokenString);
-                            byte[] unprotectedSecret = ProtectedData.Unprotect(secret, SeoToolsSettings.ProtectionEntropy,
+                            byte[] unprotectedSecret = ProtectedData.Unprotect(secret, SeoToolsSettings.ProtectEntropy,
                                 DataProtectionScope.CurrentUser);
                             settings.RefreshToken = Encoding.Unicode.GetString(unprotectedSecret);
                         }

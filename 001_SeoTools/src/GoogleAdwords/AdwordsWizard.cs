@@ -63,8 +63,8 @@ namespace SeoTools.GoogleAdwords
                     HelpTooltip = "Don’t have a Google AdWords account? Click this link to easily register one.",
                     CommandHandler = (a, e) =>
                     {
-                        Tracker.Track("ClickAdwordsSignUp", null, 1);
-                        SeoToolsUtils.OpenUrl(SeoToolsConfig.FallbackUrl);
+                        Tracker.Track("ClickAdwordsSignUp", maxEvents: 1);
+                        SeoToolsUtils.OpenWebpage(SeoToolsConfig.URL_DOCUMENTATION);
                     }
                 },
                 new TaskPaneWizardCommand
@@ -104,7 +104,7 @@ namespace SeoTools.GoogleAdwords
                 Title = "Keyword volumes",
                 Identifier = "KeywordPlanner",
                 HelpText = "",
-                HelpUrl = SeoToolsConfig.FallbackUrl,
+                HelpUrl = SeoToolsConfig.URL_DOCUMENTATION,
                 Paging = true,
                 PageSize = 100,
                 RequirePro = true,
@@ -131,7 +131,7 @@ namespace SeoTools.GoogleAdwords
                         Multiline = true,
                         Identifier = "DEVICE",
                         HelpTooltip = "Keywords",
-                        HelpUrl = SeoToolsConfig.FallbackUrl,
+                        HelpUrl = SeoToolsConfig.URL_DOCUMENTATION,
                         Required = true
                     },
                     new CheckBoxParameter
@@ -141,7 +141,7 @@ namespace SeoTools.GoogleAdwords
                         DefaultValue = false
                     }
                 },
-                GetResultAsync = async (args, stockSettingsLocale, cursor, token) => await (Task<ResultCell[,]>)AdwordsManager.Instance.GetType().GetMethod("GetKeywordSearchVolumesAsync").Invoke(AdwordsManager.Instance, args.Append(token).Append(cursor)),
+                GetResultAsync = async (args, stockSettingsLocale, cursor, token) => await (Task<ResultCell[,]>)AdwordsManager.Instance.GetType().GetMethod("GetKeywordSearchVolumesAsync").Invoke(AdwordsManager.Instance, args.Append(token).Append(cursor).ToArray()),
             };
         }
 
@@ -246,7 +246,7 @@ namespace SeoTools.GoogleAdwords
             // missing name and throws for an ambiguous one. The target must take the parameter
             // values in order, then the token, then the cursor. It must return
             // Task<ResultCell[,]>, or the cast throws.
-            view.GetResultAsync = async (args, stockSettingsLocale, cursor, token) => await (Task<ResultCell[,]>) AdwordsManager.Instance.GetType().GetMethod("GetKeywordIdeasAsync").Invoke(AdwordsManager.Instance, args.Append(token).Append(cursor));
+            view.GetResultAsync = async (args, stockSettingsLocale, cursor, token) => await (Task<ResultCell[,]>) AdwordsManager.Instance.GetType().GetMethod("GetKeywordIdeasAsync").Invoke(AdwordsManager.Instance, args.Append(token).Append(cursor).ToArray());
 
             return view;
         }
@@ -481,7 +481,7 @@ namespace SeoTools.GoogleAdwords
                 async (args, stockSettingsLocale, cursor, token) =>
                     await (Task<ResultCell[,]>) AdwordsManager.Instance.GetType()
                         .GetMethod("GetLanguageResultAsync")
-                        .Invoke(AdwordsManager.Instance, args.Append(token).Append(cursor));
+                        .Invoke(AdwordsManager.Instance, args.Append(token).Append(cursor).ToArray());
             return view;
         }
 

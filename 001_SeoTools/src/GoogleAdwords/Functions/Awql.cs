@@ -140,7 +140,7 @@ namespace SeoTools.GoogleAdwords.Functions
                     .Select(row => row.Attributes().Select(cell => ResultCell.Parse(cell.Value)).ToArray()).ToArray());
             }
 
-            return TaskPaneWizardUtils.ToResultGridFromRows(rows);
+            return TaskPaneWizardUtils.ConvertToResultCellArray(rows);
         }
 
         private Exception GetDetailedException(AdWordsReportsException e)

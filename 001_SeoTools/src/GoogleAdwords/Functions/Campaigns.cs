@@ -193,7 +193,7 @@ namespace SeoTools.GoogleAdwords.Functions
                     resCells.Add(res);
                 }
             }
-            return TaskPaneWizardUtils.ToResultGridFromRows(resCells);
+            return TaskPaneWizardUtils.ConvertToResultCellArray(resCells);
         }
 
         private CampaignPage GetCampaignPage()

@@ -251,7 +251,7 @@ namespace SeoTools.GoogleAdwords.Functions
             // With no entries, the grid holds only the header row, or nothing when the header is
             // suppressed.
             if (page.entries == null)
-                return TaskPaneWizardUtils.ToResultGridFromRows(rows);
+                return TaskPaneWizardUtils.ConvertToResultCellArray(rows);
 
             foreach (var targetingIdea in page.entries)
             {
@@ -312,7 +312,7 @@ namespace SeoTools.GoogleAdwords.Functions
                                     if (searchVolume.countSpecified)
                                         resultCells[j + i] = new ResultCell {Value = searchVolume.count};
                                     else
-                                        resultCells[j + i] = new ResultCell {Value = SeoToolsConfig.ErrorNullValue};
+                                        resultCells[j + i] = new ResultCell {Value = SeoToolsConfig.ERROR_VALUE_NOT_FOUND};
                                 }
                             }
 
@@ -348,7 +348,7 @@ namespace SeoTools.GoogleAdwords.Functions
                 rows.Add(resultCells);
             }
 
-            return TaskPaneWizardUtils.ToResultGridFromRows(rows);
+            return TaskPaneWizardUtils.ConvertToResultCellArray(rows);
         }
 
         private TargetingIdeaPage FetchResult()

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using AdwordsManager;
+using static SeoTools.GoogleAdwords.AdwordsManager;
 using Google.Api.Ads.AdWords.Lib;
 using Google.Api.Ads.AdWords.v201809;
 using Google.Api.Ads.Common.Lib;

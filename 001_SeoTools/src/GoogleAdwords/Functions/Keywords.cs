@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using SeoTools.Utils;
 using SeoTools.UI.TaskPaneWizard;
 
-using AdwordsManager;
+using ResultField = SeoTools.GoogleAdwords.AdwordsManager.ResultField;
 
 using Google.Api.Ads.AdWords.Lib;
 using Google.Api.Ads.AdWords.v201809;
@@ -173,7 +173,7 @@ namespace SeoTools.GoogleAdwords.Functions
 
       // A page with no matches has no entries, so the grid holds at most the header row.
       if (page.entries == null)
-        return TaskPaneWizardUtils.ToResultGridFromRows(result);
+        return TaskPaneWizardUtils.ConvertToResultCellArray(result);
 
       foreach (var a in page.entries)
       {
@@ -193,7 +193,7 @@ namespace SeoTools.GoogleAdwords.Functions
 
         result.Add(row);
       }
-      return TaskPaneWizardUtils.ToResultGridFromRows(result);
+      return TaskPaneWizardUtils.ConvertToResultCellArray(result);
     }
   }
 }
