@@ -337,5 +337,31 @@ namespace SeoTools.Tests
                 Assert.StartsWith("#ERROR: ", (string)await SeoToolsFunctions.CheckBacklinkAsync("", "http://site.example", null, false, CancellationToken.None));
             }
         }
+
+        // The ribbon's Image Properties pane (U5): the suite in the Functions resource gives the
+        // image URL, then the Fields list and "Exclude headers in result" the connector adds, which
+        // are the function's selector and asImages; with the wizard's default values it returns the
+        // checked properties under their headers.
+        [Fact]
+        public async Task TheImagePropertiesPaneReturnsTheCheckedPropertiesOfAnImage()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            using (var bitmap = new System.Drawing.Bitmap(3, 2))
+                bitmap.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+            try
+            {
+                var connector = FunctionConnectorManager.Instance.Get("ImageProperties").GetInitializedConnector("ImageProperties");
+                connector.Parameters.ForEach(p => p.Reset());
+                connector.Parameters[0].SetValues(new object[] { new Uri(file).AbsoluteUri });
+                var values = connector.Parameters.SelectMany(p => p.GetValues()).ToArray();
+                var cells = await connector.GetResult(values, false, null, null, CancellationToken.None);
+                Assert.Equal(new object[,] { { "Width", "Height", "FileSize", "FileType" }, { 3, 2, new FileInfo(file).Length, "png" } },
+                    TaskPaneWizardUtils.ConvertToObjectArray(cells));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
