@@ -20,6 +20,7 @@ namespace SeoTools.Tests
             Store.Answer = path => (401, "", path.EndsWith("/trial") ? "EmailHadTrial" : path.EndsWith("/register") ? "CustomerNotFound" : "ActivationNotFound");
             // SeoToolsConfig and Bugsink read these once, so they are set before the add-in loads.
             Environment.SetEnvironmentVariable("SEOTOOLS_LATEST_VERSION_URL", Updates.Url("latestversion.txt?v={0}"));
+            Environment.SetEnvironmentVariable("SEOTOOLS_LATEST_MANUAL32_URL", Updates.Url("latestmanual32"));
             Environment.SetEnvironmentVariable("SEOTOOLS_STORE_DOMAIN", Store.Url(""));
             Environment.SetEnvironmentVariable("SEOTOOLS_POSTHOG_HOST", Analytics.Url(""));
             Environment.SetEnvironmentVariable("SEOTOOLS_BUGSINK_DSN", $"http://key@127.0.0.1:{Reports.Port}/5");

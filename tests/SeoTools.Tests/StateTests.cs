@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -58,6 +60,25 @@ namespace SeoTools.Tests
                 settings.PromptLatestVersionWhenGreaterThan = "";
                 settings.AddinUpdateAvailable = false;
             }
+        }
+
+        // DownloadNewAddin's own body names the WPF alert window, which Mono cannot compile: the test runs
+        // the download that it hands to WaitableRunOnMainThread.
+        [Fact]
+        public void TheUpdateDownloadSavesTheServedZipInTheUpdateFolder()
+        {
+            AddInFixture.Updates.Answer = path => (200, "PK zip", null);
+            var closure = typeof(UpdateAddin).GetNestedTypes(BindingFlags.NonPublic).Single(t => t.Name == "<>c");
+            var download = closure.GetMethods(BindingFlags.NonPublic | BindingFlags.Instance).Where(m => m.Name.StartsWith("<DownloadNewAddin>")).OrderBy(m => m.Name).First();
+            try
+            {
+                download.Invoke(closure.GetField("<>9").GetValue(null), null);
+                var zip = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(ExcelDnaUtil.XllPath)), "Update", "SeoToolsUpdate.zip");
+                Assert.Equal("PK zip", File.ReadAllText(zip));
+                Assert.Equal("/latestmanual32", AddInFixture.Updates.Received.Last().Path);
+                Assert.True(UpdateAddin.AddinUpdateDownloaded);
+            }
+            finally { UpdateAddin.AddinUpdateDownloaded = false; }
         }
 
         [Fact]
