@@ -128,6 +128,25 @@ namespace SeoTools.Tests
             }
         }
 
+        // Before opening the editor, the button reads, parses and saves the settings file back: a
+        // file that does not parse is left as it is.
+        [Fact]
+        public void EditingTheConfigSavesAParsedFileBackAndLeavesAMalformedOne()
+        {
+            var file = SeoToolsSettings.ConfigFilePath.FullName;
+            var kept = File.ReadAllText(file);
+            try
+            {
+                File.WriteAllText(file, "<SeoTools><A /></SeoTools>");
+                AddInHost.Press("OpenConfigInNotepadButton_Click");
+                Assert.Contains("<SeoTools>\r\n  <A />", File.ReadAllText(file).Replace(Environment.NewLine, "\r\n"));
+                File.WriteAllText(file, "<SeoTools>");
+                AddInHost.Press("OpenConfigInNotepadButton_Click");
+                Assert.Equal("<SeoTools>", File.ReadAllText(file));
+            }
+            finally { File.WriteAllText(file, kept); }
+        }
+
         [Fact]
         public void GetConfigOfAMissingSettingIsEmpty()
         {
