@@ -7,40 +7,16 @@ using System.Threading.Tasks;
 using Exceptionless;
 using ExcelDna.Integration;
 using ExcelDna.Integration.CustomUI;
-using ExcelDna.IntelliSense;
 using Google.Apis.Auth.OAuth2;
 using HtmlAgilityPack;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json;
-using SeoTools.AdWords;
-using SeoTools.AppLayer;
-using SeoTools.Attributes;
-using SeoTools.Downloader;
 using SeoTools.GoogleAnalytics;
-using SeoTools.Logging;
-using SeoTools.Scraping;
-using SeoTools.Scraping.Core;
-using SeoTools.SEMrush;
 using SeoTools.UI;
-using SeoTools.UI.AdWords;
 using SeoTools.UI.TaskPaneWizard;
-using SeoTools.WebScraping;
-using SeoTools.WebScraping.Core;
-using SeoTools.WebScraping.Downloader;
 using SeoTools.Utils;
-using SeoTools.ContentEditorAi;
-using SeoTools.GitHub;
-using SeoTools.Nlp;
-using SeoTools.OpenAi;
-using SeoTools.Replicate;
-using SeoTools.Salesforce;
-using SeoTools.Vector;
 using LiteDB;
 using RestSharp;
-using SeoTools.AdWords.CriterionFunctions;
-using SeoTools.Caches;
-using SeoTools.UI.TaskPaneWizard.Layouts;
-using SeoTools.WebScraping.Downloader.Async;
 using Convert = System.Convert;
 using File = System.IO.File;
 using Match = System.Text.RegularExpressions.Match;
@@ -50,13 +26,14 @@ namespace SeoTools
 {
 	public partial class SeoToolsFunctions : IExcelAddIn
 	{
-		private static async Task<object> GaData(string account, string property, object dateStart, object dateEnd, string dimensions, string segment, string metrics, string filters, int maxResults, bool ignoreQuotas, bool toValueArray, string viewId)
+		[ExcelFunction(Description = "Returns a Google Analytics report: the metrics by the dimensions of a view over the dates.", Category = "SeoTools", IsMacroType = true)]
+		public static async Task<object> GaData(string account, string property, object dateStart, object dateEnd, string dimensions, string segment, string metrics, string filters, int maxResults, bool ignoreQuotas, bool toValueArray, string viewId)
 		{
-			// Linking to ayc.Token lets a cancel there stop the account load and every page
+			// Linking to ApplicationLevelUdfCancellationTokenSource.Token lets a cancel there stop the account load and every page
 			// request below, since each one gets this token.
 			var	tokenSource =
 				CancellationTokenSource.CreateLinkedTokenSource(
-					ayc.Token);
+					ApplicationLevelUdfCancellationTokenSource.Token);
 
 			try
 			{
@@ -85,7 +62,7 @@ namespace SeoTools
 				{
 					// Page is zero-based, hence the +1; the total shows "?" while Pages is still
 					// null.
-					SeoToolsUtils.SetStatusText($"Загрузка данных {account}, {property}, стр.{controller.Page + 1} из {controller.Pages?.ToString() ?? "?"}");
+					SeoToolsUtils.SetStatusBar($"Загрузка данных {account}, {property}, стр.{controller.Page + 1} из {controller.Pages?.ToString() ?? "?"}");
 					var res = await gaMan.GetGaResultAsync(account, property, startDt, endDt, dimensions, segment, metrics, filters, maxResults, ignoreQuotas, toValueArray, viewId, 
 						tokenSource.Token, controller);
 					list.Add(res);
@@ -95,7 +72,7 @@ namespace SeoTools
 					if (!controller.IncrPage()) break;
 				}
 
-				object ret = TaskPaneWizardUtils.ToObjectGridFromBlocks(list, null, false);
+				object ret = TaskPaneWizardUtils.ConvertToObjectArray(list, null, false);
 
 				return ret;
 			}
@@ -132,16 +109,17 @@ namespace SeoTools
 			{
 				// This runs after success, cancel and error alike, so the status bar never keeps a
 				// stale page count.
-				SeoToolsUtils.ResetStatusText();
+				SeoToolsUtils.ClearStatusBar();
 			}
 		}
 		
-		private static async Task<object> GaDataMcf(string account, string property, object dateStart, object dateEnd, string dimensions, string metrics, string filters, int maxResults,
+		[ExcelFunction(Description = "Returns a Google Analytics multi-channel funnels report of a view over the dates.", Category = "SeoTools", IsMacroType = true)]
+		public static async Task<object> GaDataMcf(string account, string property, object dateStart, object dateEnd, string dimensions, string metrics, string filters, int maxResults,
 			bool ignoreQuotas, bool toValueArray, string viewId)
 		{
 			var tokenSource =
 				CancellationTokenSource.CreateLinkedTokenSource(
-					ayc.Token);
+					ApplicationLevelUdfCancellationTokenSource.Token);
 
 			try
 			{
@@ -167,7 +145,7 @@ namespace SeoTools
 				List<ResultCell[,]> list = new List<ResultCell[,]>();
 				while (true)
 				{
-					SeoToolsUtils.SetStatusText($"Загрузка данных {account}, {property}, стр.{controller.Page + 1} из {controller.Pages?.ToString() ?? "?"}");
+					SeoToolsUtils.SetStatusBar($"Загрузка данных {account}, {property}, стр.{controller.Page + 1} из {controller.Pages?.ToString() ?? "?"}");
 					var res = await gaMan.GetMcfResultAsync(account, property, startDt, endDt, dimensions, metrics, filters, maxResults, ignoreQuotas, toValueArray, viewId, 
 						tokenSource.Token, controller);
 					list.Add(res);
@@ -175,7 +153,7 @@ namespace SeoTools
 					if (!controller.IncrPage()) break;
 				}
 
-				object ret = TaskPaneWizardUtils.ToObjectGridFromBlocks(list, null, false);
+				object ret = TaskPaneWizardUtils.ConvertToObjectArray(list, null, false);
 
 				return ret;
 			}
@@ -206,14 +184,15 @@ namespace SeoTools
 			}
 			finally
 			{
-				SeoToolsUtils.ResetStatusText();
+				SeoToolsUtils.ClearStatusBar();
 			}
 		}
-		private static async Task<object> GaCustomDimansionsData(string account, string property, bool ignoreQuotas)
+		[ExcelFunction(Description = "Returns the custom dimensions of a Google Analytics property.", Category = "SeoTools", IsMacroType = true)]
+		public static async Task<object> GaCustomDimansionsData(string account, string property, bool ignoreQuotas)
 		{
 			var tokenSource =
 				CancellationTokenSource.CreateLinkedTokenSource(
-					ayc.Token);
+					ApplicationLevelUdfCancellationTokenSource.Token);
 
 			try
 			{
@@ -230,7 +209,7 @@ namespace SeoTools
 				var res = await gaMan.GetCustomDimensionsResultAsync(account, property, ignoreQuotas, tokenSource.Token, null);
 				list.Add(res);
 
-				object ret = TaskPaneWizardUtils.ToObjectGridFromBlocks(list, null, false);
+				object ret = TaskPaneWizardUtils.ConvertToObjectArray(list, null, false);
 
 				return ret;
 			}
@@ -253,7 +232,7 @@ namespace SeoTools
 			}
 			finally
 			{
-				SeoToolsUtils.ResetStatusText();
+				SeoToolsUtils.ClearStatusBar();
 			}
 		}
 	}

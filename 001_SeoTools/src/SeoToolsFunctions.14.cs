@@ -45,7 +45,7 @@ namespace SeoTools
 					if ((uint)num > 1u)
 					{
 						// Cancelling the token passed in here also cancels this request.
-						Cancellation = CreateLinkedSource(new CancellationToken[] { GetToken(SeoToolsFunctions.ayc) });
+						Cancellation = CreateLinkedSource(new CancellationToken[] { GetToken(SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource) });
 					}
 					try
 					{
@@ -104,7 +104,7 @@ namespace SeoTools
 						CollectedPages.Add(page);
 						CollectedPages = null;
 						// There is only one page, so the grid is built from a single block.
-						result = TaskPaneWizardUtils.ToObjectGridFromBlocks(PageResults, null, false);
+						result = TaskPaneWizardUtils.ConvertToObjectArray(PageResults, null, false);
 					}
 					catch (CancelledException)
 					{
@@ -115,22 +115,22 @@ namespace SeoTools
 					{
 						// Other failures go to ErrorManager along with the call's arguments, and
 						// its return value is what the cell shows.
-						result = ErrorManager.Instance.HandleError(Module1.adc<string>(1233165384u), ex, null, true, new FieldsRequest<string, string, bool>(AccountId, ProfileId, UseCache));
+						result = ErrorManager.Instance.HandleError(Module1.adc<string>(1233165384u), ex, null, true, new { AccountId, ProfileId, UseCache });
 					}
 					finally
 					{
-						// num is 0 or 1 only when suspended at an await, so eap runs only once the
+						// num is 0 or 1 only when suspended at an await, so ClearStatusBar runs only once the
 						// call has completed, faulted or been cancelled, never on a pause.
 						if (num < 0)
 						{
-							SeoToolsUtils.eap();
+							SeoToolsUtils.ClearStatusBar();
 						}
 					}
 				}
 				catch (Exception ex)
 				{
 					// Reached only when something outside the inner catches throws, for example
-					// while creating the linked source or inside eap. The task then faults instead
+					// while creating the linked source or inside ClearStatusBar. The task then faults instead
 					// of the cell showing a value.
 					State = -2;
 					Builder.SetException(ex);
@@ -191,7 +191,7 @@ namespace SeoTools
 				{
 					if (num != 0)
 					{
-						cancellation = CreateLinkedSource(new CancellationToken[] { GetToken(SeoToolsFunctions.ayc) });
+						cancellation = CreateLinkedSource(new CancellationToken[] { GetToken(SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource) });
 					}
 					try
 					{
@@ -220,7 +220,7 @@ namespace SeoTools
 							awaiter.GetResult();
 						}
 						// The profile is read synchronously once the account is loaded.
-						result = TaskPaneWizardUtils.ToObjectGrid(analyticsManager.GetProfileResult(profileId, useSampling), null, false);
+						result = TaskPaneWizardUtils.ConvertToObjectArray(analyticsManager.GetProfileResult(profileId, useSampling), null, false);
 					}
 					catch (CancelledException)
 					{
@@ -229,13 +229,13 @@ namespace SeoTools
 					}
 					catch (Exception ex)
 					{
-						result = ErrorManager.Instance.HandleError(Module1.ade<string>(533248938u), ex, null, true, new FieldsOnlyRequest<string, bool>(profileId, useSampling));
+						result = ErrorManager.Instance.HandleError(Module1.ade<string>(533248938u), ex, null, true, new { profileId, useSampling });
 					}
 					finally
 					{
 						if (num < 0)
 						{
-							SeoToolsUtils.eap();
+							SeoToolsUtils.ClearStatusBar();
 						}
 					}
 				}
@@ -293,7 +293,7 @@ namespace SeoTools
 				SetTitle(model, Module1.adf<string>(643719273u));
 				SetIcon(model, UIAlertModel.Icons.Info);
 				UIAlertModel.InfoItem infoItem = CreateInfoItem();
-				SetInfo(infoItem, Concatenate(Module1.adf<string>(157901359u), StringUtils.EatRight(ToText(latestVersion), Module1.adc<string>(2748225524u)), Module1.ade<string>(3307165766u), StringUtils.EatRight(ToText(SeoToolsFunctions.ayg), Module1.ade<string>(2439267022u))));
+				SetInfo(infoItem, Concatenate(Module1.adf<string>(157901359u), StringUtils.EatRight(ToText(latestVersion), Module1.adc<string>(2748225524u)), Module1.ade<string>(3307165766u), StringUtils.EatRight(ToText(SeoToolsFunctions.VERSION_INSTALLED), Module1.ade<string>(2439267022u))));
 				SetInfoItems(model, new UIAlertModel.InfoItem[] { infoItem });
 				UIAlertModel.FooterCommand firstCommand = CreateFooterCommand();
 				SetFooterTitle(firstCommand, Module1.adf<string>(3026372485u));
@@ -307,7 +307,7 @@ namespace SeoTools
 				SetCommand(firstCommand, CreateCommand(promptAction, null));
 				UIAlertModel.FooterCommand secondCommand = CreateFooterCommand();
 				SetFooterTitle(secondCommand, Module1.adc<string>(720841351u));
-				SetCommand(secondCommand, CreateCommand(ConverterCache.bir ?? (ConverterCache.bir = new Action<object>(ConverterCache.ValueConverters.bjs)), null));
+				SetCommand(secondCommand, CreateCommand(a => SeoToolsUtils.OpenWebpage(SeoToolsConfig.URL_NEW_VERSION_MATERIAL_INFO), null));
 				SetFooterCommands(model, new UIAlertModel.FooterCommand[] { firstCommand, secondCommand });
 				UIAlertWindow window = CreateAlertWindow(model);
 				// Runs before ShowDialog so the window is prepared as an owned window before it
