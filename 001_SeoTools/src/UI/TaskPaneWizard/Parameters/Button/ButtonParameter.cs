@@ -1,7 +1,7 @@
 /*
  * Holds an input whose value is an object set from outside, such as by an OnSelect handler, rather
  * than typed in. Loading needs ValueType set first: it creates an instance of that type and lets
- * that instance read itself from the element.
+ * that instance read itself from the element, where saving had it write itself.
  */
 using System;
 using System.Collections.Generic;
@@ -17,6 +17,13 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Button
 
         public ITaskPaneWizardValueType DefaultValue { get; set; }
         public ITaskPaneWizardValueType Value { get; set; }
+
+        public override XElement SaveConfig()
+        {
+            var xElement = base.SaveConfig();
+            Value?.SerializeAsXml(xElement);
+            return xElement;
+        }
 
         protected override void LoadConfigFromNode(XElement xNode)
         {
