@@ -41,6 +41,26 @@ namespace SeoTools.Tests
             }
         }
 
+        // While a page is fetched its URL stands in the status bar; the end of the last fetch empties the monitor.
+        [Fact]
+        public async Task AFetchShowsItsUrlInTheStatusBarAndEmptiesTheMonitorWhenDone()
+        {
+            using (var server = new LocalServer().Page("shown", Page))
+            {
+                int emptied = 0;
+                EventHandler onEmpty = (sender, e) => emptied++;
+                UrlProcessingMonitor.ProcessingQueueEmpty += onEmpty;
+                try
+                {
+                    await SeoToolsFetcher.FetchAsync(server.Url("shown"), CancellationToken.None);
+                    ExcelAsyncUtil.RunQueuedMacros();
+                    Assert.Equal(server.Url("shown"), ((Microsoft.Office.Interop.Excel.Application)ExcelDnaUtil.Application).StatusBar);
+                    Assert.Equal((0, 1), (UrlProcessingMonitor.Count, emptied));
+                }
+                finally { UrlProcessingMonitor.ProcessingQueueEmpty -= onEmpty; }
+            }
+        }
+
         [Fact]
         public async Task AnErrorPageComesBackWithItsStatusAndIsNotCached()
         {
