@@ -132,6 +132,20 @@ namespace SeoTools.Tests
             Assert.Equal(ExcelError.ExcelErrorValue, await (Task<object>)method.Invoke(null, arguments));
         }
 
+        // The HTTP settings button writes an =HttpSettings(…) formula; the function gives the settings
+        // it names as the XML that the other functions read, and a malformed interval its error value.
+        [Fact]
+        public void TheHttpSettingsFormulaGivesTheSettingsTheOtherFunctionsRead()
+        {
+            var chosen = new HttpSettings { Cache = false, IntervalBetweenRequestsRandomFrom = 2, IntervalBetweenRequestsRandomTo = 5, IntervalBetweenRequestsIfSame = HttpSettings.IntervalBetweenRequestsIfSameOptions.Domain, RequestMethod = "POST", RequestHeaders = new System.Collections.Specialized.NameValueCollection { { "X-A", "1" } } };
+            Assert.Equal("HttpSettings(,,,\"2|5|Domain\",\"POST\",,,{\"X-A\",\"1\"})", chosen.SerializeAsFormula());
+
+            var read = HttpSettings.Parse((string)SeoToolsFunctions.HttpSettingsFormula(false, false, false, "2|5|Domain", "POST", null, null, new object[,] { { "X-A", "1" } }, null, null, null, null, null, false));
+            Assert.Equal((false, 2, 5, HttpSettings.IntervalBetweenRequestsIfSameOptions.Domain, "POST", "1"),
+                (read.Cache, read.IntervalBetweenRequestsRandomFrom, read.IntervalBetweenRequestsRandomTo, read.IntervalBetweenRequestsIfSame, read.RequestMethod, read.RequestHeaders["X-A"]));
+            Assert.Equal(ExcelError.ExcelErrorValue, SeoToolsFunctions.HttpSettingsFormula(true, false, false, "2", null, null, null, null, null, null, null, null, null, false));
+        }
+
         [Fact]
         public async Task TheSqlFunctionsGiveTheErrorValueWhenTheServerCannotBeReached()
         {
