@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using ExcelDna.Integration;
 using SeoTools.Networking;
 using Xunit;
 
@@ -52,6 +53,27 @@ namespace SeoTools.Tests
             Assert.False(WhoIs.ParseIsDomainRegistered("free.com", tld, "No match for \"FREE.COM\"."));
             Assert.True(WhoIs.ParseIsDomainRegistered("example.com", tld, ExampleAnswer));
             Assert.Equal("quota exceeded", Assert.Throws<Exception>(() => WhoIs.ParseError("example.com", tld, "Error: quota exceeded")).Message);
+        }
+
+        // The WHOIS rule editor keeps a rule by SaveTlds: a reload reads it back from the settings file,
+        // server and patterns trimmed and lowercased, the error pattern as written.
+        [Fact]
+        public void ARuleSavedByTheEditorIsReadBackAfterAReload()
+        {
+            var kept = SeoToolsSettings.Instance.Tlds["com"];
+            SeoToolsSettings.Instance.Tlds["com"] = new SeoToolsSettings.Tld { Name = "com", WhoIsServer = " WHOIS.Local ", WhoIsNotFoundRegexPattern = "No Match", WhoIsErrorRegexPattern = "Error: (.*)", WhoIsDelayMs = 5 };
+            try
+            {
+                SeoToolsSettings.Instance.SaveTlds();
+                AddInHost.Press("ReloadSettingsButton_Click");
+                var read = SeoToolsSettings.Instance.Tlds["com"];
+                Assert.Equal(("whois.local", "no match", "Error: (.*)", 5), (read.WhoIsServer, read.WhoIsNotFoundRegexPattern, read.WhoIsErrorRegexPattern, read.WhoIsDelayMs));
+            }
+            finally
+            {
+                SeoToolsSettings.Instance.Tlds["com"] = kept;
+                SeoToolsSettings.Instance.SaveTlds();
+            }
         }
 
         [Fact]
