@@ -147,6 +147,22 @@ namespace SeoTools.Tests
             finally { File.WriteAllText(file, kept); }
         }
 
+        // The global HTTP settings that the settings window returns are kept in the settings file: after
+        // a reload they are what a function without settings of its own fetches with.
+        [Fact]
+        public void GlobalHttpSettingsAreKeptAndUsedByFunctionsWithoutSettings()
+        {
+            var kept = SeoToolsSettings.Instance.GlobalHttpSettings;
+            SeoToolsSettings.Instance.GlobalHttpSettings = new HttpSettings { Cache = false, RequestMethod = "HEAD" };
+            try
+            {
+                AddInHost.Press("ReloadSettingsButton_Click");
+                var used = HttpSettings.Parse((string)null);
+                Assert.Equal((false, "HEAD"), (used.Cache, used.RequestMethod));
+            }
+            finally { SeoToolsSettings.Instance.GlobalHttpSettings = kept; }
+        }
+
         [Fact]
         public void GetConfigOfAMissingSettingIsEmpty()
         {
