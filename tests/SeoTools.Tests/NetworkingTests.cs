@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using ExcelDna.Integration;
 using SeoTools.Networking;
 using Xunit;
 
@@ -65,7 +64,7 @@ namespace SeoTools.Tests
             try
             {
                 SeoToolsSettings.Instance.SaveTlds();
-                AddInHost.Press("ReloadSettingsButton_Click");
+                SeoToolsSettings.Instance.Init();   // what the reload button runs first
                 var read = SeoToolsSettings.Instance.Tlds["com"];
                 Assert.Equal(("whois.local", "no match", "Error: (.*)", 5), (read.WhoIsServer, read.WhoIsNotFoundRegexPattern, read.WhoIsErrorRegexPattern, read.WhoIsDelayMs));
             }

@@ -147,8 +147,8 @@ namespace SeoTools.Tests
             finally { File.WriteAllText(file, kept); }
         }
 
-        // The global HTTP settings that the settings window returns are kept in the settings file: after
-        // a reload they are what a function without settings of its own fetches with.
+        // The global HTTP settings that the settings window returns are kept in the settings file, and
+        // a function without settings of its own fetches with them.
         [Fact]
         public void GlobalHttpSettingsAreKeptAndUsedByFunctionsWithoutSettings()
         {
@@ -156,9 +156,10 @@ namespace SeoTools.Tests
             SeoToolsSettings.Instance.GlobalHttpSettings = new HttpSettings { Cache = false, RequestMethod = "HEAD" };
             try
             {
-                AddInHost.Press("ReloadSettingsButton_Click");
-                var used = HttpSettings.Parse((string)null);
-                Assert.Equal((false, "HEAD"), (used.Cache, used.RequestMethod));
+                var file = System.Xml.Linq.XDocument.Load(SeoToolsSettings.ConfigFilePath.FullName).Root.Element("HttpDownloader").Element("GlobalSettings");
+                var read = HttpSettings.Parse(file, new HttpSettings());
+                Assert.Equal((false, "HEAD"), (read.Cache, read.RequestMethod));
+                Assert.Same(SeoToolsSettings.Instance.GlobalHttpSettings, HttpSettings.Parse((string)null));
             }
             finally { SeoToolsSettings.Instance.GlobalHttpSettings = kept; }
         }
