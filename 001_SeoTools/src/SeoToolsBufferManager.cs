@@ -52,19 +52,23 @@ namespace SeoTools
       return BufferManager.CreateBufferManager(500L, 65535);
     }
 
+    // Mono's BufferManager keeps its pool in an unlocked list: concurrent fetches took the same
+    // buffer or failed, so taking and returning go through the lock.
     public byte[] TakeBuffer(int size)
     {
-      return this.BufferManager.TakeBuffer(size);
+      lock (SeoToolsBufferManager.LockObject)
+        return this._bufferManager.TakeBuffer(size);
     }
 
     public byte[] TakeBigBuffer()
     {
-      return this.BufferManager.TakeBuffer(65535);
+      return this.TakeBuffer(65535);
     }
 
     public void ReturnBuffer(byte[] buffer)
     {
-      this.BufferManager.ReturnBuffer(buffer);
+      lock (SeoToolsBufferManager.LockObject)
+        this._bufferManager.ReturnBuffer(buffer);
     }
 
     /// <summary>
