@@ -57,7 +57,7 @@ namespace SeoTools
     public byte[] TakeBuffer(int size)
     {
       lock (SeoToolsBufferManager.LockObject)
-        return this._bufferManager.TakeBuffer(size);
+        return this.BufferManager.TakeBuffer(size);
     }
 
     public byte[] TakeBigBuffer()
@@ -68,7 +68,7 @@ namespace SeoTools
     public void ReturnBuffer(byte[] buffer)
     {
       lock (SeoToolsBufferManager.LockObject)
-        this._bufferManager.ReturnBuffer(buffer);
+        this.BufferManager.ReturnBuffer(buffer);
     }
 
     /// <summary>
