@@ -7,6 +7,7 @@ using ExcelDna.Registration;
 using SeoTools.ExecutionHandlers;
 using SeoTools.Store;
 using SeoTools.Tracking;
+using SeoTools.UI.WPF.Controllers;
 using SeoTools.Utils;
 
 namespace SeoTools
@@ -15,13 +16,18 @@ namespace SeoTools
     {
         /// <summary>
         /// Excel-DNA calls this when the add-in loads: the store loads the activation (the
-        /// settings load on first use), usage analytics start, and the worksheet functions are
-        /// registered, async ones first, then the return conversions and the execution handlers.
+        /// settings load on first use), the start window is queued for the main thread unless a
+        /// registered user hid it, usage analytics start, the status bar goes back to Excel when
+        /// the last fetch ends, and the worksheet functions are registered, async ones first, then
+        /// the return conversions and the execution handlers.
         /// </summary>
         public void AutoOpen()
         {
             StoreManager.Instance.Init();
+            if (!StoreManager.Instance.IsRegistered || SeoToolsSettings.Instance.ShowStartWindowIfPro)
+                SeoToolsUtils.RunOnMainThread(() => WindowFactory.BuildStartWindow().ShowDialog());
             Tracker.Init();
+            UrlProcessingMonitor.ProcessingQueueEmpty += (sender, e) => SeoToolsUtils.ClearStatusBar();
             _ = Connectors.ConnectorManager.Instance.Value;
             ExcelRegistration.GetExcelFunctions()
                 .ProcessAsyncRegistrations(nativeAsyncIfAvailable: false)

@@ -41,21 +41,26 @@ namespace SeoTools.Tests
             }
         }
 
-        // While a page is fetched its URL stands in the status bar; the end of the last fetch empties the monitor.
+        // While a page is fetched its URL stands in the status bar; the end of the last fetch empties the monitor and gives the status bar back to Excel.
         [Fact]
         public async Task AFetchShowsItsUrlInTheStatusBarAndEmptiesTheMonitorWhenDone()
         {
-            using (var server = new LocalServer().Page("shown", Page))
+            using (var server = new LocalServer().Page("shown", Page, delay: 1000))
             {
+                var application = (Microsoft.Office.Interop.Excel.Application)ExcelDnaUtil.Application;
                 int emptied = 0;
                 EventHandler onEmpty = (sender, e) => emptied++;
                 UrlProcessingMonitor.ProcessingQueueEmpty += onEmpty;
                 try
                 {
-                    await SeoToolsFetcher.FetchAsync(server.Url("shown"), CancellationToken.None);
+                    var fetch = SeoToolsFetcher.FetchAsync(server.Url("shown"), CancellationToken.None);
+                    for (int i = 0; i < 50 && UrlProcessingMonitor.Count == 0; i++)
+                        await Task.Delay(10);
                     ExcelAsyncUtil.RunQueuedMacros();
-                    Assert.Equal(server.Url("shown"), ((Microsoft.Office.Interop.Excel.Application)ExcelDnaUtil.Application).StatusBar);
-                    Assert.Equal((0, 1), (UrlProcessingMonitor.Count, emptied));
+                    Assert.Equal(server.Url("shown"), application.StatusBar);
+                    await fetch;
+                    ExcelAsyncUtil.RunQueuedMacros();
+                    Assert.Equal((0, 1, (object)false), (UrlProcessingMonitor.Count, emptied, (object)application.StatusBar));
                 }
                 finally { UrlProcessingMonitor.ProcessingQueueEmpty -= onEmpty; }
             }

@@ -33,10 +33,11 @@ namespace SeoTools.Tests
 
         public string Url(string path) => BaseUrl + path.TrimStart('/');
 
-        public LocalServer Page(string path, string body, string contentType = "text/html; charset=utf-8", int status = 200, string location = null)
+        public LocalServer Page(string path, string body, string contentType = "text/html; charset=utf-8", int status = 200, string location = null, int delay = 0)
         {
             _routes["/" + path.TrimStart('/')] = response =>
             {
+                Thread.Sleep(delay);
                 response.StatusCode = status;
                 response.ContentType = contentType;
                 if (location != null)

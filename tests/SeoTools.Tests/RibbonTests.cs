@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using ExcelDna.Integration;
 using ExcelDna.Integration.CustomUI;
@@ -53,6 +54,30 @@ namespace SeoTools.Tests
 
             Assert.True(running.IsCancellationRequested);
             Assert.False(SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.IsCancellationRequested);
+        }
+
+        class Control : IRibbonControl
+        {
+            public string Id => Tag;
+            public string Tag { get; set; }
+        }
+
+        // Every image of the ribbon XML is a bitmap; the Manage button draws the loading overlay, the plain icon and a count badge.
+        [Fact]
+        public async Task EveryRibbonImageIsABitmapAndTheManageButtonDrawsItsBadge()
+        {
+            var ribbon = new Ribbon();
+            var ui = XElement.Parse(ribbon.GetCustomUI("Microsoft.Excel.Workbook"));
+            foreach (var tag in ui.Descendants().Where(e => (string)e.Attribute("getImage") == "GetImage").Select(e => (string)e.Attribute("tag")))
+                Assert.NotNull(ribbon.GetImage(new Control { Tag = tag }));
+            var manage = new Control { Tag = (string)ui.Descendants().Single(e => (string)e.Attribute("getImage") == "GetManageImage").Attribute("tag") };
+            foreach (var suffix in new[] { "loading", "0", "3" })
+            {
+                var update = Ribbon.UpdateCountImgSuffixOnMainThread(suffix);
+                ExcelAsyncUtil.RunQueuedMacros();
+                await update;
+                Assert.NotNull(ribbon.GetManageImage(manage));
+            }
         }
 
         [Fact]

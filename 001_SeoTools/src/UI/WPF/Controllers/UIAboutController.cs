@@ -37,7 +37,7 @@ namespace SeoTools.UI.WPF.Controllers
                 };
             model.Email = new UILinkViewModel("info@vendor.example",
     new Uri("mailto:info@vendor.example"),
-    new DelegateCommand(o => OpenFile((Uri)o)));
+    new DelegateCommand(o => OpenEmail((Uri)o)));
             model.Twitter = new UILinkViewModel("@examplevendor",
                 new Uri("https://twitter.com/examplevendor"),
                 new DelegateCommand(o => OpenUrl((Uri)o)));
@@ -47,7 +47,7 @@ namespace SeoTools.UI.WPF.Controllers
             // When no config file exists, the label is a placeholder and the Uri is null.
             model.ConfigFile = new UILinkViewModel((configFile != null && configFile.Exists) ? configFile.FullName : "(local configuration)",
                 (configFile != null && configFile.Exists) ? new Uri(configFile.FullName) : null,
-                new DelegateCommand(o => OpenEmail((Uri)o)));
+                new DelegateCommand(o => OpenFile((Uri)o)));
             // The model must be assigned before UpdateDisplay, which writes through Model, and
             // before the view is built, so the window receives populated values.
             _model = model;
@@ -62,7 +62,7 @@ namespace SeoTools.UI.WPF.Controllers
         private void ClearCache()
         {
             HttpLoader.CookieContainer = null;
-            SeoToolsCache.Instance.ClearAllTypes("latest");
+            SeoToolsCache.Instance.ClearAllTypes();
             Model.MemoryUsage = SeoToolsUtils.GetMemoryUsage();
             Model.CachedSize = SeoToolsCache.Instance.CountCachedUrlAllTypes();
         }
@@ -99,7 +99,7 @@ namespace SeoTools.UI.WPF.Controllers
             // A null Uri is ignored.
             if (email != null)
             {
-                Process.Start("mailto", string.Format("{0}?Subject=SEO Tools for Excel {1}", email));
+                Process.Start(string.Format("{0}?Subject=SEO Tools for Excel {1}", email, SeoToolsFunctions.SeoToolsVersion()));
             }
         }
 
