@@ -63,7 +63,7 @@ namespace SeoTools
         /// <summary>The folder the add-in was loaded from.</summary>
         public static DirectoryInfo Path => new FileInfo(ExcelDnaUtil.XllPath).Directory;
 
-        public static string SeoToolsUserAgent() => "SeoTools for Excel/" + VERSION_INSTALLED;
+        public static string SeoToolsUserAgent() => SeoToolsConfig.APPLICATION_LONG_NAME + "/" + VERSION_INSTALLED;
 
         /// <summary>Cancelled by the Stop button; every web function links its token to this one.</summary>
         public static CancellationTokenSource ApplicationLevelUdfCancellationTokenSource { get; private set; } = new CancellationTokenSource();

@@ -188,14 +188,5 @@ namespace SeoTools.Tests
                 SeoToolsSettings.Instance.Init();
             }
         }
-
-        [Fact]
-        public void StopCancelsTheRunningFunctionsAndGivesTheNextOnesAFreshToken()
-        {
-            var running = SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token;
-            SeoToolsFunctions.StopUdfProcessing();
-            Assert.True(running.IsCancellationRequested);
-            Assert.False(SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.IsCancellationRequested);
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -7,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using NVelocityTemplateEngine;
 using SeoTools.Razor;
 using SeoTools.Utils;
 using Xunit;
@@ -15,30 +13,13 @@ using Xunit;
 namespace SeoTools.Tests
 {
     /// <summary>
-    /// The classes behind the text, template and image worksheet functions. The SeoToolsFunctions
-    /// parts that hold those functions are not in the build yet (they also hold web functions),
-    /// so the classes are tested as the functions call them.
+    /// Paths behind the text, template and image functions that no test of the functions takes
+    /// (FunctionsTextTests): blank cells in Distinct's row hash, Razor rendering a row by name as
+    /// the connectors and the string builder do, and the EXIF block of a JPEG.
     /// </summary>
     [Collection("AddIn")]
     public class TextTests
     {
-        // NiceColors: the base colour first, then hues spread evenly round the wheel.
-        [Theory]
-        [InlineData("#ff0000", 3, false, new[] { "#ff0000", "#00ff00", "#0000ff" })]
-        [InlineData("blue", 2, true, new[] { "0000ff", "feff00" })]
-        public void NiceColorsTurnTheHueOfTheBaseColour(string baseColor, int howMany, bool skipHash, string[] expected)
-        {
-            var colors = ColorUtils.NiceColors(baseColor, howMany, skipHash);
-
-            Assert.Equal(expected, colors.Cast<object>().ToArray());
-        }
-
-        [Fact]
-        public void NiceColorsRejectsAnUnknownColourName()
-        {
-            Assert.ThrowsAny<Exception>(() => ColorUtils.NiceColors("not a colour", 2, false));
-        }
-
         // Distinct keeps a row when no earlier row has its hash; equal rows, blanks included, hash alike.
         [Fact]
         public void MatrixRowHashIsEqualForEqualRowsOnly()
@@ -50,27 +31,6 @@ namespace SeoTools.Tests
             Assert.Equal(2, MatrixRowHash.GetFromRow(m, 2).Row);
         }
 
-        // Velocity(template, vector): the values as $1, $2 …, the helpers as an object, as the function builds its context.
-        [Theory]
-        [InlineData("#foreach($p in $t.Split($1, \",\"))[$p]#end", "[a][b][c]")]
-        [InlineData("#if($2 > 10)big#elseif($2 > 1)mid#{else}small#end ${2}", "mid 5")]
-        [InlineData("#set($x = \"$1!\")$x $!missing $missing", "a,b,c!  $missing")]
-        [InlineData("$t.Split($1, \",\").Length #foreach($i in [1..3])$velocityCount#end", "3 123")]
-        public void VelocityRendersTheValuesAndTheTemplateHelpers(string template, string expected)
-        {
-            IDictionary context = new Hashtable { { "1", "a,b,c" }, { "2", 5.0 }, { "t", new VelocityTemplates() } };
-
-            var result = NVelocityEngineFactory.CreateNVelocityMemoryEngine(true).Process(context, template);
-
-            Assert.Equal(expected, result);
-        }
-
-        [Fact]
-        public void VelocityRejectsAnUnclosedDirective()
-        {
-            Assert.Throws<VelocityException>(() => NVelocityEngineFactory.CreateNVelocityMemoryEngine(true).Process(new Hashtable(), "#if(true)x"));
-        }
-
         // Razor(template, vector): the cells under "$"; the connectors and the string builder render a row by name.
         [Fact]
         public void RazorRendersTheModelByName()
@@ -80,29 +40,6 @@ namespace SeoTools.Tests
             Assert.Equal("Hello World", RazorMethods.Render("Hello @Model.Name", row));
             Assert.Equal("2", RazorMethods.ProcessTemplate("@Model.Dictionary[\"$\"][1]", row));
             Assert.ThrowsAny<Exception>(() => RazorMethods.Render("@Model.Name(", row));
-        }
-
-        // DumpTo hands its array to the workbook model: it writes the cells, names the table, stores it in the
-        // workbook and answers with a summary; a second dump from the same cell replaces the first.
-        [Fact]
-        public void WorkbookModelWritesTheDumpAndKeepsItInTheWorkbook()
-        {
-            var app = (Microsoft.Office.Interop.Excel.Application)ExcelDna.Integration.ExcelDnaUtil.Application;
-            var book = app.Workbooks.Add();
-            var udf = app.Range["A1"];
-            udf.Formula = "=DumpTo(X1:Y2,C3)";
-            var model = new WorkbookModel(book);
-
-            var shown = model.CheckAndAddTable(TableTypeEnum.DumpTo, app.Range["C3:D4"], udf, new object[,] { { 1.0, 2.0 }, { 3.0, 4.0 } }, "[Book]Sheet1!$C$3", false);
-
-            Assert.Equal("[DumpTo|[Book]Sheet1!$C$3|2R x 2C|X1:Y2]", shown);
-            Assert.Equal(new object[] { 1.0, 2.0, 3.0, 4.0 }, new[] { "C3", "D3", "C4", "D4" }.Select(a => app.Range[a].Value).ToArray());
-            Assert.Single(new WorkbookModel(book).GetTables());
-
-            model.CheckAndAddTable(TableTypeEnum.DumpTo, app.Range["C3"], udf, new object[,] { { 9.0 } }, "[Book]Sheet1!$C$3", false);
-            Assert.Equal(new object[] { 9.0, null, null }, new[] { "C3", "D3", "D4" }.Select(a => app.Range[a].Value).ToArray());
-            Assert.Equal("Destination range overlaps source UDF cell",
-                model.CheckAndAddTable(TableTypeEnum.DumpTo, app.Range["A1:B2"], udf, new object[,] { { 1.0 } }, "[Book]Sheet1!$A$1", false));
         }
 
         // ImageProperties: size from the bitmap, camera tags from the EXIF block of a JPEG.

@@ -199,60 +199,6 @@ namespace SeoTools.GoogleAdwords
 			return stateMachine.builder.Task;
 		}
 
-		public Task<ResultCell[,]> AwqlQueryAsync(string clientCustomerId, string query, bool isCompress, PageCursor pageCursor, CancellationToken cancellationToken)
-		{
-			AwqlQueryStateMachine stateMachine = default(AwqlQueryStateMachine);
-			stateMachine.builder = AsyncTaskMethodBuilder<ResultCell[,]>.Create();
-			stateMachine.manager = this;
-			stateMachine.refreshToken = clientCustomerId;
-			stateMachine.query = query;
-			stateMachine.flag = isCompress;
-			stateMachine.pageCursor = pageCursor;
-			stateMachine.cancellationToken = cancellationToken;
-			stateMachine.state = -1;
-			stateMachine.builder.Start(ref stateMachine);
-			return stateMachine.builder.Task;
-		}
-
-		public Task<ResultCell[,]> GetKeywordsAsync(string clientCustomerId, string clientId, string clientSecret, string adGroupIds, DateTime dateFrom, DateTime dateTo, bool countOnly, int count, PageCursor pageCursor, CancellationToken cancellationToken)
-		{
-			KeywordsFetchStateMachine stateMachine = default(KeywordsFetchStateMachine);
-			stateMachine.Builder = AsyncTaskMethodBuilder<ResultCell[,]>.Create();
-			stateMachine.Owner = this;
-			stateMachine.KeywordFilter = clientCustomerId;
-			stateMachine.LanguageCode = clientId;
-			stateMachine.LocationCode = clientSecret;
-			stateMachine.SearchUrl = adGroupIds;
-			stateMachine.StartDate = dateFrom;
-			stateMachine.EndDate = dateTo;
-			stateMachine.IncludeZeroImpressions = countOnly;
-			stateMachine.PageSize = count;
-			stateMachine.Cursor = pageCursor;
-			stateMachine.CancellationToken = cancellationToken;
-			stateMachine.State = -1;
-			stateMachine.Builder.Start(ref stateMachine);
-			return stateMachine.Builder.Task;
-		}
-
-		public Task<ResultCell[,]> GetCampaignsAsync(string clientCustomerId, string campaignIds, string fields, DateTime dateFrom, DateTime dateTo, bool @continue, int count, PageCursor pageCursor, CancellationToken cancellationToken)
-		{
-			CampaignsFetchStateMachine stateMachine = default(CampaignsFetchStateMachine);
-			stateMachine.Builder = AsyncTaskMethodBuilder<ResultCell[,]>.Create();
-			stateMachine.Owner = this;
-			stateMachine.NameFilter = clientCustomerId;
-			stateMachine.StatusFilter = campaignIds;
-			stateMachine.LanguageCode = fields;
-			stateMachine.StartDate = dateFrom;
-			stateMachine.EndDate = dateTo;
-			stateMachine.IncludeZeroImpressions = @continue;
-			stateMachine.PageSize = count;
-			stateMachine.Cursor = pageCursor;
-			stateMachine.CancellationToken = cancellationToken;
-			stateMachine.State = -1;
-			stateMachine.Builder.Start(ref stateMachine);
-			return stateMachine.Builder.Task;
-		}
-
 		private partial struct AuthorizeUserStateMachine
 		{
 			/// <summary>Runs the browser sign-in of the settings' OAuth client and keeps its credential in the owner.</summary>

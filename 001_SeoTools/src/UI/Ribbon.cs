@@ -47,13 +47,18 @@ namespace SeoTools.UI
 {
     [GuidAttribute("12034205-39BE-4DF4-82F9-8A91878127EB"), ComVisible(true)]
     [ProgId("seotools.addin.REPLACE_ME_DURING_BUILD_COM_PROG_ID")]
-    public partial class Ribbon : ExcelRibbon
+    public class Ribbon : ExcelRibbon
     {
         /// <summary>
         /// Set by GetCustomUI before any dynamic menu is requested, so every generated element uses
         /// the same namespace as the loaded ribbon XML.
         /// </summary>
         private XNamespace _ns;
+        /// <summary>
+        /// Shared by all instances and read by GetManageImage: "loading" overlays a loading icon,
+        /// "0" shows the plain icon, and any other value is drawn as a number badge.
+        /// </summary>
+        private static string _updatedCountImgSuffix = "loading";
         /// <summary>
         /// Counter behind the "element" ids of generated menus, separators and buttons; it is never
         /// reset, so ids stay unique across repeated dynamic-menu builds in one session.
@@ -73,6 +78,20 @@ namespace SeoTools.UI
         public static async Task InvalidateOnMainThread()
         {
             await SeoToolsUtils.WaitableRunOnMainThread(() => _ribbon.Invalidate()).WaitAsync().ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The new value and the invalidation go in one main-thread action, so GetManageImage,
+        /// which Excel calls again after invalidation, already sees the new suffix; only
+        /// ConnectorsManagerButton is invalidated, so only its image is re-queried.
+        /// </summary>
+        public static async Task UpdateCountImgSuffixOnMainThread(string newValue)
+        {
+            await SeoToolsUtils.WaitableRunOnMainThread(() =>
+            {
+                _updatedCountImgSuffix = newValue;
+                _ribbon.InvalidateControl("ConnectorsManagerButton");
+            }).WaitAsync().ConfigureAwait(false);
         }
 
         #region Lifecycle
@@ -178,6 +197,12 @@ namespace SeoTools.UI
             }
             return null;
         }
+
+        /// <summary>
+        /// Keyed by Excel window handle so each window keeps its own backstage state; a window with
+        /// no entry has not yet shown backstage.
+        /// </summary>
+        internal static readonly ConcurrentDictionary<IntPtr, bool> IsShowingBackStage = new ConcurrentDictionary<IntPtr, bool>();
 
         /// <summary>
         /// Only called on Excel 2010 and later, because only then does GetCustomUI add the
@@ -905,6 +930,11 @@ namespace SeoTools.UI
             controller.Show();
         }
         #endregion
+
+        /// <summary>
+        /// Static so the static invalidation helpers can reach it; OnLoad sets it.
+        /// </summary>
+        private static IRibbonUI _ribbon { get; set; }
 
         /// <summary>
         /// Assigning Interactive to itself changes nothing while Excel is ready, but the COM call

@@ -37,12 +37,12 @@ namespace SeoTools.Spider.Columns
         /// </summary>
         bool NeedsFetchToCalculate();
 
+        string Name { get; }
+
         /// <summary>
         /// Preps the column for processing. Await this method before calculating
         /// or output to the spreadsheet, or misery ensues.
         /// </summary>
-        string Name { get; }
-
         Task<bool> Prepare();
         
         /// <summary>
