@@ -273,6 +273,10 @@ namespace SeoTools.Tests
 
         [Theory]
         [InlineData("http://www.example.com/a/b.html?q=1", "domain", null, null, "example.com")]
+        [InlineData("https://www.shop.co.uk/a", "domain", null, null, "shop.co.uk")]
+        [InlineData("https://www.shop.co.uk/a", "registrar", null, null, "co.uk")]
+        [InlineData("https://www.shop.com/a", "domain", null, null, "shop.com")]
+        [InlineData("https://www.shop.com/a", "registrar", null, null, "com")]
         [InlineData("example.com/a?q=1", "query", "q", null, "1")]
         [InlineData("example.com/a?q=1", "query", "q", "2", "http://example.com/a?q=2")]
         public void UrlPropertyReadsAPartOfTheUrl(string url, string property, string param, string value, string expected) =>
@@ -358,6 +362,7 @@ namespace SeoTools.Tests
         public void RazorRendersTheCells()
         {
             Assert.Equal("x and 2", SeoToolsFunctions.Razor("@Model.Dictionary[\"$\"][0] and @Model.Dictionary[\"$\"][1]", new object[] { "x", 2.0 }));
+            Assert.Equal("<a href=\"u\">x</a>", SeoToolsFunctions.Razor("<a href=\"@Model.Dictionary[\"$\"][0]\">x</a>", new object[] { "u" }));
             Assert.Equal(ExcelError.ExcelErrorValue, SeoToolsFunctions.Razor("@Model.Name(", new object[] { "x" }));
         }
 

@@ -121,8 +121,8 @@ namespace SeoTools.Tests
         [InlineData("a", "all", 0, "301 Moved Permanently {b}")]
         [InlineData("a", "all", 1, "301 Moved Permanently {b}")]
         [InlineData("b", "code", 0, "302")]
-        [InlineData("b", "location", 0, "/c")]
-        [InlineData("c", "all", 0, "200 OK ")]
+        [InlineData("b", "location", 0, "/end")]
+        [InlineData("end", "all", 0, "200 OK ")]
         [InlineData("gone", "all", 0, "404 Not Found")]
         public async Task TheHttpStatusOfEachHopOfARedirectChain(string path, string part, int interval, string expected)
         {
@@ -143,7 +143,7 @@ namespace SeoTools.Tests
             {
                 var visited = await HttpStatusLoader.GetHttpStatusFinalLocation(server.Url("a"), new HttpSettings(), CancellationToken.None);
 
-                Assert.Equal(new[] { server.Url("a"), server.Url("b"), server.Url("c") }, visited);
+                Assert.Equal(new[] { server.Url("a"), server.Url("b"), server.Url("end") }, visited);
             }
         }
 
@@ -151,8 +151,8 @@ namespace SeoTools.Tests
         {
             var server = new LocalServer();
             return server.Page("a", "", status: 301, location: server.Url("b"))
-                .Page("b", "", status: 302, location: "/c")
-                .Page("c", "<html><body>end</body></html>");
+                .Page("b", "", status: 302, location: "/end")   // root-relative; Mono reads "/end" alone as the file URI file:///end (a one-letter path it does not)
+                .Page("end", "<html><body>end</body></html>");
         }
 
         [Fact]

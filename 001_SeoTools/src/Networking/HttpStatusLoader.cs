@@ -191,7 +191,7 @@ namespace SeoTools.Networking
         static Uri GetRedirectUri(string location, Uri requestUri)
         {
             //handle absolute and relative redirects
-            if (!Uri.TryCreate(location, UriKind.Absolute, out var redirectUri) && !Uri.TryCreate(requestUri, location, out redirectUri))
+            if (!Uri.TryCreate(requestUri, location, out var redirectUri))
                 throw new ArgumentException("Location is not a valid absolute or relative URI", "location");
             return redirectUri;
         }

@@ -84,6 +84,19 @@ namespace SeoTools.Razor
 
         public void Write(object value) => _output.Append(value);
 
+        /// <summary>
+        /// An attribute holding code: its prefix (` href="`), each value with its own prefix, then
+        /// the suffix. A value is a tuple of its prefix and its text or object, as the generated
+        /// code builds it.
+        /// </summary>
+        public void WriteAttribute(string name, Tuple<string, int> prefix, Tuple<string, int> suffix, params object[] values)
+        {
+            _output.Append(prefix.Item1);
+            foreach (dynamic value in values)
+                _output.Append((object)value.Item1.Item1).Append((object)value.Item2.Item1);
+            _output.Append(suffix.Item1);
+        }
+
         public override string ToString() => _output.ToString();
     }
 }

@@ -37,7 +37,7 @@ namespace SeoTools.Utils
 
             string sld = el[el.Length - 2] + "." + el[el.Length - 1];
 
-            if (SLDS.Contains(sld)) return el[el.Length - 3] + "." + sld;
+            if (SLDS.Contains(sld) || el[el.Length - 1].Length == 2 && SLDS.Contains(el[el.Length - 2])) return el[el.Length - 3] + "." + sld;
 
             return sld;
         }
@@ -53,7 +53,8 @@ namespace SeoTools.Utils
 
         /// <summary>
         /// For a two-label host this returns the last label ("example.com" gives "com"). For longer
-        /// hosts it returns the last label, or the last two when that pair is listed in SLDS.
+        /// hosts it returns the last label, or the last two when that pair is listed in SLDS or the
+        /// top-level domain has two letters and the label before it is listed.
         /// </summary>
         public static string GetRegistrarDomain(this Uri uri)
         {
@@ -68,7 +69,7 @@ namespace SeoTools.Utils
 
             string sld = el[el.Length - 2] + "." + el[el.Length - 1];
 
-            if (SLDS.Contains(sld)) return sld;
+            if (SLDS.Contains(sld) || el[el.Length - 1].Length == 2 && SLDS.Contains(el[el.Length - 2])) return sld;
 
             return el[el.Length - 1];
         }
