@@ -24,6 +24,13 @@ namespace SeoTools.Utils
             "za","zj", "xj", "ah", "fj", "qz", "lz", "lv","lt","jx","com","int","jb","cq","hx","id"
         });
         
+        /// <summary>
+        /// The last two labels (sld) are one public suffix when SLDS lists the pair ("nom.br"), or
+        /// lists the label before a two-letter top-level domain ("co" in "co.uk").
+        /// </summary>
+        private static bool IsListedSuffix(string[] el, string sld) =>
+            SLDS.Contains(sld) || el[el.Length - 1].Length == 2 && SLDS.Contains(el[el.Length - 2]);
+
         public static string GetDomain(this Uri uri)
         {
             string host = uri.Host.ToLower();
@@ -37,7 +44,7 @@ namespace SeoTools.Utils
 
             string sld = el[el.Length - 2] + "." + el[el.Length - 1];
 
-            if (SLDS.Contains(sld) || el[el.Length - 1].Length == 2 && SLDS.Contains(el[el.Length - 2])) return el[el.Length - 3] + "." + sld;
+            if (IsListedSuffix(el, sld)) return el[el.Length - 3] + "." + sld;
 
             return sld;
         }
@@ -53,8 +60,8 @@ namespace SeoTools.Utils
 
         /// <summary>
         /// For a two-label host this returns the last label ("example.com" gives "com"). For longer
-        /// hosts it returns the last label, or the last two when that pair is listed in SLDS or the
-        /// top-level domain has two letters and the label before it is listed.
+        /// hosts it returns the last label, or the last two when they are a listed suffix
+        /// (IsListedSuffix).
         /// </summary>
         public static string GetRegistrarDomain(this Uri uri)
         {
@@ -69,7 +76,7 @@ namespace SeoTools.Utils
 
             string sld = el[el.Length - 2] + "." + el[el.Length - 1];
 
-            if (SLDS.Contains(sld) || el[el.Length - 1].Length == 2 && SLDS.Contains(el[el.Length - 2])) return sld;
+            if (IsListedSuffix(el, sld)) return sld;
 
             return el[el.Length - 1];
         }
