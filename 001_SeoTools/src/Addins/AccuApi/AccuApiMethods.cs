@@ -57,54 +57,61 @@ namespace SeoTools.Addins.AccuApi
 
             var httpHandler = new HttpClientHandler { UseProxy = true, Proxy = proxy };
 
-            var client = new HttpClient(httpHandler);
-            client.DefaultRequestHeaders.Add("x-api-key", "YOUR_API_KEY");
-
-            var content = new StringContent(payload);
-            content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-
-            var postResponse = await client.PostAsync(keywordsUri, content, ct);
-            // Checked before EnsureSuccessStatusCode so 401, 403 and 429 produce their own
-            // messages instead of a generic HttpRequestException.
-            HandleErrors(postResponse);
-            postResponse.EnsureSuccessStatusCode();
-            var jOb = JObject.Parse(await postResponse.Content.ReadAsStringAsync());
-
-            // The job id is needed to ask for the results; a missing "search_id" fails here.
-            var searchId = jOb["search_id"].Value<string>();
-            var resultsUri = new Uri(string.Concat(_accuApiEndpoint, "/search/results?api_key=", authToken, "&search_id=", searchId));
-
-            timeout = Math.Min(Math.Max(1000, timeout), 60000);
-            await Task.Delay(7500, ct);
-
-            // Polls allowed after the initial wait. For example, 30000 gives 29 polls: up to 7.5 s
-            // plus 29 × 2.5 s of delay, plus request time. 1000 gives 0 polls, so it goes straight
-            // to the TimeoutException.
-            var retries = timeout / 1000 - 1;
-
-            for (var i = 0; i < retries; i++)
+            using (var client = new HttpClient(httpHandler))
             {
-                var response = await client.GetAsync(resultsUri, ct);
-                HandleErrors(response);
+                client.DefaultRequestHeaders.Add("x-api-key", "YOUR_API_KEY");
 
-                // A 404 here means the results are not ready yet, so it waits and polls again.
-                if (response.StatusCode == HttpStatusCode.NotFound)
+                var content = new StringContent(payload);
+                content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+
+                JObject jOb;
+                using (var postResponse = await client.PostAsync(keywordsUri, content, ct))
                 {
-                    await Task.Delay(2500, ct);
-                    continue;
+                    // Checked before EnsureSuccessStatusCode so 401, 403 and 429 produce their own
+                    // messages instead of a generic HttpRequestException.
+                    HandleErrors(postResponse);
+                    postResponse.EnsureSuccessStatusCode();
+                    jOb = JObject.Parse(await postResponse.Content.ReadAsStringAsync());
                 }
 
-                response.EnsureSuccessStatusCode();
+                // The job id is needed to ask for the results; a missing "search_id" fails here.
+                var searchId = jOb["search_id"].Value<string>();
+                var resultsUri = new Uri(string.Concat(_accuApiEndpoint, "/search/results?api_key=", authToken, "&search_id=", searchId));
 
-                var responseContent = await response.Content.ReadAsStringAsync();
+                timeout = Math.Min(Math.Max(1000, timeout), 60000);
+                await Task.Delay(7500, ct);
 
-                var toReturn = new AccuApiResult();
-                toReturn.Data = responseContent;
-                return toReturn;
+                // Polls allowed after the initial wait. For example, 30000 gives 29 polls: up to 7.5 s
+                // plus 29 × 2.5 s of delay, plus request time. 1000 gives 0 polls, so it goes straight
+                // to the TimeoutException.
+                var retries = timeout / 1000 - 1;
+
+                for (var i = 0; i < retries; i++)
+                {
+                    using (var response = await client.GetAsync(resultsUri, ct))
+                    {
+                        HandleErrors(response);
+
+                        // A 404 here means the results are not ready yet, so it waits and polls again.
+                        if (response.StatusCode == HttpStatusCode.NotFound)
+                        {
+                            await Task.Delay(2500, ct);
+                            continue;
+                        }
+
+                        response.EnsureSuccessStatusCode();
+
+                        var responseContent = await response.Content.ReadAsStringAsync();
+
+                        var toReturn = new AccuApiResult();
+                        toReturn.Data = responseContent;
+                        return toReturn;
+                    }
+                }
+
+                // Reached only when every poll got a 404.
+                throw new TimeoutException();
             }
-
-            // Reached only when every poll got a 404.
-            throw new TimeoutException();
         }
 
         public static void HandleErrors(HttpResponseMessage response)
