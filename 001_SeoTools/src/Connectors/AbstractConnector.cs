@@ -311,7 +311,7 @@ namespace SeoTools.Connectors {
             for( var i = 0; i <= values.Result.GetUpperBound( 0 ); i++ ) {
                 var entry = new {
                                     Identifier = values.Result[ i, idPos ].Value.ToString(),
-                                    Title      = values.Result[ i, titlePost ].Value.ToString(),
+                                    Title      = titlePost < 0 ? values.Result[ i, idPos ].Value.ToString() : values.Result[ i, titlePost ].Value.ToString(),
                                     Group      = groupPos < 0 ? string.Empty : values.Result[ i, groupPos ].Value.ToString(),
                                     Help       = descriptionPos < 0 ? string.Empty : values.Result[ i, descriptionPos ].Value.ToString(),
                                 };
@@ -786,7 +786,7 @@ namespace SeoTools.Connectors {
                     // Only row 0 is read. Each value is stored under its header identifier, or
                     // under the connector identifier when the header has none, and copied to the
                     // cursor cache for later pages.
-                    for( int i = 0; i < values.GetLength( 0 ) || i < headers.Length; i++ ) {
+                    for( int i = 0; i < values.GetLength( 1 ) && i < headers.Length; i++ ) {
                         ret[ headers[ i ].Identifier ?? connector.Identifier ] = values[ 0, i ].Value;
                         if( cursor != null ) {
                             cursor.Cache[ headers[i].Identifier ?? connector.Identifier] = values[0, i].Value;
