@@ -110,8 +110,10 @@ namespace SeoTools.Connectors.Authenticators
                 // The logout address is a format string whose {0} receives the URL-encoded token.
                 // If this request throws, the token and stored copy are kept.
                 var logoutUrl = string.Format(_logoutUrl, WebUtility.UrlEncode(_accessToken));
-                var webClient = new WebClientWithProxy();
-                webClient.DownloadString(logoutUrl);
+                using (var webClient = new WebClientWithProxy())
+                {
+                    webClient.DownloadString(logoutUrl);
+                }
             }
             _accessToken = null;
             ClearStoredAccessToken();
