@@ -73,8 +73,10 @@ namespace SeoTools.Connectors.Authenticators {
         var token = new CancellationTokenSource();
         var dialog = new UIOAuthController(_Suite.Title, token);
 
-        // The current default proxy is remembered so that Logout can restore it.
-        _originalDefaultWebRequestProxy = WebRequest.DefaultWebProxy;
+        // The default proxy in place before the first Login is remembered so that Logout can restore it.
+        if (_originalDefaultWebRequestProxy == null) {
+          _originalDefaultWebRequestProxy = WebRequest.DefaultWebProxy;
+        }
         UIProxyModel proxy = SeoToolsSettings.Instance.StoreProxy;
         WebProxy webProxy;
         // With a configured proxy, its server and credentials are used. With NoProxy, an empty
@@ -91,6 +93,7 @@ namespace SeoTools.Connectors.Authenticators {
         // This changes the proxy for every WebRequest in the process that relies on the default,
         // not only for this sign-in.
         WebRequest.DefaultWebProxy = webProxy;
+        Exception brokerError = null;
         // The user id given to the broker is a fixed string; XmlDataStore ignores keys in any case
         // and keeps a single value.
         GoogleWebAuthorizationBroker.AuthorizeAsync(
@@ -100,9 +103,14 @@ namespace SeoTools.Connectors.Authenticators {
           token.Token,
           this._DataStore
         ).ContinueWith(task => {
-          // If the broker failed, task.Result rethrows here, so this continuation does not close
-          // the dialog and _Credential stays null.
-          _Credential = task.Result;
+          // If the broker failed, the error is kept for reporting after the dialog closes and
+          // _Credential stays null.
+          try {
+            _Credential = task.Result;
+          }
+          catch (AggregateException e) {
+            brokerError = e.InnerException ?? e;
+          }
           // Closing is queued on the dispatcher of the thread that owns the window.
           dialog.GetWindow().Dispatcher.BeginInvoke((Delegate) new Action(dialog.Close));
         }, token.Token);
@@ -110,6 +118,9 @@ namespace SeoTools.Connectors.Authenticators {
         // the user closed it.
         dialog.ShowDialog();
         token.Cancel();
+        if (brokerError != null) {
+          throw brokerError;
+        }
 
         // A null credential here means the user closed the dialog before the broker finished, or
         // the broker failed.
@@ -149,6 +160,7 @@ namespace SeoTools.Connectors.Authenticators {
       // Restored only if a Login captured a proxy; otherwise the current default is left as it is.
       if (_originalDefaultWebRequestProxy != null) {
         WebRequest.DefaultWebProxy = _originalDefaultWebRequestProxy;
+        _originalDefaultWebRequestProxy = null;
       }
     }
 
