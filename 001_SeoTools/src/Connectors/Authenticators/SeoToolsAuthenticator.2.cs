@@ -508,9 +508,15 @@ namespace SeoTools.Connectors.Authenticators {
                                 ? string.Concat(Environment.NewLine, "Could not start the sign-in for ",
                                     Authenticator._suite.Title)
                                 : ""));
+                        ResetHandlers();
                     }
                 } catch (TimeoutException) {
                     Authenticator._controller.UpdateMessage("The connection timed out. Please try again.");
+                    ResetHandlers();
+                } catch (Exception e) {
+                    SeoToolsUtils.LogMessageToFile("Connecting for sign-in failed.", null, e, null, true);
+                    Authenticator._controller.UpdateMessage("The connection failed. Please try again.");
+                    ResetHandlers();
                 }
             }
 
