@@ -313,8 +313,13 @@ namespace SeoTools.Connectors.Authenticators
                 }
                 catch (TimeoutException)
                 {
-                    // Only timeouts are caught here; other exceptions stay in the unawaited task.
+                    // Timeouts get their own message; other exceptions are logged and reported below.
                     _wndController.UpdateMessage("Timeout connecting to SeoTools OAuth Server, please retry.");
+                }
+                catch (Exception e)
+                {
+                    SeoToolsUtils.Error("ConnectAndAuthenticate", null, e, null, true);
+                    _wndController.UpdateMessage("Failed connecting to SeoTools OAuth Server, please retry.");
                 }
             }
 
@@ -387,6 +392,9 @@ namespace SeoTools.Connectors.Authenticators
             RevokeToken();
 
             _token = null;
+            _refreshToken = null;
+            _userId = null;
+            _expiresAtUtc = null;
             _oAuthOneToken = null;
             _oAuthOneTokenSecret = null;
             _oAuthOneConsumerKey = null;
@@ -397,7 +405,7 @@ namespace SeoTools.Connectors.Authenticators
 
         /// <summary>
         /// Posts the access token and user id as JSON to the relay's revoke endpoint for this
-        /// authenticator type; failures are logged and rethrown as CancelledException.
+        /// authenticator type; failures are logged and not rethrown, since nothing awaits this call.
         /// </summary>
         private async void RevokeToken()
         {
@@ -414,7 +422,6 @@ namespace SeoTools.Connectors.Authenticators
             catch (Exception e)
             {
                 SeoToolsUtils.Error("RevokeToken", null, e, null, true);
-                throw new CancelledException();
             }
         }
 
