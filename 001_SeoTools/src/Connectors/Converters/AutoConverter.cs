@@ -3,6 +3,7 @@
  * then a decimal, then a date, and otherwise keeps the string. A "micro" source format divides
  * numbers by one million, and SkipDates keeps date-like text as text.
  */
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using SeoTools.UI.TaskPaneWizard;
@@ -48,9 +49,9 @@ namespace SeoTools.Connectors.Converters
 
             if (StringUtils.IsDouble(input))
             {
-                // A single comma is read as the decimal point, so "3,5" gives 3.5. Any other text
-                // is parsed as written in the current culture.
-                var ret = input.Count((x) => x == ',') == 1 ? double.Parse(input.Replace(",", ".")) : double.Parse(input);
+                // A single comma with no dot is read as the decimal point, so "3,5" gives 3.5. Any
+                // other text, such as "1,234.5", is parsed as written in the current culture.
+                var ret = input.Count((x) => x == ',') == 1 && !input.Contains(".") ? double.Parse(input.Replace(",", "."), CultureInfo.InvariantCulture) : double.Parse(input);
 
                 if (SourceFormat != null && SourceFormat.ToLower().Equals("micro"))
                     ret /= 1000000;
