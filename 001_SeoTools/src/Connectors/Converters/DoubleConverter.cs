@@ -46,7 +46,7 @@ namespace SeoTools.Connectors.Converters
                 else
                 {
                     // A lone comma is read as the decimal point, so "3,5" gives 3.5.
-                    value = double.Parse(input.Replace(",", "."));
+                    value = double.Parse(input.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (SourceFormat != null && SourceFormat.ToLower().Equals("micro"))
                 {
