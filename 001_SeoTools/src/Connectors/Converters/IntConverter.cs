@@ -34,11 +34,10 @@ namespace SeoTools.Connectors.Converters
 
         private long _Convert(string input)
         {
-            // Commas, dots, spaces and the HTML non-breaking space entities are all dropped, so
+            // Commas, spaces and the HTML non-breaking space entities are all dropped, so
             // "1,234" becomes 1234.
             input = input
                 .Replace(",", "")
-                .Replace(".", "")
                 .Replace("&#160;", "")
                 .Replace(" ", "")
                 .Replace("&nbsp;", "");
@@ -47,11 +46,12 @@ namespace SeoTools.Connectors.Converters
             if (input.EndsWith("K", System.StringComparison.InvariantCultureIgnoreCase))
             {
                 input = input.Substring(0, input.Length - 1);
-                // The multiplier is applied only when every remaining character is a digit; for
+                // The multiplier is applied only when the remainder parses as a number; for
                 // example "13k" gives 13 * 1000 = 13000.
-                if (input.All(char.IsDigit))
+                decimal value;
+                if (decimal.TryParse(input, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out value))
                 {
-                    return long.Parse(input) * 1000;
+                    return (long)(value * 1000);
                 }
 
             }
@@ -60,9 +60,10 @@ namespace SeoTools.Connectors.Converters
             if (input.EndsWith("M", System.StringComparison.InvariantCultureIgnoreCase))
             {
                 input = input.Substring(0, input.Length - 1);
-                if (input.All(char.IsDigit))
+                decimal value;
+                if (decimal.TryParse(input, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out value))
                 {
-                    return long.Parse(input) * 1000000;
+                    return (long)(value * 1000000);
                 }
 
             }
