@@ -186,7 +186,7 @@ namespace SeoTools.Connectors.Paging
                     // The parameter value must be a string. The cast throws otherwise. Pieces are
                     // trimmed and blank ones dropped, so with separator "," the value "a, ,b"
                     // gives ["a","b"].
-                    cursor.BatchValues = ((string)model.Dictionary[BatchParameter]).Split(new string[] { ".", BatchSeparator }, StringSplitOptions.RemoveEmptyEntries).Select(v => v.Trim()).Where(v => !string.IsNullOrEmpty(v)).ToArray();
+                    cursor.BatchValues = ((string)model.Dictionary[BatchParameter]).Split(new string[] { "\n", BatchSeparator }, StringSplitOptions.RemoveEmptyEntries).Select(v => v.Trim()).Where(v => !string.IsNullOrEmpty(v)).ToArray();
                     cursor.Cache["batch_values"] = cursor.BatchValues;
                 }
                 else
