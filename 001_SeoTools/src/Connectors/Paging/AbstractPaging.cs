@@ -96,6 +96,7 @@ namespace SeoTools.Connectors.Paging
                         // An empty list becomes one empty value so that position 0 can still be
                         // indexed.
                         cursor.BatchValues = new[] { "" };
+                        cursor.Cache["batchValues"] = cursor.BatchValues;
                     }
                 }
                 else
