@@ -73,7 +73,7 @@ namespace SeoTools.Connectors.Paging
                     throw new Exception("Prepare Page not set for worksheet on '" + BatchParameter + "'. Unable to know current batch environment.");
                 }
 
-                this.batches = ((string)model.Dictionary[BatchParameter]).Split(new string[] { ".", this.BatchSeparator }, StringSplitOptions.RemoveEmptyEntries)
+                this.batches = ((string)model.Dictionary[BatchParameter]).Split(new string[] { "\r\n", "\n", "\r", this.BatchSeparator }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(v => v.Trim()).Where(v => !string.IsNullOrEmpty(v)).ToArray();
 
                 cursor.Cache["batch_values"] = this.batches;
