@@ -105,6 +105,11 @@ namespace SeoTools.Connectors.Parsers
 			if (_skipRowsAtStart > 0)
 			{
 				rows = rows.Skip(_skipRowsAtStart).ToList();
+
+				if (rows.Count == 0)
+				{
+					throw new Exception("Empty document.");
+				}
 			}
 
 			if (headers == null)
@@ -125,7 +130,7 @@ namespace SeoTools.Connectors.Parsers
 			{
 				for (var col = 0; col < rows[0].Length; col++)
 				{
-					result[row, col] = AbstractParser.Convert(DefaultConverter.Value, rows[row][col], "", "");
+					result[row, col] = AbstractParser.Convert(DefaultConverter.Value, rows[row + 1][col], "", "");
 				}
 			}
 
