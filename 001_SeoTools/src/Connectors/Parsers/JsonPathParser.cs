@@ -157,11 +157,10 @@ namespace SeoTools.Connectors.Parsers
 			IEnumerable<JToken> tokens = xNode.SelectTokens(expr.Expr);
 			string value = null;
 
-			// With several matches, ReturnLength yields the count (three matches give "3") and
-			// ReturnCsvFormat joins the token texts with commas; otherwise the expression is
-			// rejected. A single match under ReturnLength falls through to the else branch and
-			// yields the token text, not "1".
-			if(tokens.Count() > 1)
+			// ReturnLength always yields the count (three matches give "3", one gives "1"). With
+			// several matches, ReturnCsvFormat joins the token texts with commas; otherwise the
+			// expression is rejected.
+			if(tokens.Count() > 1 || expr.ReturnLength)
 			{
 				if(expr.ReturnLength)
 				{
@@ -221,7 +220,7 @@ namespace SeoTools.Connectors.Parsers
 			IEnumerable<JToken> tokens = xNode.SelectTokens(expr.Expr);
 			string value = null;
 
-			if (tokens.Count() > 1)
+			if (tokens.Count() > 1 || expr.ReturnLength)
 			{
 				if (expr.ReturnLength)
 				{
