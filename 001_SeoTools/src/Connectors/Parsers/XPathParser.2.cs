@@ -54,10 +54,10 @@ namespace SeoTools.Connectors.Parsers
 
         private bool IsHtmlDocument(string body)
         {
-            // Only a literal lowercase "<html>" after leading whitespace counts. A doctype or an
-            // html tag with attributes falls through to the JSON check.
+            // A doctype or an html tag, in any case and after leading whitespace, counts as HTML.
             if (!string.IsNullOrEmpty(body)
-                && body.TrimStart().StartsWith("<html>")
+                && (body.TrimStart().StartsWith("<html", StringComparison.OrdinalIgnoreCase)
+                    || body.TrimStart().StartsWith("<!doctype", StringComparison.OrdinalIgnoreCase))
             )
             {
                 return true;
@@ -71,7 +71,8 @@ namespace SeoTools.Connectors.Parsers
             foreach (Match item in regex.Matches(expr))
             {
                 var next = item.Value.Replace("#", "");
-                next = next.Remove(next.IndexOf("<"), 1);
+                var index = next.IndexOf("<");
+                if (index >= 0) next = next.Remove(index, 1);
                 expr = expr.Replace(item.Value, next);
             }
 
