@@ -39,9 +39,9 @@ namespace SeoTools.Connectors.Parsers
         public string Attribute { get; set; }
 
         /// <summary>
-        /// Matches "_x", then one or more decimal digits, then "_".
+        /// Matches "_x", then four hexadecimal digits, then "_".
         /// </summary>
-        private static readonly Regex JsonToXmlConvertedSyntax = new Regex("_x\\d+_", RegexOptions.Compiled);
+        private static readonly Regex JsonToXmlConvertedSyntax = new Regex("_x[0-9A-Fa-f]{4}_", RegexOptions.Compiled);
 
         public XPathParser(XElement xElement, AbstractConnector connector) : base(connector)
         {
@@ -117,7 +117,7 @@ namespace SeoTools.Connectors.Parsers
             
             // Every property whose name contains a colon is renamed, so "og:title" becomes
             // "og_title". A colon would otherwise be read as an XML namespace prefix.
-            foreach (JProperty jProperty in AllTokens(jObj).Where(t => t.Type == JTokenType.Property && ((JProperty)t).Name.Contains(":")))
+            foreach (JProperty jProperty in AllTokens(jObj).Where(t => t.Type == JTokenType.Property && ((JProperty)t).Name.Contains(":")).Reverse())
             {
                 //JToken.Replace replaces existing value with value passed in
                 var newJProperty = new JProperty(jProperty.Name.Replace(':', '_'), jProperty.Value);
