@@ -501,7 +501,7 @@ namespace SeoTools.Connectors
             }
 
             // Reordering runs after the title row is added, so titles move with their columns.
-            if (selectedHeaders != null && selectedHeadersOrdered != null && !selectedHeaders.SequenceEqual(selectedHeadersOrdered))
+            if (result != null && selectedHeaders != null && selectedHeadersOrdered != null && !selectedHeaders.SequenceEqual(selectedHeadersOrdered))
             {
                 result = AdjustFieldOrder(result, selectedHeaders, selectedHeadersOrdered);
             }
