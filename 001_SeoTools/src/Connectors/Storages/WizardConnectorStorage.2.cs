@@ -153,7 +153,7 @@ namespace SeoTools.Connectors.Storages
 			}
 
 			// append the blob
-			var headerString = string.Format("blob {0}", size);
+			var headerString = string.Format("blob {0}\0", size);
 			var bitsToHash = Encoding.ASCII.GetBytes(headerString);
 			var headerLength = bitsToHash.Length;
 			Array.Resize(ref bitsToHash, headerLength + size);
