@@ -62,12 +62,16 @@ namespace SeoTools.Connectors.Storages
         public Suite Update(string suiteId, byte[] suiteData)
         {
             var suitePath = GetSuitePath(suiteId);
-            // The bytes are written first and then read back, so the returned suite and its hash
-            // match exactly what is stored on disk.
-            File.WriteAllBytes(suitePath, suiteData);
+            // The suite is built from the bytes before they are written, and the hash is read back
+            // from disk, so the returned suite and its hash match exactly what is stored on disk.
+            string suiteText;
+            using (var reader = new StreamReader(new MemoryStream(suiteData)))
+            {
+                suiteText = reader.ReadToEnd();
+            }
 
-            var suiteText = File.ReadAllText(suitePath);
             var suite = Suite.Build(XElement.Parse(suiteText), false);
+            File.WriteAllBytes(suitePath, suiteData);
             suite.GitFileHash = this.CalculateGitFileHash(suitePath);
             suite.IsFromDirectory = true;
 
