@@ -130,13 +130,13 @@ namespace SeoTools.Connectors
                 foreach (var o in overwrites)
                 {
                     var identifier = o.AttributeValueOrDefault<string>("identifier") ??
-                                     o.AttributeValueOrThrow<string>("identifier", false);
+                                     o.AttributeValueOrThrow<string>("title", false);
 
                     var connectorXml = xmlDefinition
                         .Descendants("overwrite")
                         .Where(
                             a => (a.AttributeValueOrDefault<string>("identifier") ??
-                                  o.AttributeValueOrThrow<string>("title", false))
+                                  a.AttributeValueOrThrow<string>("title", false))
                                  .Equals(identifier)
                         )
                         .ToList();
