@@ -3,8 +3,8 @@
  * attributes, inlines shared Resource blocks and creates the connectors. Init runs once, on
  * demand, and reads help, author, settings, authenticator and logo, then initializes every
  * connector. Settings are parameters whose values are loaded from and saved to a per-suite Setting
- * element in the global wizard settings. Authenticate and ShowSettings both lock on the Suite
- * instance, so only one login or settings dialog runs at a time and other callers wait for its
+ * element in the global wizard settings. Authenticate and ShowSettings each hold their own lock,
+ * so only one login and one settings dialog run at a time and other callers wait for its
  * outcome.
  */
 using System;
@@ -54,6 +54,8 @@ namespace SeoTools.Connectors
 		public bool IsFromDirectory { get; set; } = false;
 
 		public string GitFileHash { get; set; }
+
+		private readonly System.Threading.SemaphoreSlim _loginLock = new System.Threading.SemaphoreSlim(1, 1);
 
 		public XElement XmlDefinition { get; set; }
 		public static string HasUpdates;
@@ -116,7 +118,7 @@ namespace SeoTools.Connectors
 					var id = xResource.AttributeValueOrDefault<string>("Id") ??
 					         xResource.AttributeValueOrThrow<string>("Identifier");
 					foreach (var rXResource in result.XmlDefinition.Descendants("Resource").Where(e =>
-						(e.AttributeValueOrDefault<string>("Id") ?? xResource.AttributeValueOrThrow<string>("Identifier")).Equals(id)).ToList())
+						(e.AttributeValueOrDefault<string>("Id") ?? e.AttributeValueOrThrow<string>("Identifier")).Equals(id)).ToList())
 					{
 						rXResource.ReplaceWith(xResource.Elements());
 					}
@@ -247,7 +249,7 @@ namespace SeoTools.Connectors
 			{
 				// Only one caller runs the login. A caller that finds the lock taken falls through
 				// to the lock below, waits for that login to finish and reports its outcome.
-				if (System.Threading.Monitor.TryEnter(this))
+				if (_loginLock.Wait(0))
 				{
 					try
 					{
@@ -259,12 +261,17 @@ namespace SeoTools.Connectors
 					}
 					finally
 					{
-						System.Threading.Monitor.Exit(this);
+						_loginLock.Release();
 					}
 				}
-				lock (this)
+				await _loginLock.WaitAsync();
+				try
 				{
 					return auth.IsAuthenticated();
+				}
+				finally
+				{
+					_loginLock.Release();
 				}
 			}
 
