@@ -57,6 +57,8 @@ namespace SeoTools.Connectors.Wizard.UI
             // Detached while the selection is restored, so the assignments below neither raise
             // FilterChanged nor overwrite Filter and Search from a half-restored model.
             Model.PropertyChanged -= OnModelPropertyChanged;
+            try
+            {
 
             // Captured before Load, which may replace Filter with Updates.
             var filter = Filter;
@@ -78,7 +80,11 @@ namespace SeoTools.Connectors.Wizard.UI
                 _ => Model.UpdatesFilter);
 
             Model.Search = search;
-            Model.PropertyChanged += OnModelPropertyChanged;
+            }
+            finally
+            {
+                Model.PropertyChanged += OnModelPropertyChanged;
+            }
         }
 
         private void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
