@@ -68,6 +68,8 @@ namespace SeoTools.Connectors.Wizard.UI
         public async Task Reload()
         {
             Model.PropertyChanged -= OnModelPropertyChanged;
+            try
+            {
             var curFilter = Filter;
             var curSearch = Search;
             await Load();
@@ -89,7 +91,11 @@ namespace SeoTools.Connectors.Wizard.UI
             // Search is restored last, still with the handler detached, so none of these
             // assignments re-enter OnFilterChanged.
             Model.Search = curSearch;
-            Model.PropertyChanged += OnModelPropertyChanged;
+            }
+            finally
+            {
+                Model.PropertyChanged += OnModelPropertyChanged;
+            }
         }
 
         private void OnModelPropertyChanged(object s, PropertyChangedEventArgs e)
