@@ -129,7 +129,7 @@ namespace SeoTools.Connectors.Wizard.UI
                 foreach (var v in Model.Versions)
                     v.IsInstalled = v == versions.VersionsByRevision[toInstall];
 
-                Model.SelectedVersion.IsInstalled = true;
+                versions.VersionsByRevision[toInstall].IsInstalled = true;
             }
             finally
             {
