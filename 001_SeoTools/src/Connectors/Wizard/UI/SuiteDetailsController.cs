@@ -128,7 +128,7 @@ namespace SeoTools.Connectors.Wizard.UI
                 {
                     version.IsInstalled = version == _revisionMap.Models[revision];
                 }
-                Model.SelectedVersion.IsInstalled = true;
+                _revisionMap.Models[revision].IsInstalled = true;
             } finally
             {
                 Finished?.Invoke(this, new EventArgs());
