@@ -41,6 +41,7 @@ namespace SeoTools.Connectors.Wizard.UI
 
     private BaseFilter _loadMoreSuiteFilters;
     private string _loadMoreSearch;
+    private int _loadMoreFetchedCount;
 
     private readonly object _suiteLock = new object();
     private CancellationTokenSource _tokenSuitesLoading;
@@ -89,6 +90,7 @@ namespace SeoTools.Connectors.Wizard.UI
       _loadMoreSearch = search;
 
       _loadMoreModelsSuites = new SuiteModelMap();
+      _loadMoreFetchedCount = 0;
       Model.IsReloading = true;
       Model.Suites.Clear();
 
@@ -101,12 +103,13 @@ namespace SeoTools.Connectors.Wizard.UI
       // looked up in the new map.
       string category = Model.SelectedSuite == null ? null : this._loadMoreModelsSuites.SuitesByModel[Model.SelectedSuite].Suite.Id;//stores the currently selected suite if there are any
 
-      // Reload fetches everything currently mapped as one request from offset 0, so the list keeps
-      // its length instead of dropping back to one page.
-      int size = _loadMoreModelsSuites.Forward.Count();
+      // Reload fetches everything fetched so far (at least one page) as one request from offset 0,
+      // so the list keeps its length instead of dropping back to one page.
+      int size = Math.Max(_loadMoreFetchedCount, PAGING_SIZE);
       Model.IsReloading = true;
       Model.Suites.Clear();
       _loadMoreModelsSuites = new SuiteModelMap();
+      _loadMoreFetchedCount = 0;
       await LoadSuites(0, size);
       // Selection is restored by suite id. If the suite is no longer returned, the selection
       // becomes null.
@@ -163,6 +166,7 @@ namespace SeoTools.Connectors.Wizard.UI
 
       if (suiteResults != null)
       {
+        _loadMoreFetchedCount += suiteResults.Items.Count();
         WizardConnectorStorage Storage = ConnectorManager.Instance.Value.WizardConnectors;
         int installedCount = 0;
 
@@ -205,7 +209,7 @@ namespace SeoTools.Connectors.Wizard.UI
       try
       {
         System.Threading.Monitor.Enter(lockObj1, ref lockTaken1);
-        if (this._tokenSuitesLoading != null)
+        if (this._tokenSuitesLoading != null && this._tokenSuitesLoading == tokenSource)
         {
           _tokenSuitesLoading.Dispose();
           _tokenSuitesLoading = null;
@@ -257,8 +261,8 @@ namespace SeoTools.Connectors.Wizard.UI
     private async void LoadMoreSuites_Execute(object parameter)
     {
       Model.LoadingMoreSuites = true;
-      // The next page starts after the suites already mapped.
-      await LoadSuites(_loadMoreModelsSuites.Forward.Count(), PAGING_SIZE);
+      // The next page starts after the suites already fetched.
+      await LoadSuites(_loadMoreFetchedCount, PAGING_SIZE);
     }
 
     private void Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
