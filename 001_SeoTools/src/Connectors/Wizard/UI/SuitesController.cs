@@ -1,7 +1,7 @@
  /*
   * Loads pages of connector suites that match the current filter or search into the wizard's list
   * and tracks which suite is selected. Load starts a fresh list for a new filter. The Load command
-  * appends the next page. Reload refetches as many suites as are mapped and keeps the selection by
+  * appends the next page. Reload refetches as many suites as were fetched and keeps the selection by
   * suite Id. Each fetch cancels the previous one through a shared cancellation source guarded by a
   * lock. A two-way map ties each list row to its suite, and an installed or not-installed toggle
   * narrows each page against suites found in local storage.
@@ -27,6 +27,7 @@ namespace SeoTools.Connectors.Wizard.UI
         public IWizardConnectorRepository _repository;
         private const int SuitesLimit = 1000;
         private SuiteMap _suitesMap;
+        private int _suitesFetched;
         private BaseFilter _filter;
         private string _search;
         private readonly object _locker = new object();
@@ -39,14 +40,14 @@ namespace SeoTools.Connectors.Wizard.UI
         public SuitesController(IWizardConnectorRepository repository)
         {
             _repository = repository ?? throw new ArgumentNullException(nameof(repository));
-            // The next page starts at the number of suites already mapped, so this command follows
+            // The next page starts at the number of suites already fetched, so this command follows
             // an earlier Load that created the map.
             Model = new UISuitesModel
             {
                 Load = new DelegateCommand(async _ =>
                 {
                     Model.LoadingMoreSuites = true;
-                    await Load(_suitesMap.Forward.Count(), SuitesLimit);
+                    await Load(_suitesFetched, SuitesLimit);
                 })
             };
             // Selecting a row resolves its suite through the reverse map. Changing the installed
@@ -79,6 +80,7 @@ namespace SeoTools.Connectors.Wizard.UI
             Model.Suites.Clear();
             // A new map each time, so the paging offset restarts at zero.
             _suitesMap = new SuiteMap();
+            _suitesFetched = 0;
             await Load(0, SuitesLimit);
         }
 
@@ -86,12 +88,13 @@ namespace SeoTools.Connectors.Wizard.UI
         {
             // The selection is remembered by suite Id because the reload rebuilds every row model.
             var curSuiteId = Model.SelectedSuite != null ? _suitesMap.Suites[Model.SelectedSuite].Suite.Id : null;
-            var suitesLoaded = _suitesMap.Forward.Count();
+            var suitesLoaded = _suitesFetched;
             Model.IsReloading = true;
             Model.Suites.Clear();
             _suitesMap = new SuiteMap();
+            _suitesFetched = 0;
             // Refetches everything in one request from offset 0. For example, with 1000 plus 350
-            // suites mapped, the limit is 1350.
+            // suites fetched, the limit is 1350.
             await Load(0, suitesLoaded);
             var curSuite = _suitesMap.Suites.FirstOrDefault(s => s.Suite.Id == curSuiteId);
             // If the remembered suite is not in the new results, the selection is cleared.
@@ -133,6 +136,7 @@ namespace SeoTools.Connectors.Wizard.UI
                 Model.HasMoreSuites = suites?.HasMore ?? false;
                 if (suites != null)
                 {
+                    _suitesFetched = offset + suites.Items.Count();
                     var suitesInStorage = ConnectorManager.Instance.Value.WizardConnectors;
                     var installed = 0;
                     foreach (var suite in suites.Items)
@@ -183,9 +187,12 @@ namespace SeoTools.Connectors.Wizard.UI
                 Model.IsReloading = false;
                 lock (_locker)
                 {
-                    _loadCancelSource.Dispose();
-                    _loadCancelSource = null;
+                    if (_loadCancelSource == loadCancelSource)
+                    {
+                        _loadCancelSource = null;
+                    }
                 }
+                loadCancelSource.Dispose();
             }
             Model.LoadingMoreSuites = false;
             // After a New or Updates view, the toggle is set to Not installed or Installed
