@@ -48,7 +48,7 @@ namespace SeoTools.Connectors.Wizard.UI
                         suiteDetailsController.ShowSuite(_suitesController.Suite);
                     }
                 };
-            // The busy state set here is cleared only after filters and suites finish reloading.
+            // The busy state set here is cleared after filters and suites finish reloading or the reload fails.
             suiteDetailsController.Changing += (s, e) => Model.IsLoading = true;
             suiteDetailsController.Finished += async (s, e) => await ReloadModelsAsync();
 
@@ -118,6 +118,7 @@ namespace SeoTools.Connectors.Wizard.UI
             }
             catch (Exception ex) when (WizardErrorHandler.Handle(ex))
             {
+                Model.IsLoading = false;
             }
         }
 
