@@ -102,6 +102,7 @@ namespace SeoTools.Connectors.Wizard.UI
             }
             catch (Exception e) when (WizardErrorHandler.Handle(e))
             {
+                Model.IsLoading = false;
             }
         }
 
