@@ -259,6 +259,7 @@ namespace SeoTools.Connectors.Wizard
                 catch (Exception ex)
                 {
                     SeoToolsUtils.dzy("wizard", "unknown suite", ex);
+                    latestVersions = null;
                 }
 
                 // A suite counts as updated only when storage has a version for it and the
