@@ -64,8 +64,8 @@ namespace SeoTools.Connectors.Wizard
             var proxy = SeoToolsSettings.Instance.StoreProxy;
             WebProxy webProxy;
             // Any mode other than System uses the configured server with the stored user name and
-            // password; System mode uses a proxy object with no address and the default
-            // credentials.
+            // password; System mode uses the system proxy for the API address, if any, and the
+            // default credentials.
             if (proxy.Mode != UIProxyModel.ProxyMode.System)
             {
                 webProxy = new WebProxy(proxy.Server)
@@ -79,6 +79,11 @@ namespace SeoTools.Connectors.Wizard
                 {
                     UseDefaultCredentials = true
                 };
+                var systemProxy = WebRequest.GetSystemWebProxy();
+                if (systemProxy != null && !systemProxy.IsBypassed(repoConfig.ApiUrl))
+                {
+                    webProxy.Address = systemProxy.GetProxy(repoConfig.ApiUrl);
+                }
             }
             IConnectorApiClient apiClient = new ConnectorApiClient(repoConfig.ApiUrl.ToString(), webProxy);
             // The wizard storage is taken from ConnectorManager.Instance rather than created here,
@@ -302,6 +307,7 @@ namespace SeoTools.Connectors.Wizard
                 }
                 catch (Exception Excep)
                 {
+                    updates = null;
                     SeoToolsUtils.ErrorIfDebug("WizardConnectorRepository.GetUpdatedIds", "Error on getting versions data.", Excep);
                 }
 
