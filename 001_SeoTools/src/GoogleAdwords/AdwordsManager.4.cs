@@ -231,7 +231,7 @@ namespace SeoTools.GoogleAdwords
 
 			internal ResultCell CampaignStatusCell(object entry)
 			{
-				return new ResultCell { Value = (object)((Campaign)entry).status };
+				return new ResultCell { Value = ((Campaign)entry).status.ToString() };
 			}
 
 			internal ResultCell CampaignTargetContentNetworkCell(object entry)
