@@ -334,6 +334,9 @@ namespace SeoTools.GoogleAdwords.Functions
                                 Value = webpage != null ? webpage.url : "<Unable to fetch url>"
                             };
                             break;
+
+                        default:
+                            continue;
                     }
 
                     j++;
