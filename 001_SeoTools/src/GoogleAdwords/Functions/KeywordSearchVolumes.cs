@@ -64,8 +64,7 @@ namespace SeoTools.GoogleAdwords.Functions
                 {
                     resultOptions.Add(new ResultCell("Search Volume"));
                     attributes.Add(AttributeType.SEARCH_VOLUME);
-                    // PopulateResult finds each keyword's entry by this attribute, so competition
-                    // and monthly figures are only matched when search volume is also requested.
+                    // PopulateResult finds each keyword's entry by this attribute.
                     attributes.Add(AttributeType.KEYWORD_TEXT);
                 }
                 if (option == "monthly search volumes")
@@ -80,6 +79,10 @@ namespace SeoTools.GoogleAdwords.Functions
                 }
             }
 
+            if (!attributes.Contains(AttributeType.KEYWORD_TEXT))
+            {
+                attributes.Add(AttributeType.KEYWORD_TEXT);
+            }
             selector.requestedAttributeTypes = attributes.ToArray();
 
 
@@ -234,6 +237,10 @@ namespace SeoTools.GoogleAdwords.Functions
                         // This cancels out the shared increment below, because the loop above has
                         // already moved past its twelve columns.
                         counter--;
+                    }
+                    else
+                    {
+                        continue;
                     }
                     counter++;
                 }
