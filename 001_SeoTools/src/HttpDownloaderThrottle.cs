@@ -20,30 +20,54 @@ namespace SeoTools
 		{
 			// A host's first call only records it; a second call creates its semaphore, so a lone
 			// call to a host is not throttled per host.
-			if (!PreviouslyCalledHosts.Add(urlHost)) // false if already exists
+			SemaphoreSlim hostLock = null;
+			lock (PreviouslyCalledHosts)
 			{
-				if (!MultiplyCalledDomains.ContainsKey(urlHost))
+				if (!PreviouslyCalledHosts.Add(urlHost)) // false if already exists
 				{
-					MultiplyCalledDomains[urlHost] = new SemaphoreSlim(SeoToolsSettings.Instance.ConcurrentHostRequests);
+					if (!MultiplyCalledDomains.ContainsKey(urlHost))
+					{
+						// The recorded first call still holds one of the host's slots.
+						MultiplyCalledDomains[urlHost] = new SemaphoreSlim(SeoToolsSettings.Instance.ConcurrentHostRequests - 1);
+					}
+					hostLock = MultiplyCalledDomains[urlHost];
 				}
-
-				await MultiplyCalledDomains[urlHost].WaitAsync(ct); // Only throttle requests to multiplied domains (domains called at least 2 times by the same request or concurrently.)
+			}
+			if (hostLock != null)
+			{
+				await hostLock.WaitAsync(ct); // Only throttle requests to multiplied domains (domains called at least 2 times by the same request or concurrently.)
 			}
 			// The per-host slot is taken before the global slot.
-			await QueueLock.WaitAsync(ct);
+			try
+			{
+				await QueueLock.WaitAsync(ct);
+			}
+			catch (OperationCanceledException)
+			{
+				ReleaseHost(urlHost);
+				throw;
+			}
 		}
 
 		internal static void ReleaseThrottle(string urlHost)
 		{
 			QueueLock.Release();
-			if (MultiplyCalledDomains.ContainsKey(urlHost))
+			ReleaseHost(urlHost);
+		}
+
+		private static void ReleaseHost(string urlHost)
+		{
+			lock (PreviouslyCalledHosts)
 			{
-				MultiplyCalledDomains[urlHost].Release();
-			}
-			else
-			{
-				// Forgetting the host lets a later single call skip per-host throttling again.
-				PreviouslyCalledHosts.Remove(urlHost);
+				if (MultiplyCalledDomains.ContainsKey(urlHost))
+				{
+					MultiplyCalledDomains[urlHost].Release();
+				}
+				else
+				{
+					// Forgetting the host lets a later single call skip per-host throttling again.
+					PreviouslyCalledHosts.Remove(urlHost);
+				}
 			}
 		}
 	}
