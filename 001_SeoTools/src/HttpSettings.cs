@@ -309,6 +309,10 @@ namespace SeoTools
             {
                 xConfig.Add(new XElement("Cache", Cache ? "true" : "false"));
             }
+            if (CacheKeyComponents != defaultSettings.CacheKeyComponents)
+            {
+                xConfig.Add(new XElement("CacheKeyComponents", CacheKeyComponents.ToString().Replace(" ", "")));
+            }
             if (ShowStatusbar != defaultSettings.ShowStatusbar)
             {
                 xConfig.Add(new XElement("ShowStatusbar", ShowStatusbar ? "true" : "false"));
@@ -511,20 +515,20 @@ namespace SeoTools
                     // After the transform, anything other than "true" in any letter case counts as
                     // false.
                     defaultSettings.Cache = templateTransform(xSettings.Element("Cache").Value).ToLower().Equals("true");
-                    // CacheKeyComponents is read only when caching ends up on.
-                    if (defaultSettings.Cache)
+                }
+                // CacheKeyComponents is read only when caching ends up on.
+                if (defaultSettings.Cache)
+                {
+                    var components = xSettings.Element("CacheKeyComponents")?.Value;
+                    if (!String.IsNullOrEmpty(components))
                     {
-                        var components = xSettings.Element("CacheKeyComponents")?.Value;
-                        if (!String.IsNullOrEmpty(components))
-                        {
-                            // Names split on comma or semicolon are ORed into the existing flags,
-                            // e.g. "Url;RequestBody" gives 3. Existing bits are never cleared, and
-                            // Enum.Parse throws ArgumentException on an unknown or empty name.
-                            components
-                                .Split(',', ';')
-                                .ToList()
-                                .ForEach(s => defaultSettings.CacheKeyComponents |= (CacheKeyComponent) Enum.Parse(typeof(CacheKeyComponent), s));
-                        }
+                        // Names split on comma or semicolon are ORed into the existing flags,
+                        // e.g. "Url;RequestBody" gives 3. Existing bits are never cleared, and
+                        // Enum.Parse throws ArgumentException on an unknown or empty name.
+                        components
+                            .Split(',', ';')
+                            .ToList()
+                            .ForEach(s => defaultSettings.CacheKeyComponents |= (CacheKeyComponent) Enum.Parse(typeof(CacheKeyComponent), s));
                     }
                 }
                 if (xSettings.Element("ShowStatusbar") != null)
