@@ -55,7 +55,7 @@ namespace SeoTools
       // EXIF is read when the header or extension gave jpeg, or when the name ends in .jpg or
       // .jpeg. For example, a file served as image/png but named photo.jpg still gets the EXIF
       // pass, which just returns if no EXIF block is present.
-      if (imageProperties.FileType == "jpeg" || imageProperties.FileName != null && (imageProperties.FileName.EndsWith(".jpg") || imageProperties.FileName.EndsWith(".jpeg")))
+      if (imageProperties.FileType == "jpeg" || imageProperties.FileName != null && (imageProperties.FileName.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || imageProperties.FileName.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase)))
       {
         ct.ThrowIfCancellationRequested();
         ImageProperties.LoadPropertiesFromExif(imageData, imageProperties);
@@ -159,7 +159,7 @@ namespace SeoTools
           // For image/png this gives png; a bare image/ with nothing after it leaves FileType
           // null.
           if (str != null && str.StartsWith("image/") && str.Length > 6)
-            imageProperties.FileType = str.Substring(6).ToLower();
+            imageProperties.FileType = str.Substring(6).Split(';')[0].Trim().ToLower();
         }
         else
         {
