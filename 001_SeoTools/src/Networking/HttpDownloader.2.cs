@@ -31,10 +31,13 @@ namespace SeoTools.Networking
                 
                 var responseStream = new MemoryStream();
 
-                var stream = response.GetResponseStream() ?? throw new InvalidOperationException($"Could not obtain response stream for {url}");
-                // After the copy, the memory stream's position is at its end, so callers reading
-                // ResponseStream must seek to zero first.
-                stream.CopyTo(responseStream);
+                if (includeResponseStream)
+                {
+                    var stream = response.GetResponseStream() ?? throw new InvalidOperationException($"Could not obtain response stream for {url}");
+                    // After the copy, the memory stream's position is at its end, so callers reading
+                    // ResponseStream must seek to zero first.
+                    stream.CopyTo(responseStream);
+                }
 
                 return new HttpDownloaderResult(
                     HttpUtils.ProcessContent(response, responseEncoding, settings.ThrowIfMimeTypeNotSupported, 
