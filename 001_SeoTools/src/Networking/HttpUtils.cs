@@ -198,7 +198,7 @@ namespace SeoTools.Networking
                     else if (headerName.Equals("Accept", StringComparison.InvariantCultureIgnoreCase))
                         webClient.Headers.Add("accept", settings.RequestHeaders[headerName]);
                     else if (headerName.Equals("Connection", StringComparison.InvariantCultureIgnoreCase))
-                        webClient.Headers.Add("accept", settings.RequestHeaders[headerName]);
+                        webClient.Headers.Add("connection", settings.RequestHeaders[headerName]);
                     else
                     {
                         try
@@ -370,8 +370,8 @@ namespace SeoTools.Networking
 
                 try
                 {
-                    webReq.GetResponse();
-                    return 200;
+                    using (webReq.GetResponse())
+                        return 200;
                 }
                 catch (WebException e)
                 {
@@ -379,7 +379,8 @@ namespace SeoTools.Networking
                     {
                         // A WebException without a response fails this cast or access, and the
                         // inner catch turns that into 500.
-                        return (int)((HttpWebResponse) e.Response).StatusCode;
+                        using (var errorResponse = e.Response)
+                            return (int)((HttpWebResponse) errorResponse).StatusCode;
                     }
                     catch (Exception)
                     {
