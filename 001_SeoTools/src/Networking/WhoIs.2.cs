@@ -72,7 +72,8 @@ namespace SeoTools.Networking
         {
             var returnBuffer = new StringBuilder();
 
-            var tcpc = new TcpClient();
+            using (var tcpc = new TcpClient())
+            {
             // Port 43 is the WHOIS port.
             await tcpc.ConnectAsync(tld.WhoIsServer, 43);
 
@@ -102,6 +103,7 @@ namespace SeoTools.Networking
                         returnBuffer.AppendLine(await strm.ReadLineAsync());
                     }
                 }
+            }
             }
             return returnBuffer.ToString();
         }
@@ -187,7 +189,7 @@ namespace SeoTools.Networking
             // The year correction applies only when a custom format is given. For example, with
             // "MMM-dd" the text "Mar-05" parses into the current year; if that is already past, it
             // moves to the next year. The rebuilt value keeps no time of day.
-            if (string.IsNullOrEmpty(exparam) || exparam.Contains("Before Aug-25-2011"))
+            if (string.IsNullOrEmpty(exparam) || exparam.Contains("Before Aug-25-2011") || exparam.Contains("y"))
                 return dt;
 
             // some whois strips the year from the expiration date.
