@@ -59,7 +59,7 @@ namespace SeoTools
 
             var dbFolder = tempDBFolder.EndsWith(Constants.LITE_DB_FILEEXT) ? tempDBFolder.Substring(0, tempDBFolder.Length - 1) : tempDBFolder;
             _liteDbPath = $"{dbFolder}{Constants.LITE_DB_FILEEXT}{CacheConstants.DEFAULT_CACHE_DB_NAME}{Constants.LITE_DB_FILEEXT}";
-            _liteDbmappingPath = $"{dbFolder}{Path.PathSeparator}{CacheConstants.DEFAULT_CACHE_DB_NAME}{Constants.LITE_DB_FILEEXT}";
+            _liteDbmappingPath = $"{dbFolder}{Path.DirectorySeparatorChar}{CacheConstants.DEFAULT_CACHE_DB_NAME}{Constants.LITE_DB_FILEEXT}";
         }
 
         private string GetDbFolderCacheFirstPrefferable()
@@ -206,7 +206,7 @@ namespace SeoTools
             // The regex is built even for a bare wildcard, but it is only applied when a narrower
             // pattern is given.
             var regex = wildcardKey.WildcardToRegex(RegexOptions.IgnoreCase | RegexOptions.Compiled);
-            List<string> tempCachedData = null;
+            List<string> tempCachedData = new List<string>();
 
             return SeoToolsMutexLock.MachineWideLock(() =>
             {
@@ -217,11 +217,12 @@ namespace SeoTools
                         var col = db.GetCollection(collectionName);
                         // Each document's key is read from the field named by
                         // cacheItemKeyAttribute as a string.
-                        tempCachedData = col.FindAll().Select(t => t.Get(cacheItemKeyAttribute).AsString).ToList();
+                        var collectionKeys = col.FindAll().Select(t => t.Get(cacheItemKeyAttribute).AsString).ToList();
                         if (wildcardKey != Constants.WILDCARD_CHARACTER)
                         {
-                            tempCachedData = tempCachedData.Where(x => regex.IsMatch(x)).ToList();
+                            collectionKeys = collectionKeys.Where(x => regex.IsMatch(x)).ToList();
                         }
+                        tempCachedData.AddRange(collectionKeys);
                     }
                     return tempCachedData;
                 }
