@@ -273,7 +273,7 @@ namespace SeoTools
         /// <returns>Returns an array with cached keys</returns>
         public List<string> GetCacheList(string wildcardKey = "*")
         {
-            List<string> results = null;
+            List<string> results = new List<string>();
             // The regex is built even for "*" but is applied below only when a different pattern
             // is given.
             var wildCardRegex = StringUtils.WildcardToRegex(wildcardKey, RegexOptions.IgnoreCase | RegexOptions.Compiled);
@@ -287,11 +287,13 @@ namespace SeoTools
                     {
                         var docs = db.GetCollection(collectionName).FindAll();
 
-                        results = docs.Select(v => v.Get("Key").AsString).ToList();
+                        var keys = docs.Select(v => v.Get("Key").AsString).ToList();
 
                         if (wildcardKey != "*") {
-                            results = results.Where(r => wildCardRegex.IsMatch(r)).ToList();
+                            keys = keys.Where(r => wildCardRegex.IsMatch(r)).ToList();
                         }
+
+                        results.AddRange(keys);
                     }
 
                     return results;
