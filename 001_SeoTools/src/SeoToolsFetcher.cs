@@ -103,10 +103,10 @@ namespace SeoTools
 						try
 						{
 							//perf tests faster to use a Stream, but it needs some memory filled first 
-							bytes = SeoToolsBufferManager.Instance.TakeBuffer(Body.Length * 2);
-							enc.GetBytes(Body, 0, Body.Length, bytes, 0);
+							bytes = SeoToolsBufferManager.Instance.TakeBuffer(enc.GetByteCount(Body));
+							var byteCount = enc.GetBytes(Body, 0, Body.Length, bytes, 0);
 
-							using (var memoryStream = new MemoryStream(bytes))
+							using (var memoryStream = new MemoryStream(bytes, 0, byteCount))
 							{
 								_CsQuery = global::CsQuery.CQ.Create(memoryStream, enc);
 							}
@@ -133,6 +133,7 @@ namespace SeoTools
 						if (_HtmlDocument != null) { return _HtmlDocument; }
 
 						byte[] bytes = null;
+						var byteCount = 0;
 						var enc = Encoding ?? System.Text.Encoding.UTF8;
 						//perf tests faster to use a Stream, but it needs some memory filled first 
 						try
@@ -140,9 +141,9 @@ namespace SeoTools
 							// The body is re-encoded with the response encoding, or UTF-8 when
 							// none is known, so the parser reads the same bytes the text came
 							// from.
-							bytes = SeoToolsBufferManager.Instance.TakeBuffer(Body.Length * 2);
-							enc.GetBytes(Body, 0, Body.Length, bytes, 0);
-							using (var memoryStream = new MemoryStream(bytes))
+							bytes = SeoToolsBufferManager.Instance.TakeBuffer(enc.GetByteCount(Body));
+							byteCount = enc.GetBytes(Body, 0, Body.Length, bytes, 0);
+							using (var memoryStream = new MemoryStream(bytes, 0, byteCount))
 							{
 								// The first try lets HtmlAgilityPack detect the encoding from the
 								// document's own declaration.
@@ -152,7 +153,7 @@ namespace SeoTools
 						}
 						catch (ArgumentException) //happens if cant create a HTML Document with the given encoding
 						{
-							using (var memoryStream = new MemoryStream(bytes))
+							using (var memoryStream = new MemoryStream(bytes, 0, byteCount))
 							{
 								// The retry reuses the already filled buffer but forces the given
 								// encoding, skipping the detection that raised the
@@ -284,9 +285,9 @@ namespace SeoTools
 				// took one, for example not when ct is cancelled while waiting.
 				throttleAcquired = true;
 
-				// Collapsing double backslashes lets downloadDirectory end with or without a
+				// Trimming trailing backslashes lets downloadDirectory end with or without a
 				// backslash: "C:\d\" plus "x.csv" gives "C:\d\x.csv".
-				var localPath = (downloadDirectory + "\\" + fileName).Replace("\\\\", "\\");
+				var localPath = downloadDirectory.TrimEnd('\\') + "\\" + fileName;
 
 				// An existing file is deleted only when the caller chose the name; temporary GUID
 				// names are treated as new.
@@ -296,10 +297,11 @@ namespace SeoTools
 				}
 
 				var settings = SeoToolsSettings.Instance.GlobalHttpSettings;
-				var wc = HttpUtils.GetWebClient(settings);
-
+				using (var wc = HttpUtils.GetWebClient(settings))
+				{
 				// Cancelling ct aborts the WebClient transfer.
-				ct.Register(wc.CancelAsync);
+				using (ct.Register(wc.CancelAsync))
+				{
 
 				var downloadTask = wc.DownloadFileTaskAsync(url, localPath);
 				await downloadTask;
@@ -334,10 +336,11 @@ namespace SeoTools
 					//Give up, we don't have any useful leads to its filename
 					if (string.IsNullOrEmpty(sensibleFileName))
 					{
-						throw new ArgumentNullException("Unable to derive a filename - you must supply one in the function arguments");
+						File.Delete(localPath);
+						throw new ArgumentNullException(nameof(fileName), "Unable to derive a filename - you must supply one in the function arguments");
 					}
 
-					var sensibleLocalPath = (downloadDirectory + "\\" + sensibleFileName).Replace("\\\\", "\\");
+					var sensibleLocalPath = downloadDirectory.TrimEnd('\\') + "\\" + sensibleFileName;
 
 					//Remove the file with the correct name if it already exists
 					if (File.Exists(sensibleLocalPath))
@@ -354,6 +357,8 @@ namespace SeoTools
 					? null
 					: ("file://" + "/" + localPath).Replace("\\", "/");
 				//convert to an absolute uri from a physical file
+				}
+				}
 			}
 			finally
 			{
