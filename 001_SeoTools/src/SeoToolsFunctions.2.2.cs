@@ -312,7 +312,7 @@ namespace SeoTools
 
                 // GraphicsUnit.Pixel makes fontSize a height in pixels, not points. A 16 pt font
                 // is about 21 px at 96 DPI.
-                var font = new Font(fontFamily, ((float) fontSize), fontStyle, GraphicsUnit.Pixel);
+                using (var font = new Font(fontFamily, ((float) fontSize), fontStyle, GraphicsUnit.Pixel))
                 // A zero handle gives a screen device context, so measuring needs no window or
                 // bitmap.
                 using (var graphics = Graphics.FromHwnd(IntPtr.Zero))
