@@ -201,10 +201,19 @@ namespace SeoTools
 
         private static void RunTests()
         {
-            // The tests are started as a task from the main thread; _RunTests itself uses the
-            // Excel object model on whatever thread runs it.
-            SeoToolsUtils.RunOnMainThread(() => 
-                Task.Factory.StartNew(_RunTests));
+            // The tests run on the main thread, since _RunTests uses the Excel object model;
+            // failures are shown to the user.
+            SeoToolsUtils.RunOnMainThread(() =>
+            {
+                try
+                {
+                    _RunTests();
+                }
+                catch (Exception ex)
+                {
+                    SeoToolsUtils.Error("Running tests", "Failed.", ex);
+                }
+            });
         }
 
         private static void _RunTests()
