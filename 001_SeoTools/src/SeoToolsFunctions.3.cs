@@ -128,7 +128,7 @@ namespace SeoTools {
                     throw new Exception(Module1.adc<string>(826415511u));
                 }
 
-                if (!(target is string))
+                if (target != null)
                 {
                     // A cell reference is turned into A1-style text (the true argument), because
                     // the Interop Range lookup below needs an address string.
@@ -208,7 +208,7 @@ namespace SeoTools {
                 // Round-tripping through the chosen encoding replaces characters it cannot
                 // represent before decoding. An unknown encoding name throws and is reported
                 // through HandleError.
-                return HttpUtility.UrlDecode(enc.GetString(enc.GetBytes(input)));
+                return HttpUtility.UrlDecode(enc.GetString(enc.GetBytes(input)), enc);
             }
             catch (Exception e) { return ErrorManager.Instance.HandleError(Module1.adf<string>(3602759354u), e, null, true, new { input, encoding }); }
         }
@@ -233,7 +233,7 @@ namespace SeoTools {
                               ? Encoding.UTF8
                               : Encoding.GetEncoding(encoding);
                 // HttpUtility.UrlEncode writes spaces as '+', not %20.
-                return HttpUtility.UrlEncode(enc.GetString(enc.GetBytes(input)));
+                return HttpUtility.UrlEncode(enc.GetString(enc.GetBytes(input)), enc);
             }
             catch (Exception e) { return ErrorManager.Instance.HandleError(Module1.adc<string>(2200267256u), e, null, true, new { input, encoding }); }
         }
