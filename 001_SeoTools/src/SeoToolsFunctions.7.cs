@@ -23,7 +23,7 @@ public partial class SeoToolsFunctions : IExcelAddIn
 		{
 			// Cancelling either the caller's token or ayc.Token cancels the fetch, since the
 			// linked source observes both.
-			CancellationTokenSource s = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
+			using CancellationTokenSource s = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
 			azl(url, Module1.adh<string>(3481947545u));
 			// Only this function passes parsed settings to the fetcher. A parse failure lands in
 			// the catch below like any fetch error.
@@ -56,7 +56,7 @@ public partial class SeoToolsFunctions : IExcelAddIn
 		object result;
 		try
 		{
-			CancellationTokenSource s = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
+			using CancellationTokenSource s = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
 			azl(url, Module1.ade<string>(1722768878u));
 			azl(contentSelector, Module1.adg<string>(1172019944u));
 			// Zero or negative rows are clamped, so -3 reads as 1, the first match.
@@ -87,7 +87,7 @@ public partial class SeoToolsFunctions : IExcelAddIn
 		object result;
 		try
 		{
-			CancellationTokenSource s = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
+			using CancellationTokenSource s = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
 			azl(url, Module1.adc<string>(3309906068u));
 			azl(metaName, Module1.ade<string>(3627564688u));
 			Tracker.Track(Module1.adh<string>(3683412302u), null, 1);
@@ -110,7 +110,7 @@ public partial class SeoToolsFunctions : IExcelAddIn
 		object result;
 		try
 		{
-			CancellationTokenSource s = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
+			using CancellationTokenSource s = CancellationTokenSource.CreateLinkedTokenSource(token, ayc.Token);
 			azl(url, Module1.adf<string>(1736881628u));
 			Tracker.Track(Module1.adc<string>(1817808899u), null, 1);
 			SeoToolsFetcher.FetchResult fetchResult = await SeoToolsFetcher.FetchAsync(url, null, null, null, s.Token, false, false);
