@@ -278,6 +278,10 @@ namespace SeoTools
                 // SeoTools.config.xml as the place to look when the WhoIs lookup fails.
                 return ErrorManager.Instance.HandleError("DomainAge", e, "For WhoIs problems check tlds in SeoTools.config.xml.", true, new {domain});
             }
+            finally
+            {
+                cts.Dispose();
+            }
         }
 
         /// <summary>
@@ -294,11 +298,12 @@ namespace SeoTools
             [ExcelArgument(Description = "Local download directory. Created if it doesn't exist.")]string downloadDirectory,
             [ExcelArgument(Description = "Optional custom filename.")]string fileName, CancellationToken ct)
         {
+            CancellationTokenSource ct2 = null;
             try
             {
                 // Excel's token and the application-level token are linked so that either can stop
                 // a download in progress.
-                var ct2 = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                ct2 = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 // Both Url and DownloadDirectory are required; fileName may be empty and is passed
                 // on as it is.
@@ -326,6 +331,10 @@ namespace SeoTools
             catch (Exception e)
             {
                 return ErrorManager.Instance.HandleError("DownloadFile", e, null, true, new {url, downloadDirectory, fileName});
+            }
+            finally
+            {
+                ct2?.Dispose();
             }
         }
 
@@ -468,10 +477,11 @@ namespace SeoTools
             [ExcelArgument(Description = @"Removes all tags and scripts (optional)")] bool InnerText,
             [ExcelArgument(Description = @"HttpSettings (optional)")] string xmlHttpSettings, CancellationToken ct)
         {
+            CancellationTokenSource cts = null;
             try
             {
                 // Either Excel's cancellation or the application-level token stops the fetch.
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(url, "Url");
 
@@ -494,6 +504,10 @@ namespace SeoTools
             catch (Exception e)
             {
                 return ErrorManager.Instance.HandleError("GetTextOnUrl", e, null, true, new {url, xmlHttpSettings});
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
 
@@ -572,9 +586,10 @@ namespace SeoTools
             [ExcelArgument(Description = @"Name of element")] string tagName,
             [ExcelArgument(Description = @"Retreive the n'th element found on page (optional; default 1)")] int index, CancellationToken ct)
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(url, "Url");
                 Required(tagName, "TagName");
@@ -596,6 +611,10 @@ namespace SeoTools
             catch (Exception e)
             {
                 return ErrorManager.Instance.HandleError("HtmlFirst", e, null, true, new {url, tagName, index});
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
 
@@ -651,9 +670,10 @@ namespace SeoTools
         [SeoTools.ExecutionHandlers.SuppressInDialog]
         public static async Task<object> HtmlMeta([ExcelArgument(Description = @"Page url")] string url, [ExcelArgument(Description = @"The name of the meta tag (author, googlebot, robots, keywords, description, refresh, copyright, contact, last-modified, cache-control, content-language, content-type, expires, pragma)")] string metaName, CancellationToken ct)
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
                 
                 Required(url, "Url");
                 Required(metaName, "MetaName");
@@ -666,6 +686,10 @@ namespace SeoTools
             catch (Exception e)
             {
                 return ErrorManager.Instance.HandleError("HtmlMeta", e, null, true, new {url, metaName});
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
 
@@ -719,9 +743,10 @@ namespace SeoTools
         [SeoTools.ExecutionHandlers.SuppressInDialog]
         public static async Task<object> HtmlTitle([ExcelArgument(Description = @"")] string url, CancellationToken ct)
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(url, "Url");
                 Tracking.Tracker.Function("HtmlTitle");
@@ -732,6 +757,10 @@ namespace SeoTools
             catch (Exception e)
             {
                 return ErrorManager.Instance.HandleError("HtmlTitle", e, null, true, new {url});
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
 
@@ -747,9 +776,10 @@ namespace SeoTools
             [ExcelArgument(Description = @"Page url")] string pageUrl,
             [ExcelArgument(Description = @"Header name (optional). Leave blank to get all headers")] string headerName, CancellationToken ct)
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(pageUrl, "PageUrl");
 
@@ -789,6 +819,10 @@ namespace SeoTools
             catch (Exception e)
             {
                 return ErrorManager.Instance.HandleError("HttpHeader", e, null, true, new {pageUrl, headerName});
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
 
