@@ -59,7 +59,10 @@ namespace SeoTools
             {
                 // Random.Next excludes its upper bound, so a range of 500 to 1000 yields 500
                 // through 999 ms.
-                _CurrentNapTime = NapTimeFrom == NapTimeTo ? NapTimeFrom : Nanny._Random.Next(NapTimeFrom, NapTimeTo);
+                lock (Nanny._Random)
+                {
+                    _CurrentNapTime = NapTimeFrom == NapTimeTo ? NapTimeFrom : Nanny._Random.Next(NapTimeFrom, NapTimeTo);
+                }
             }
 
             public void EndWork()
