@@ -50,14 +50,14 @@ namespace SeoTools
             // The expression must select nodes. XPathEvaluate returns a double or bool for numeric
             // and boolean expressions, and those fail this cast.
             var nodes = (IEnumerable)Instance.GetRoot().XPathEvaluate(expr);
-            // Values are read from attributes only when the expression contains the literal "@??".
-            // For any other expression every selected node must be an XElement, or Cast throws
-            // while the array is built.
+            // When the expression contains the literal "@??" every selected node must be an
+            // attribute. For any other expression, selected attributes and elements are both
+            // read by value.
             if (expr.Contains("@??"))
             {
                 return ArrayUtils.Transpose(nodes.Cast<XAttribute>().Select(x => x.Value).ToArray());
             }
-            return ArrayUtils.Transpose(nodes.Cast<XElement>().Select(x => x.Value).ToArray());
+            return ArrayUtils.Transpose(nodes.Cast<XObject>().Select(x => x is XAttribute ? ((XAttribute)x).Value : ((XElement)x).Value).ToArray());
         }
 
         private static object ProcessSetterValue<T>(T[,] value)
@@ -659,12 +659,12 @@ namespace SeoTools
                 var tld = Tlds[domain];
                 tldsElement.Add(new XElement("TLD",
                     new XAttribute("Name", tld.Name),
-                    new XAttribute("NotFoundRegEx", (tld.WhoIsNotFoundRegexPattern ?? "").Trim().ToLower()),
-                    new XAttribute("CreatedRegEx", (tld.WhoIsCreatedRegexPattern ?? "").Trim().ToLower()),
+                    new XAttribute("NotFoundRegEx", (tld.WhoIsNotFoundRegexPattern ?? "").Trim()),
+                    new XAttribute("CreatedRegEx", (tld.WhoIsCreatedRegexPattern ?? "").Trim()),
                     new XAttribute("CreatedDateFormat", tld.WhoIsCreatedDateFormat ?? ""),
-                    new XAttribute("UpdatedRegEx", (tld.WhoIsUpdatedRegexPattern ?? "").Trim().ToLower()),
+                    new XAttribute("UpdatedRegEx", (tld.WhoIsUpdatedRegexPattern ?? "").Trim()),
                     new XAttribute("UpdatedDateFormat", tld.WhoIsUpdatedDateFormat ?? ""),
-                    new XAttribute("ExpiresRegEx", (tld.WhoIsExpiresRegexPattern ?? "").Trim().ToLower()),
+                    new XAttribute("ExpiresRegEx", (tld.WhoIsExpiresRegexPattern ?? "").Trim()),
                     new XAttribute("ExpiresDateFormat", tld.WhoIsExpiresDateFormat ?? ""),
                     new XAttribute("ErrorRegEx", tld.WhoIsErrorRegexPattern ?? ""),
                     new XAttribute("WhoIsServer", (tld.WhoIsServer ?? "").Trim().ToLower()),
@@ -1252,8 +1252,11 @@ namespace SeoTools
                     WhoIsServerParams = this.WhoIsServerParams,
                     WhoIsNotFoundRegexPattern = this.WhoIsNotFoundRegexPattern,
                     WhoIsCreatedRegexPattern = this.WhoIsCreatedRegexPattern,
+                    WhoIsCreatedDateFormat = this.WhoIsCreatedDateFormat,
                     WhoIsUpdatedRegexPattern = this.WhoIsUpdatedRegexPattern,
+                    WhoIsUpdatedDateFormat = this.WhoIsUpdatedDateFormat,
                     WhoIsExpiresRegexPattern = this.WhoIsExpiresRegexPattern,
+                    WhoIsExpiresDateFormat = this.WhoIsExpiresDateFormat,
                     WhoIsErrorRegexPattern = this.WhoIsErrorRegexPattern,
                     WhoIsDelayMs = this.WhoIsDelayMs,
                     TestDomain = this.TestDomain,
