@@ -66,7 +66,7 @@ namespace SolmeZa.UI.WPF.Controllers {
     private void OpenFileInExplorer(Object url) {
       if ((Uri)url != null) {
         // The /select switch opens the containing folder with the file highlighted.
-        Process.Start("explorer.exe", $"/select, \"{(Uri) url}\"");
+        Process.Start("explorer.exe", $"/select, \"{((Uri) url).LocalPath}\"");
       }
     }
     
