@@ -14,13 +14,13 @@ namespace SeoTools.Spider.Columns.Http
     {
         public FindOnPageController(FindOnPageColumn column) : base(column)
         {
-            // Header and Separator start from fixed values rather than from the column, and the
-            // separator box starts hidden.
+            // Header and Separator start from the column; a column still on its bare name gets the
+            // header built from its item and mode. The separator box starts hidden.
             Model = new UIFindOnPageColumn
             {
                 DisplayHeader = Column.GetHeader(true),
-                Header = "FindOnPage.Email.All",
-                Separator = ",",
+                Header = Column.Header == FindOnPageColumn.ColumnName ? "FindOnPage." + Column.Item + "." + Column.OutputMode : Column.Header,
+                Separator = Column.Separator,
                 ShowSeparator = "Hidden",
                 OutputMode = (UIFindOnPageColumn.Mode)Column.OutputMode,
                 Items = new ObservableCollection<string>(Column.Items),
