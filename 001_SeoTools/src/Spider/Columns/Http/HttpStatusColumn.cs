@@ -132,6 +132,11 @@ namespace SeoTools.Spider.Columns.Http
                     result.Value = await HttpStatusLoader.GetHttpStatus(food.Url.AbsoluteUri, HttpSettings ?? SeoToolsSettings.Instance.GlobalHttpSettings, "GET", cancelToken, Part);
                     break;
                 default:
+                    if (fetchException != null || fetchResult == null)
+                    {
+                        result.Error = SeoToolsConfig.ERROR_EXCEPTION;
+                        break;
+                    }
                     // Final mode splits a status line such as "404 Not Found" according to Part.
                     switch (Part.ToLower())
                     {
