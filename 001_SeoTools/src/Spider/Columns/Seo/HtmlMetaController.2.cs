@@ -36,9 +36,9 @@ namespace SeoTools.Spider.Columns.Seo
         {
             base.OnModelPropertyChanged(sender, e);
 
-            // The comparison is exact and case-sensitive. Only a property named "header" makes the
+            // The comparison is exact and case-sensitive. Only a change to the Meta property makes the
             // header follow the meta.
-            if (e.PropertyName != "header")
+            if (e.PropertyName != nameof(UIHtmlMetaColumn.Meta))
                 return;
 
             Column.Meta = Model.Meta;
