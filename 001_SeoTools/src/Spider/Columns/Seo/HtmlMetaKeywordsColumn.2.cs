@@ -58,9 +58,9 @@ namespace SeoTools.Spider.Columns.Seo
 
             result.Value = value;
 
-            // The value is stored first, and the length check then adds "Keywords too short" to
+            // The value is stored first, and the length check then adds any "Keywords" length warning to
             // the same result.
-            WarnIfLength(result, "Keywords too short", value);
+            WarnIfLength(result, "Keywords", value);
             
             return Task.FromResult(new ColumnResult(result));
         }
