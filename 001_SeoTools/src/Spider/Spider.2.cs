@@ -451,7 +451,7 @@ namespace SeoTools.Spider
             do
             {
                 List<SpiderFood> batch = new List<SpiderFood>();
-                while (tasks.Count + batch.Count <= Spider.MaxConcurrentTasks && this.foodQueue.TryDequeue(out SpiderFood item))
+                while (tasks.Count + batch.Count < Spider.MaxConcurrentTasks && this.foodQueue.TryDequeue(out SpiderFood item))
                 {
                     batch.Add(item);
                 }
