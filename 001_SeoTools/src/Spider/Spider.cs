@@ -340,7 +340,7 @@ namespace SeoTools.Spider
             var baseHref = baseNode?.Attributes["href"]?.Value;
             // Only a non-empty base href other than "/" is used as the base URI.
             if (!string.IsNullOrEmpty(baseHref) && baseHref != "/")
-                baseUri = new Uri(baseHref, UriKind.Absolute);
+                Uri.TryCreate(baseHref, UriKind.Absolute, out baseUri);
 
             return baseUri;
         }
