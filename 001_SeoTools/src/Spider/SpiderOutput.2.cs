@@ -60,11 +60,14 @@ namespace SeoTools.Spider
 
         public void Write(IList<ColumnResult> columnsResults, CancellationToken cancelToken)
         {
-            Initialize();
-
             // The lock makes concurrent Write calls take separate, non-overlapping row blocks.
             lock (syncRoot)
             {
+                if (_worksheet == null)
+                {
+                    Initialize();
+                }
+
                 if (cancelToken.IsCancellationRequested)
                 {
                     return;
@@ -97,7 +100,8 @@ namespace SeoTools.Spider
 
                         if (!string.IsNullOrEmpty(res.Warning))
                         {
-                            rng.AddComment(res.Warning);
+                            rng.ClearComments();
+                            rng.AddComment(string.IsNullOrWhiteSpace(res.Comment) ? res.Warning : res.Comment + Environment.NewLine + res.Warning);
                             rng.Interior.Color = ColorTranslator.ToOle(Color.LightPink);
                         }
 
