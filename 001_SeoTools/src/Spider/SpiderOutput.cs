@@ -72,9 +72,10 @@ namespace SeoTools.Spider {
                             // A warning shows as a light pink fill plus a cell comment holding the
                             // warning text.
                             cell.Interior.Color = ColorTranslator.ToOle(Color.LightPink);
-                            cell.AddComment(result.Warning);
-                        }
-                        if (!String.IsNullOrWhiteSpace(result.Comment)) {
+                            cell.AddComment(String.IsNullOrWhiteSpace(result.Comment)
+                                ? result.Warning
+                                : result.Warning + "\n" + result.Comment);
+                        } else if (!String.IsNullOrWhiteSpace(result.Comment)) {
                             cell.AddComment(result.Comment);
                         }
                         if (!String.IsNullOrWhiteSpace(result.NumberFormat)) {
