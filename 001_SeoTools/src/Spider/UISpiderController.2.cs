@@ -321,13 +321,13 @@ namespace SeoTools.Spider {
 			// Rename and delete are saved at once, so they persist even when the user then cancels
 			// the load.
 			var uiSelectDialogController = new UISelectDialogController("Load Configuration", configurationsArray.Select(c => c.Attribute("name")?.Value), (index, name) => {
-				var attribute = configurationsArray.ElementAt(index).Attribute("name");
+				var attribute = spiderConfigurations.Elements("Configuration").ElementAt(index).Attribute("name");
 				if (attribute != null) {
 					attribute.Value = name;
 					SeoToolsSettings.Instance.Save();
 				}
 			}, index => {
-				configurationsArray.ElementAt(index).Remove();
+				spiderConfigurations.Elements("Configuration").ElementAt(index).Remove();
 				SeoToolsSettings.Instance.Save();
 			});
 			int? selectedIndex = uiSelectDialogController.Select();
@@ -337,14 +337,13 @@ namespace SeoTools.Spider {
 			}
 
 			// Indexes the live Configuration list, which no longer holds any entries removed in
-			// the dialog, while the rename and delete callbacks index the snapshot taken before it
-			// opened.
+			// the dialog, as the rename and delete callbacks do.
 			var restoreDate = spiderConfigurations.Elements("Configuration").ElementAt(selectedIndex.Value);
 
 			var settings = new SpiderSettings(false);
-			// A configuration without an HttpSettings element loads fresh defaults here, so the
-			// HTTP settings dialog no longer falls back to the global settings.
-			settings.HttpSettings = new HttpSettings();
+			// A configuration without an HttpSettings element leaves this null, so the HTTP
+			// settings dialog falls back to the global settings.
+			settings.HttpSettings = restoreDate.Element("HttpSettings") != null ? new HttpSettings() : null;
 
 			var reportName = restoreDate.Element("ReportName");
 			if (reportName != null) {
