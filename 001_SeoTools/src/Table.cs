@@ -134,7 +134,7 @@ namespace SeoTools
         {
             // Adding a name under existing text redefines it to the new range, so the id and the
             // name pair survive a resize.
-            TableName = tableRange.Parent.Parent.Names.Add(TableNameString, tableRange, true);
+            TableName = tableRange.Parent.Parent.Names.Add(TableNameString, tableRange, ShowExcelNames);
             TableStartAddressA1 = GetRangeStartAddress(tableRange);
             PopulateTableRange(tableRange, udfRange, data);
         }
@@ -243,8 +243,7 @@ namespace SeoTools
         }
 
         /// <summary>
-        /// Only the id, the sheet id and the start address are saved; TableType is not written
-        /// here.
+        /// The id, the sheet id, the start address and TableType are saved.
         /// </summary>
         internal TableXml GetTableXml()
         {
@@ -252,7 +251,8 @@ namespace SeoTools
             {
                 TableId = TableId,
                 SeoToolsSheetId = SeoToolsSheetId.Id,
-                TableStartAddressA1 = TableStartAddressA1
+                TableStartAddressA1 = TableStartAddressA1,
+                TableType = TableType
             };
         }
 
