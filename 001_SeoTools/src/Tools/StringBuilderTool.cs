@@ -105,7 +105,7 @@ namespace SeoTools.Tools
         public void Load(object o)
         {
             // Rename and delete act on this snapshot and save the settings at once.
-            var configurations = SeoToolsSettings.Instance.StringBilderConfigurations.Elements("Configuration").ToArray();
+            var configurations = SeoToolsSettings.Instance.StringBilderConfigurations.Elements("Configuration").ToList();
             var loadToolDialogController = new UISelectDialogController("Load configuration",
                 configurations.Select(e => e.Attribute("Name")?.Value),
                 (index, name) =>
@@ -118,6 +118,7 @@ namespace SeoTools.Tools
                 index =>
                 {
                     configurations.ElementAt(index).Remove();
+                    configurations.RemoveAt(index);
                     SeoToolsSettings.Instance.Save();
                 });
             var load = loadToolDialogController.Select();
