@@ -133,6 +133,11 @@ namespace SeoTools.Tracking
                     {
                         // Hold the events rather than send through a mute.
                         WaitOutMute();
+                        if (_disposed)
+                        {
+                            return;
+                        }
+
                         // The batch is not cleared, so it is retried after the mute and keeps its
                         // place. Meanwhile new events pile up in the queue.
                         continue;
