@@ -132,6 +132,8 @@ namespace SeoTools.Tracking
                     // to the size limit.
                     if (Muted())
                     {
+                        // During dispose the mute is not waited out, so the held events are dropped.
+                        if (_disposed) return;
                         WaitOutMute();
                         continue;
                     }
@@ -333,7 +335,7 @@ namespace SeoTools.Tracking
                 // Join waits no longer than the shutdown budget, 2 seconds by default, for the
                 // worker to send what it holds. A worker still busy after that is left running as
                 // a background thread.
-                _worker.Join(_shutdownBudget);
+                if (_worker.Join(_shutdownBudget) && _http.IsValueCreated) _http.Value.Dispose();
             }
             catch (Exception exception)
             {
