@@ -82,6 +82,11 @@ namespace SeoTools.UI.RefEdit.Modal
                 var completion = await FixSyncContext(_activeRefEdit.GetRefAsync(_initialRef));
                 _getRefCompletion.SetResult(completion);
             }
+            catch (OperationCanceledException)
+            {
+                // Closing the helper window without selecting keeps the starting reference.
+                _getRefCompletion.SetResult(_initialRef);
+            }
             finally
             {
                 _activeRefEdit.Dispose();
