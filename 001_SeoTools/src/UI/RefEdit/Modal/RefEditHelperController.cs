@@ -67,7 +67,7 @@ namespace SeoTools.UI.RefEdit.Modal
             // selection until the token is cancelled.
             FixSyncContext(_refEditManager.GetRefAsync(current, _refEditCancel.Token)).ContinueWith(t =>
             {
-                if (t.IsCompleted)
+                if (t.Status == TaskStatus.RanToCompletion)
                 {
                     Model.Address = t.Result;
                     StartRefEdit(Model.Address);
@@ -108,6 +108,7 @@ namespace SeoTools.UI.RefEdit.Modal
         /// </summary>
         public void Dispose()
         {
+            if (_refEditCancel == null) return;
             _refEditCancel.Cancel();
             _refEditCancel.Dispose();
             _refEditCancel = null;
