@@ -72,6 +72,11 @@ namespace SeoTools.UI.RefEdit
                 // Completing the task resumes the SelectAsync caller with the chosen range.
                 _selectRangeCompletion.SetResult(range);
             }
+            catch (Exception ex)
+            {
+                // A cancelled or failed picker is handed to the SelectAsync caller and the dialog is shown again.
+                _selectRangeCompletion.TrySetException(ex);
+            }
             finally
             {
                 // Runs even when the picker fails, so _activeRefEdit never stays set and later
