@@ -31,7 +31,8 @@ namespace SeoTools.UI.RefEdit
             var selection = SeoToolsFunctions.ExcelApplication.ActiveWindow.RangeSelection;
 
             var currentValue = current;
-            _completion = new TaskCompletionSource<string>();
+            var completion = new TaskCompletionSource<string>();
+            _completion = completion;
             _cancelRegistration = cancelToken.Register(() =>
             {
                 _completion.TrySetCanceled();
@@ -45,9 +46,9 @@ namespace SeoTools.UI.RefEdit
                 // square brackets.
                 currentValue = $"[{selection.Address[false, false, XlReferenceStyle.xlA1, true]}]";
             }
-            _completion.SetResult(currentValue);
+            completion.TrySetResult(currentValue);
 
-            return _completion.Task;
+            return completion.Task;
         }
 
         /// <summary>
@@ -76,7 +77,7 @@ namespace SeoTools.UI.RefEdit
         {
             if (_completion != null)
             {
-                _completion.SetCanceled();
+                _completion.TrySetCanceled();
                 Cleanup();
             }
         }
