@@ -559,16 +559,19 @@ namespace SeoTools.UI
                 {
                     graphics.FillEllipse(Brushes.Red, new RectangleF(12.0f, 1.0f, 20.0f, 19.0f));
                     textRectangle = new RectangleF(manageImage.Width - 19, 4, 24, 18);
+                    font.Dispose();
                     font = new System.Drawing.Font("Arial", 12, FontStyle.Bold, GraphicsUnit.World);
                 }
                 else if (numberStr.Length > 2)
                 {
                     graphics.FillEllipse(Brushes.Red, new RectangleF(10.0f, 1.0f, 22.0f, 21.0f));
                     textRectangle = new RectangleF(manageImage.Width - 21, 5, 30, 20);
+                    font.Dispose();
                     font = new System.Drawing.Font("Arial", 11, FontStyle.Bold, GraphicsUnit.World);
                 }
 
                 graphics.DrawString(numberStr, font, Brushes.White, textRectangle);
+                font.Dispose();
             }
         }
 
