@@ -41,9 +41,10 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.ComboBox
         public override XElement SaveConfig()
         {
             XElement a = base.SaveConfig();
-            // Value must be set before saving. For the custom entry the typed text is stored,
-            // otherwise the identifier.
-            SetElementValue(a, Value.IsCustom ? CustomValue : Value.Identifier);
+            // Nothing is written when no item is selected. For the custom entry the typed text is
+            // stored, otherwise the identifier.
+            if (Value != null)
+                SetElementValue(a, Value.IsCustom ? CustomValue : Value.Identifier);
             return a;
         }
         protected override void LoadConfigFromNode(XElement xNode)
