@@ -21,7 +21,7 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
         {
             get
             {
-                return string.Join("', '", Value.Select(v => v.Identifier));
+                return string.Join(",", Value.Select(v => v.Identifier));
             }
             set
             {
@@ -39,7 +39,7 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
         {
             get
             {
-                return string.Join("', '", AllValuesOrder.Select(v => v.Identifier));
+                return string.Join(",", AllValuesOrder.Select(v => v.Identifier));
             }
             set
             {
