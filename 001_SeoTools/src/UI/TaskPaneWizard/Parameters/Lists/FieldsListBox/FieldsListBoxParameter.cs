@@ -136,6 +136,7 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
                 // index -1 and move to the front in their old relative order, so "b,a" over a,b,c
                 // gives c,b,a.
                 Items = Items.OrderBy(a => Array.IndexOf(FieldsOrderArray, a.Identifier.Trim().ToLower())).ToArray();
+                AllValuesOrder = Items;
 
 
             }
