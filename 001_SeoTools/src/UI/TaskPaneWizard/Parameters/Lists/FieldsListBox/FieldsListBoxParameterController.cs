@@ -51,10 +51,10 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
 
         private void UIFieldsListBoxParameterModel_DragAndDropHappens()
         {
-            // Both queries are deferred and read Model.Items when enumerated, so they follow later
-            // reorders until they are replaced.
-            Parameter.Value = Model.Items.Where(item => item.IsSelected).Select(item => _itemsMap.Reverse[item]);
-            Parameter.AllValuesOrder = Model.Items.Select(item => _itemsMap.Reverse[item]);
+            // Both lists are built from the current Model.Items order; later reorders and toggles
+            // replace them.
+            Parameter.Value = Model.Items.Where(item => item.IsSelected).Select(item => _itemsMap.Reverse[item]).ToList();
+            Parameter.AllValuesOrder = Model.Items.Select(item => _itemsMap.Reverse[item]).ToList();
         }
 
         /// <summary>
@@ -68,8 +68,8 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
         {
             if (property == nameof(UIFieldsListBoxParameterItem.IsSelected))
             {
-                Parameter.Value = Model.Items.Where(item => item.IsSelected).Select(item => _itemsMap.Reverse[item]);
-                Parameter.AllValuesOrder = Model.Items.Select(item => _itemsMap.Reverse[item]);
+                Parameter.Value = Model.Items.Where(item => item.IsSelected).Select(item => _itemsMap.Reverse[item]).ToList();
+                Parameter.AllValuesOrder = Model.Items.Select(item => _itemsMap.Reverse[item]).ToList();
             }
             
 
