@@ -19,7 +19,7 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists
         public override XElement SaveConfig()
         {
             var result = base.SaveConfig();
-            result.SetValue(this.Value.Identifier);
+            if (this.Value != null) result.SetValue(this.Value.Identifier);
             return result;
         }
 
@@ -58,11 +58,11 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists
             if (this.Required)
             {
                 var values = this.Items.Select(r => r.Identifier);
-                // An empty value is also tested against the identifiers on the next line, so it
-                // can add two errors.
+                // An empty value adds only the required error; other values are tested against
+                // the identifiers.
                 if (string.IsNullOrEmpty((string)value)) result.Add(new ValidationError { ErrorText = Resources.RequiredTranslatableString + @": " + this.Title + Resources.HasNotBeenSpecifiedTranslatableString, Parameter = this });
                 // Uses string equality, so identifiers match case-sensitively.
-                if (!((IEnumerable<object>)values).Contains(value)) result.Add(new ValidationError { ErrorText = string.Format(Resources.InvalidValueTranslatableString, value, this.Title), Parameter = this });
+                else if (!((IEnumerable<object>)values).Contains(value)) result.Add(new ValidationError { ErrorText = string.Format(Resources.InvalidValueTranslatableString, value, this.Title), Parameter = this });
             }
             return result;
         }
