@@ -17,6 +17,8 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.TextBox
 
         private CancellationTokenSource _refEditCancellationTokenSource;
 
+        private bool _isApplyingRefEditResult;
+
         #endregion
 
         #region Constructors
@@ -113,30 +115,45 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.TextBox
             {
                 // Guards against re-entry. Assigning Model.Value below raises PropertyChanged
                 // again, which would otherwise start another conversion.
-                if (Model.IsRefEditing)
+                if (_isApplyingRefEditResult)
                     return;
 
+                CancellationTokenSource cts = null;
                 try
                 {
                     Model.IsRefEditing = true;
                     // Cancels the previous token source before replacing it for this conversion.
                     _refEditCancellationTokenSource?.Cancel();
-                    _refEditCancellationTokenSource = new CancellationTokenSource();
-                    var address = await _refEditManager.ToA1Async(Model.Value, Model.IsMultiline, Model.IsAcceptRange, _refEditCancellationTokenSource.Token);
+                    cts = new CancellationTokenSource();
+                    _refEditCancellationTokenSource = cts;
+                    var address = await _refEditManager.ToA1Async(Model.Value, Model.IsMultiline, Model.IsAcceptRange, cts.Token);
+                    // A newer edit started its own conversion; this result is out of date.
+                    if (cts != _refEditCancellationTokenSource)
+                        return;
                     // Parameter is set before Model, so the write-back in OnModelPropertyChanged
                     // only repeats the value. The callback raised by Model.Value returns early
-                    // because IsRefEditing is still true.
-                    Parameter.Value = address;
-                    Model.Value = address;
+                    // because _isApplyingRefEditResult is still true.
+                    _isApplyingRefEditResult = true;
+                    try
+                    {
+                        Parameter.Value = address;
+                        Model.Value = address;
+                    }
+                    finally
+                    {
+                        _isApplyingRefEditResult = false;
+                    }
                 }
                 finally
                 {
                     // Cleared even on failure; otherwise later value changes would never be
                     // converted again.
-                    Model.IsRefEditing = false;
+                    if (cts == _refEditCancellationTokenSource)
+                        Model.IsRefEditing = false;
                 }
             }
             catch (CancelledException) { }
+            catch (OperationCanceledException) { }
             catch (Exception ex)
             {
                 SeoToolsUtils.LogError(TextResources.RangeSelectionError, null, ex, null, true);
