@@ -95,6 +95,10 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.TextBox
                 catch (OperationCanceledException)
                 {
                 }
+                catch (Exception ex)
+                {
+                    SeoToolsUtils.Error("Failed", null, ex);
+                }
                 // Clearing the flag re-enters this method through the property handler, which
                 // takes the else branch and cancels and disposes the token source. A cancellation
                 // raised by the manager only skips the assignment.
