@@ -49,11 +49,11 @@ namespace SeoTools.UI.TaskPaneWizard
 				}
 				else
 				{
-					cell.Value = input;
+					cell.Value = isPercent ? input + "%" : input;
 				}
 			}
 
-			if (isPercent)
+			if (isPercent && !(cell.Value is string))
 			{
 				cell.Value = Convert.ToDouble(cell.Value)/100;
 				cell.NumberFormat = "0.00%";
