@@ -22,6 +22,7 @@ namespace SeoTools.UI.TaskPaneWizard.TaskPane
             // rethrown.
             try
             {
+                ReleasePane();
                 Create();
                 _pane.Visible = true;
             }
