@@ -181,9 +181,9 @@ namespace SeoTools.UI.TaskPaneWizard
 		private void LoadCustomIcon(string url)
 		{
 			var request = (HttpWebRequest)WebRequest.Create(url);
-			request.Method = "";
+			request.Method = "GET";
 			var storeProxy = SeoToolsSettings.Instance.StoreProxy;
-			WebProxy prox;
+			IWebProxy prox;
 			// Any mode but SYSTEM uses the stored proxy server and credentials.
 			if (storeProxy.Mode != SeoToolsUI.ViewModels.UIProxyModel.ProxyMode.SYSTEM)
 			{
@@ -192,8 +192,8 @@ namespace SeoTools.UI.TaskPaneWizard
 			}
 			else
 			{
-				prox = new WebProxy();
-				prox.UseDefaultCredentials = true;
+				prox = WebRequest.GetSystemWebProxy();
+				prox.Credentials = CredentialCache.DefaultCredentials;
 			}
 			request.Proxy = prox;
 			// 30000 ms is 30 seconds.
@@ -364,7 +364,7 @@ namespace SeoTools.UI.TaskPaneWizard
 			new UIConnectorsController(this._wizardConnectorRepository).Show();
 
 			// Reloads the pane only when this wizard is not listed as having an update.
-			if (!SeoTools.Connectors.Suite.HasUpdates.Split(',').Contains(Wizard.Identifier))
+			if (!(SeoTools.Connectors.Suite.HasUpdates ?? "").Split(',').Contains(Wizard.Identifier))
 			{
 				ReloadWizard();
 			}
