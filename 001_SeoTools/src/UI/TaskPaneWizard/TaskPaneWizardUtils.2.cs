@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using SeoTools.UI.TaskPaneWizard.Parameters;
@@ -164,7 +165,7 @@ namespace SeoTools.UI.TaskPaneWizard
                     var dt = (DateTime)parameter;
                     if (!DateTimeUtils.IsNullDate(dt))
                     {
-                        formula.Append("\"").Append(dt.ToString("MM/dd/yyyy HH:mm:ss.fff")).Append("\"");
+                        formula.Append("\"").Append(dt.ToString("MM/dd/yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("\"");
                     }
                 }
                 else if (parameter is string)
@@ -261,7 +262,7 @@ namespace SeoTools.UI.TaskPaneWizard
         internal static string JoinWith(string separator, IEnumerable<string> values) { return string.Join(separator, values); }
         internal static StringBuilder AppendInt(StringBuilder builder, int value) { return builder.Append(value); }
         internal static StringBuilder AppendLong(StringBuilder builder, long value) { return builder.Append(value); }
-        internal static StringBuilder AppendDouble(StringBuilder builder, double value) { return builder.Append(value); }
+        internal static StringBuilder AppendDouble(StringBuilder builder, double value) { return builder.Append(value.ToString(CultureInfo.InvariantCulture)); }
         internal static string JoinObjects(string separator, object[] values) { return string.Join(separator, values); }
     }
 }
