@@ -156,7 +156,7 @@ namespace SeoTools.UI.TaskPaneWizard
 					else if (p is long)
 						sb.Append((long) p);
 					else if (p is double)
-						sb.Append((double) p);
+						sb.Append(((double) p).ToString(System.Globalization.CultureInfo.InvariantCulture));
 					else if (p is DateTime)
 					{
 						var date = (DateTime) p;
