@@ -76,7 +76,11 @@ namespace SeoTools.UI.TaskPaneWizard.Wizards
                     if (httpSettings != null)
                     {
                         var uIHttpSettingsController = new SeoTools.UI.WPF.Controllers.UIHttpSettingsController(httpSettings, persistRunnerPopup: false, persistSavingOptionsMenu: true, disableImportExport: true, isSitemapCrawler: false, hideResumeButton: false, resultMode: SeoToolsUI.ViewModels.UIHttpSettings.UIResultMode.Auto);
-                        buttonParameter.Value = uIHttpSettingsController.Show();
+                        var editedSettings = uIHttpSettingsController.Show();
+                        if (editedSettings != null)
+                        {
+                            buttonParameter.Value = editedSettings;
+                        }
                     }
                     else
                     {
