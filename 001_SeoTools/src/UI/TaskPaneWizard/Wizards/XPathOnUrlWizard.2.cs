@@ -89,7 +89,7 @@ namespace SeoTools.UI.TaskPaneWizard.Wizards
 					}
 					else
 					{
-						param.Value = new UIHttpSettingsController(
+						var updated = new UIHttpSettingsController(
 							settings: settings,
 							persistRunnerPopup: false,
 							persistSavingOptionsMenu: true,
@@ -98,6 +98,10 @@ namespace SeoTools.UI.TaskPaneWizard.Wizards
 							hideResumeButton: false,
 							resultMode: UIResultMode.Path
 						).Show();
+						if (updated != null)
+						{
+							param.Value = updated;
+						}
 					}
 				},
 				ValueType = typeof(HttpSettings)
