@@ -142,8 +142,8 @@ namespace SeoTools.UI.WPF.Controllers
                 return;
             }
 
-            // Only ApiException is caught here; other exceptions propagate after the finally block
-            // resets the cursor and busy flag.
+            // ApiException is mapped by type; other exceptions are reported by a message box. The
+            // finally block resets the cursor and busy flag.
             try
             {
                 Model.Registering = true;
@@ -167,6 +167,10 @@ namespace SeoTools.UI.WPF.Controllers
                 {
                     MessageBox.Show($"Request failed.{Environment.NewLine}{Environment.NewLine}{apiException.Type.GetStringValue()}:{apiException.Message}{Environment.NewLine}{Environment.NewLine}Please try again.", "SeoTools Store", MessageBoxButton.OK);
                 }
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show($"Request failed.{Environment.NewLine}{Environment.NewLine}{exception.GetType().Name}:{exception.Message}{Environment.NewLine}{Environment.NewLine}Please try again.", "SeoTools Store", MessageBoxButton.OK);
             }
             finally
             {
