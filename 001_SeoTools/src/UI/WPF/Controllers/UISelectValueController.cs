@@ -161,11 +161,21 @@ namespace SeoTools.UI.WPF.Controllers
 
         private async void GetNextPageAsync()
         {
-            // HasMorePages is cleared before the fetch and restored by UpdatePagination. The
-            // loader takes no arguments, so it must track which page comes next itself.
+            // HasMorePages is cleared before the fetch and restored by UpdatePagination, or to its
+            // previous value if the fetch fails. The loader takes no arguments, so it must track
+            // which page comes next itself.
+            var hadMorePages = Model.HasMorePages;
             Model.HasMorePages = false;
-            SetItemsFromKeyValuePairs(await _getValuesAsync());
-            UpdatePagination();
+            try
+            {
+                SetItemsFromKeyValuePairs(await _getValuesAsync());
+                UpdatePagination();
+            }
+            catch (Exception ex)
+            {
+                Model.HasMorePages = hadMorePages;
+                MessageBox.Show(!string.IsNullOrEmpty(ex.Message) ? ex.Message : "Failed to fetch data");
+            }
         }
 
         private void UpdatePagination()
