@@ -128,9 +128,16 @@ namespace SeoTools.UI.WPF.Controllers
 
 		private void _Save()
 		{
-			// The rule is stored under the selected TLD key, not under the edited name.
-			SeoToolsSettings.Instance.Tlds[Model.SelectedTld] = _GetTldFromModel();
-			SeoToolsSettings.Instance.SaveTlds();
+			try
+			{
+				// The rule is stored under the selected TLD key, not under the edited name.
+				SeoToolsSettings.Instance.Tlds[Model.SelectedTld] = _GetTldFromModel();
+				SeoToolsSettings.Instance.SaveTlds();
+			}
+			catch (Exception ex)
+			{
+				SeoToolsUtils.Error("WhoIs Editor", null, ex);
+			}
 		}
 
 		public void _Load()
