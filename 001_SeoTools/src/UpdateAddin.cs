@@ -93,9 +93,12 @@ namespace SeoTools
 						Icon = UIAlertModel.Icons.Info,
 						InfoItems = new[] { new UIAlertModel.InfoItem { Header = "Message", Info = "SeoTools update successfully downloaded - please restart Excel to install it" } }
 					};
-					Window window = new UIAlertWindow(alertModel);
-					UI.WPF.Controllers.WindowFactory.SetupWindow(window);
-					window.ShowDialog();
+					ExcelAsyncUtil.QueueAsMacro(() =>
+					{
+						Window window = new UIAlertWindow(alertModel);
+						UI.WPF.Controllers.WindowFactory.SetupWindow(window);
+						window.ShowDialog();
+					});
 				}
 			}
 		}
