@@ -157,9 +157,9 @@ namespace SeoTools
             T result;
             try
             {
-                // Only tracked when hideStatusBar is set; finally removes the key even if the
+                // Only tracked when hideStatusBar is not set; finally removes the key even if the
                 // fetch throws or is cancelled.
-                if (hideStatusBar)
+                if (!hideStatusBar)
                     UrlProcessingMonitor.AddUrl(key, value);
 
                 var task = lazy.Value;
@@ -174,7 +174,7 @@ namespace SeoTools
             }
             finally
             {
-                if (hideStatusBar)
+                if (!hideStatusBar)
                     UrlProcessingMonitor.RemoveUrl(key);
             }
             return result;
