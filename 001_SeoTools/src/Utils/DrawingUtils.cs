@@ -17,8 +17,8 @@ namespace SeoTools.Utils
             try
             {
                 byte[] binaryData = Convert.FromBase64String(base64);
-                using (var ms = new MemoryStream(binaryData))
-                    return Image.FromStream(ms);
+                var ms = new MemoryStream(binaryData);
+                return Image.FromStream(ms);
             } catch (Exception e)
             {
                 return null;
