@@ -356,12 +356,12 @@ namespace SeoTools.Utils
         {
             if (input.Equals("#N/A"))
             {
-                return ExcelError.ExcelErrorValue;
+                return ExcelError.ExcelErrorNA;
             }
 
             if (input.Equals("#VALUE!"))
             {
-                return ExcelError.ExcelErrorNull;
+                return ExcelError.ExcelErrorValue;
             }
 
             return null;
