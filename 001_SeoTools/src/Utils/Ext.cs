@@ -256,32 +256,32 @@ namespace SeoTools.Utils
             if (regex == "title")
             {
                 Expr = @"<title[^\>]*>([^\<]*)</title>";
-                Group = 0;
+                Group = 1;
             }
             else if (regex == "meta title")
             {
                 Expr = @"<meta\s+name=""title""\s+content=""([^\""]*)"" />";
-                Group = 2;
+                Group = 1;
             }
             else if (regex == "meta description")
             {
                 Expr = @"<meta\s+name=""description""\s+content=""([^\""]*)"" />";
-                Group = 2;
+                Group = 1;
             }
             else if (regex == "meta keywords")
             {
                 Expr = @"<meta\s+name=""keywords""\s+content=""([^\""]*)"" />";
-                Group = 3;
+                Group = 1;
             }
             else if (regex == "canonical")
             {
                 Expr = @"<link rel=""canonical"" href=""([^\<\""]*)"" />";
-                Group = 0;
+                Group = 1;
             }
             else if (regex == "next")
             {
                 Expr = @"<link rel=""next"" href=""([^\<\""]*)"" />";
-                Group = 2;
+                Group = 1;
             }
             else
             {
