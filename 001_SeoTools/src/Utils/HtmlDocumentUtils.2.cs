@@ -80,21 +80,21 @@ namespace SeoTools.Utils
 					.Select(text => StringUtils.StripTags(text))
 					.ToArray<string>();
 			}
-			else if (nameOnly)
+			else if (nameOnly && nodes != null)
 			{
 				result = new string[]
 				{
 					nodes.Select((HtmlNode node) => node.Name).FirstOrDefault<string>()
 				};
 			}
-			else if (join)
+			else if (join && nodes != null)
 			{
 				// When a node with that element name is directly followed by a text node, that
 				// trailing text is appended to the node's text.
 				result = (from node in new LinqWrapper<HtmlNode>(nodes)
 						  select WebUtility.HtmlDecode(StringUtils.StripTags(node.InnerText + ((node.Name == Module1.ade<string>(995783050u) && node.NextSibling != null && node.NextSibling.NodeType == HtmlNodeType.Text) ? node.NextSibling.InnerText : "")))).ToArray<string>();
 			}
-			else
+			else if (nodes != null)
 			{
 				// Same as the join branch, but whitespace is also normalized for each item.
 				result = (from node in new LinqWrapper<HtmlNode>(nodes)
