@@ -97,9 +97,9 @@ namespace SeoTools.Utils
 				else if (mode.Equals("formatted"))
 				{
 					retval = texts.Select(e => e.OuterHtml)
-						.Select(e => WebUtility.HtmlDecode(e))
-						.Select(e => new Regex(@"<(br|BR)\s{0,1}").Replace(e, Environment.NewLine))
-						.Select(e => StringUtils.StripTags(e)).ToArray();
+						.Select(e => new Regex(@"<(br|BR)\b[^>]*>").Replace(e, Environment.NewLine))
+						.Select(e => StringUtils.StripTags(e))
+						.Select(e => WebUtility.HtmlDecode(e)).ToArray();
 				} else if (name)
 				{
 					retval = new String[] { texts.Select(n => n.Name).FirstOrDefault() };
