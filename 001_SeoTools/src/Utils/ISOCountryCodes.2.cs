@@ -20,7 +20,7 @@ namespace SeoTools.Utils
             // Every key in Codes is stored in lower case, so any lookup must pass through here
             // first. For example, "US" or "Us" becomes "us". The code must not be null, because
             // ToLower is called on it directly.
-            return code.ToLower();
+            return code.ToLowerInvariant();
         }
 
         /// <summary>
