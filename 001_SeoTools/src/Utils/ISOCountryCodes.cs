@@ -57,7 +57,7 @@ namespace SeoTools.Utils
 			// The input is lowered first because every key is lower case, so 'US', 'Us' and 'us'
 			// all give 'United States'; a code that is not in the map, such as 'xx', gives null
 			// instead of throwing, and code must not be null because ToLower is called on it.
-			code = code.ToLower();
+			code = code.ToLowerInvariant();
 			if (!Codes.ContainsKey(code))
 			{
 				return null;
