@@ -52,7 +52,7 @@ namespace SeoTools.Utils
           _codes.Add("bzd".ToLower(), "Belize dollar");
           _codes.Add("cad".ToLower(), "Canada dollar");
           _codes.Add("cdf".ToLower(), "Congo Democratic Republic franc");
-          _codes.Add("ced".ToLower(), "BDT");
+          _codes.Add("ced".ToLower(), "CED");
           _codes.Add("chf".ToLower(), "Switzerland franc");
           _codes.Add("clp".ToLower(), "Chile peso");
           _codes.Add("cny".ToLower(), "China yuan renminbi");
