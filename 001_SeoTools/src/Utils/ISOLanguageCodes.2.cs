@@ -252,14 +252,14 @@ namespace SeoTools.Utils
         }
 
         /// <summary>
-        /// ToLower with no argument uses the current thread's culture, so the result can depend on
-        /// the machine's settings. Under a Turkish culture, "I" becomes a dotless "ı" rather than
-        /// "i". No trimming is done, so a code with surrounding spaces will not match. value must
+        /// ToLowerInvariant uses the invariant culture, so the result does not depend on the
+        /// machine's settings. Under any culture, "I" becomes "i".
+        /// No trimming is done, so a code with surrounding spaces will not match. value must
         /// not be null.
         /// </summary>
         internal static string NormalizeCode(string value)
         {
-          return value.ToLower();
+          return value.ToLowerInvariant();
         }
     }
 }
