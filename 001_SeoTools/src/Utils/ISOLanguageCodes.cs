@@ -22,7 +22,7 @@ namespace SeoTools.Utils
 
         public static string Resolve(string code)
         {
-            code = code.ToLower();
+            code = code.ToLowerInvariant();
             if (!Codes.ContainsKey(code))
             {
                 return null;
