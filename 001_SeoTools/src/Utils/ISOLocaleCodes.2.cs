@@ -257,10 +257,9 @@ namespace SeoTools.Utils {
         /// Resolve relies on this step to ignore case.
         /// </summary>
         internal static string NormalizeCode(string a) {
-            // String.ToLower() with no argument uses the current culture, so the result depends on
-            // the calling thread's culture. Under tr-TR, for example, an uppercase "I" lowers to a
-            // dotless "ı" rather than "i", and that text does not match a key written with "i".
-            return a.ToLower();
+            // String.ToLowerInvariant() uses the invariant culture, so the result does not depend
+            // on the calling thread's culture and an uppercase "I" always lowers to "i".
+            return a.ToLowerInvariant();
         }
     }
 }
