@@ -113,7 +113,7 @@ namespace SeoTools.Utils
 
             var request = context.Request;
 
-            if (CustomAuthFlow == "Majestic" && !string.IsNullOrEmpty(request.Url.LocalPath))
+            if (CustomAuthFlow == "Majestic" && request.Url.LocalPath.EndsWith("/") && !string.IsNullOrEmpty(request.Url.LocalPath.Replace("/", string.Empty)))
             {
                 var templatedResponse = @"<div style='font-family:segoe ui,tahoma,verdana'><img src='" + SeoToolsConfig.URL_LOGO + "'/><br/>{0}</div>";
                 var responseString = string.Format(templatedResponse, "Authentication complete. You may close this window and return to Excel.");
