@@ -34,10 +34,11 @@ namespace SeoTools.Networking
         {
             string domain = request.RequestUri.Host;
 
+            // A wait cancelled here gives back what it took itself, so the catch below only
+            // releases slots that are held.
+            await HttpDownloaderThrottle.AwaitThrottle(domain, ct).ConfigureAwait(false);
             try
             {
-                await HttpDownloaderThrottle.AwaitThrottle(domain, ct).ConfigureAwait(false);
-
                 // While this registration lives, cancelling the token aborts the request, which
                 // surfaces as a WebException caught below.
                 using (ct.Register(() => request.Abort()))
