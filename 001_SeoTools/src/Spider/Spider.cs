@@ -157,7 +157,7 @@ namespace SeoTools.Spider
                 var pending = new List<SpiderFood>();
                 // Fills pending from the queue only while the number in flight plus
                 // the number pending stays within MaxParallelProcessing.
-                while ((tasks.Count + pending.Count) <= MaxParallelProcessing && _queue.TryDequeue(out var food))
+                while ((tasks.Count + pending.Count) < MaxParallelProcessing && _queue.TryDequeue(out var food))
                     pending.Add(food);
 
                 tasks.AddRange(pending.Select(food => ProcessFood(food, cancelToken)));
