@@ -449,8 +449,8 @@ namespace SeoTools.Spider
             var xConfigurations = SeoTools.SeoToolsSettings.Instance.SpiderConfigurations;
 
             // A snapshot taken before the picker opens; the rename and delete callbacks index into
-            // this array.
-            var xs = xConfigurations.Elements("Configuration").ToArray();
+            // this list, and a delete removes its entry so that it follows the picker's list.
+            var xs = xConfigurations.Elements("Configuration").ToList();
 
             var selectController = new UI.WPF.Controllers.UISelectDialogController(
                 "Load configuration",
@@ -471,6 +471,7 @@ namespace SeoTools.Spider
                 index =>
                 {
                     xs.ElementAt(index).Remove();
+                    xs.RemoveAt(index);
                     SeoTools.SeoToolsSettings.Instance.Save();
                 });
 

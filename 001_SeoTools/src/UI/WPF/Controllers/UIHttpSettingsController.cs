@@ -192,7 +192,7 @@ namespace SeoTools.UI.WPF.Controllers
                 }),
                     (i, value) =>
                     {
-                        // The index refers to the configs snapshot taken before the dialog opened.
+                        // The index refers to the configs snapshot, which a delete keeps in step with the dialog.
                         // A rename writes straight into the shared settings XML and saves it
                         // immediately.
                         XAttribute att = configs.ElementAt(i).Attribute("name");
@@ -206,6 +206,7 @@ namespace SeoTools.UI.WPF.Controllers
                         // Deleting also saves at once, so cancelling the dialog afterwards does
                         // not bring the entry back.
                         configs.ElementAt(i).Remove();
+                        configs.RemoveAt(i);
                         SeoToolsSettings.Instance.Save();
                     }
                 ).Select();
