@@ -113,7 +113,7 @@ namespace SeoTools.Connectors.Wizard.UI
                 await _suites.Reload();
             } catch (Exception e) when (WizardErrorHandler.Handle(e))
             {
-                // swallow
+                Model.IsLoading = false;
             }
         }
 
