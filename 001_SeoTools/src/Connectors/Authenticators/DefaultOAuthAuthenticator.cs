@@ -88,8 +88,9 @@ namespace SeoTools.Connectors.Authenticators {
       if (!string.IsNullOrEmpty(this._logoutUrl)) {
         // The logout URL is a format string whose {0} receives the URL-encoded token.
         var requestUrl = string.Format(this._logoutUrl, System.Net.WebUtility.UrlEncode(this._token));
-        var client = new WebClientWithProxy();
-        client.DownloadString(requestUrl);
+        using (var client = new WebClientWithProxy()) {
+          client.DownloadString(requestUrl);
+        }
       }
 
       // The token is cleared in memory and in settings even when no logout URL is configured.
