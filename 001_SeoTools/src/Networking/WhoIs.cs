@@ -73,7 +73,7 @@ namespace SeoTools.Networking
         {
             StringBuilder builder = new StringBuilder();
 
-            System.Net.Sockets.TcpClient tcp = new System.Net.Sockets.TcpClient();
+            using System.Net.Sockets.TcpClient tcp = new System.Net.Sockets.TcpClient();
 
             // Port 43 is the standard WHOIS port; the server name comes only from the Tld
             // settings.
