@@ -603,18 +603,18 @@ namespace SeoTools
             foreach (var tldName in tldNames)
             {
                 var tld = Tlds[tldName];
-                // Null text values become empty attributes. Regex patterns, server values and test
-                // domains are trimmed and lowercased, while the error regex and the date formats
-                // are written exactly as held.
+                // Null text values become empty attributes. Regex patterns are only trimmed, as
+                // lowercasing would turn \D into \d; server values and test domains are trimmed and
+                // lowercased, while the error regex and the date formats are written exactly as held.
                 xTlds.Add(
                     new XElement("Tld",
                         new XAttribute(ConfigNameAttrName, tld.Name),
-                        new XAttribute("WhoIsNotFoundRegex", (tld.WhoIsNotFoundRegexPattern ?? "").Trim().ToLower()),
-                        new XAttribute("WhoIsCreatedRegex", (tld.WhoIsCreatedRegexPattern ?? "").Trim().ToLower()),
+                        new XAttribute("WhoIsNotFoundRegex", (tld.WhoIsNotFoundRegexPattern ?? "").Trim()),
+                        new XAttribute("WhoIsCreatedRegex", (tld.WhoIsCreatedRegexPattern ?? "").Trim()),
                         new XAttribute("WhoIsCreatedDateFormat", (tld.WhoIsCreatedDateFormat ?? "")),
-                        new XAttribute("WhoIsUpdatedRegex", (tld.WhoIsUpdatedRegexPattern ?? "").Trim().ToLower()),
+                        new XAttribute("WhoIsUpdatedRegex", (tld.WhoIsUpdatedRegexPattern ?? "").Trim()),
                         new XAttribute("WhoIsUpdatedDateFormat", (tld.WhoIsUpdatedDateFormat ?? "")),
-                        new XAttribute("WhoIsExpiresRegex", (tld.WhoIsExpiresRegexPattern ?? "").Trim().ToLower()),
+                        new XAttribute("WhoIsExpiresRegex", (tld.WhoIsExpiresRegexPattern ?? "").Trim()),
                         new XAttribute("WhoIsExpiresDateFormat", (tld.WhoIsExpiresDateFormat ?? "")),
                         new XAttribute("WhoIsErrorRegex", (tld.WhoIsErrorRegexPattern ?? "")),
                         new XAttribute("WhoIsServer", (tld.WhoIsServer ?? "").Trim().ToLower()),

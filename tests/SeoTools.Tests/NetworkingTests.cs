@@ -55,7 +55,7 @@ namespace SeoTools.Tests
         }
 
         // The WHOIS rule editor keeps a rule by SaveTlds: a reload reads it back from the settings file,
-        // server and patterns trimmed and lowercased, the error pattern as written.
+        // the server trimmed and lowercased, the patterns trimmed, the error pattern as written.
         [Fact]
         public void ARuleSavedByTheEditorIsReadBackAfterAReload()
         {
@@ -66,7 +66,7 @@ namespace SeoTools.Tests
                 SeoToolsSettings.Instance.SaveTlds();
                 SeoToolsSettings.Instance.Init();   // what the reload button runs first
                 var read = SeoToolsSettings.Instance.Tlds["com"];
-                Assert.Equal(("whois.local", "no match", "Error: (.*)", 5), (read.WhoIsServer, read.WhoIsNotFoundRegexPattern, read.WhoIsErrorRegexPattern, read.WhoIsDelayMs));
+                Assert.Equal(("whois.local", "No Match", "Error: (.*)", 5), (read.WhoIsServer, read.WhoIsNotFoundRegexPattern, read.WhoIsErrorRegexPattern, read.WhoIsDelayMs));
             }
             finally
             {
