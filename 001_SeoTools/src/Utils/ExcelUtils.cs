@@ -364,6 +364,11 @@ namespace SeoTools.Utils
                 return ExcelError.ExcelErrorValue;
             }
 
+            if (input.Equals("#NULL!"))
+            {
+                return ExcelError.ExcelErrorNull;
+            }
+
             return null;
         }
 
