@@ -326,7 +326,7 @@ namespace SeoTools.UI.TaskPaneWizard
             _wizardConnectorRepository = new WizardConnectorRepository(Wizard.Title);
             var wizardConnectorController = new UIConnectorsController(_wizardConnectorRepository);
             wizardConnectorController.Show();
-            if (!SeoTools.Connectors.Suite.HasUpdates.Split(',').Contains(Wizard.Identifier))
+            if (!(SeoTools.Connectors.Suite.HasUpdates ?? "").Split(',').Contains(Wizard.Identifier))
                 ReloadIfConnectorUpdated();
 
             await Ribbon.UpdateCountImgSuffixOnMainThread(
