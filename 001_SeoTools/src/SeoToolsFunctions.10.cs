@@ -47,6 +47,10 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError(nameof(RegexpFindOnUrl), error, null, true, new { url, pattern, maxResults, settingsSpec, useCache });
             }
+            finally
+            {
+                cts.Dispose();
+            }
         }
 
         public static async Task<object[,]> _RegexpFindOnUrl(string url, string pattern, int groupIndex, HttpSettings settings, bool ignoreCase, CancellationToken token)
@@ -70,9 +74,10 @@ namespace SeoTools
         [ExcelFunction(Description = "Returns the host name of an IP address (reverse DNS)", Category = "SeoTools", IsMacroType = true)]
         public static async Task<dynamic> ResolveHostName(string url, CancellationToken token)
         {
+            CancellationTokenSource cts = null;
             try
             {
-                CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, nameof(url));
 
                 Tracker.Track(nameof(ResolveHostName), maxEvents: 1);
@@ -87,6 +92,10 @@ namespace SeoTools
             {
                 // Errors here become plain text and do not pass through ErrorManager.
                 return "Error: " + error.Message;
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
 
@@ -104,9 +113,10 @@ namespace SeoTools
         [ExcelFunction(Description = "Computes the median response time in milliseconds over a number of tests. Default wait between tests is 1000(ms).", Category = "SeoTools", IsMacroType = true)]
         public static async Task<dynamic> RangeTestUrl(string url, int sampleCount, int timeoutMs, CancellationToken token)
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, nameof(url));
 
                 // A zero or negative count still makes one request.
@@ -141,6 +151,10 @@ namespace SeoTools
             catch (Exception error)
             {
                 return ErrorManager.Instance.HandleError(nameof(RangeTestUrl), error, null, true, new { url, sampleCount, timeoutMs });
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
     }

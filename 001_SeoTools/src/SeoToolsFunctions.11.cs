@@ -32,11 +32,12 @@ namespace SeoTools
         [ExcelFunction(Description = "Runs the SQL query on the SQL Server of the settings and returns the first value of its result.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> SqlQueryAsync(string query, CancellationToken token)
         {
+            CancellationTokenSource source = null;
             try
             {
                 // Linked so that either the caller's token or the add-in-wide cancellation
                 // stops the query; pass source.Token, not token, further down.
-                CancellationTokenSource source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(query, Module1.ade<string>(916672319u));
                 string connectionString = SeoToolsSettings.Instance.SqlConnectionString;
                 if (string.IsNullOrEmpty(connectionString))
@@ -62,14 +63,19 @@ namespace SeoTools
                 // connection string included, into an error value carrying the query.
                 return ErrorManager.Instance.HandleError(Module1.adh<string>(3095790350u), ex, null, true, new { query });
             }
+            finally
+            {
+                source?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Runs the SQL query on the SQL Server of the settings and returns its whole result as a table.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> ConvertTableAsync(string sqlText, bool rawOutput, CancellationToken token)
         {
+            CancellationTokenSource source = null;
             try
             {
-                CancellationTokenSource source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(sqlText, Module1.adh<string>(3248632680u));
                 string connectionString = SeoToolsSettings.Instance.SqlConnectionString;
                 if (string.IsNullOrEmpty(connectionString))
@@ -88,14 +94,19 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError(Module1.adg<string>(1265974529u), ex, null, true, new { sqlText, rawOutput });
             }
+            finally
+            {
+                source?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Returns the final location of the url: the end of its redirect chain.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> FinalLocationAsync(string url, CancellationToken token)
         {
+            CancellationTokenSource source = null;
             try
             {
-                CancellationTokenSource source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, Module1.adf<string>(794979443u));
                 SeoTools.Tracking.Tracker.Track(Module1.adf<string>(355597887u), maxEvents: 1);
                 List<string> locations = await SeoTools.Networking.HttpStatusLoader.GetHttpStatusFinalLocation(url, SeoToolsSettings.Instance.GlobalHttpSettings, source.Token);
@@ -111,13 +122,18 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError(Module1.ade<string>(2889125293u), ex, null, true, new { url });
             }
+            finally
+            {
+                source?.Dispose();
+            }
         }
 
         private static async Task<object> WhoIsLookupAsync(string domain, CancellationToken token)
         {
+            CancellationTokenSource source = null;
             try
             {
-                CancellationTokenSource source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(domain, Module1.adc<string>(2868850505u));
                 // The input may be a full address; it is reduced to the domain before the lookup,
                 // and the reassignment means the error text below shows the reduced form once this
@@ -130,13 +146,18 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError(Module1.adh<string>(3061678873u), ex, Module1.adg<string>(3010646536u) + domain + Module1.adg<string>(2665450433u), true, new { domain });
             }
+            finally
+            {
+                source?.Dispose();
+            }
         }
 
         private static async Task<object> DomainCreatedAsync(string domain, CancellationToken token)
         {
+            CancellationTokenSource source = null;
             try
             {
-                CancellationTokenSource source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                source = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(domain, Module1.adg<string>(3454967222u));
                 domain = SeoTools.Utils.UriUtils.UrlProperty(domain, Module1.adh<string>(2214232123u), null, null, Module1.adh<string>(2094307936u));
                 SeoTools.Tracking.Tracker.Track(Module1.adc<string>(3743049481u), maxEvents: 1);
@@ -153,6 +174,10 @@ namespace SeoTools
             catch (Exception ex)
             {
                 return ErrorManager.Instance.HandleError(Module1.adg<string>(2942641315u), ex, Module1.adf<string>(1543936719u) + domain + Module1.adf<string>(2743002718u), true, new { domain });
+            }
+            finally
+            {
+                source?.Dispose();
             }
         }
     }

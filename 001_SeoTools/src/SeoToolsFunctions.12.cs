@@ -14,9 +14,10 @@ namespace SeoTools
         public static async Task<object> WordCountOnUrl(string url, CancellationToken cancellationToken)
         {
             object result;
+            CancellationTokenSource linkedTokenSource = null;
             try
             {
-                var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, linkedTokenSource.Token, false, false);
                 
@@ -29,6 +30,10 @@ namespace SeoTools
                 // rethrown.
                 result = ErrorManager.Instance.HandleError("WordCountOnUrl", ex, null, true, new { url = url });
             }
+            finally
+            {
+                linkedTokenSource?.Dispose();
+            }
 
             return result;
         }
@@ -37,11 +42,12 @@ namespace SeoTools
         public static async Task<object> XPathOnUrl(string url, string xpath, string namespaces, string settingsText, string mode)
         {
             object result;
+            CancellationTokenSource linkedTokenSource = null;
             try
             {
                 // This function takes no caller token, so only the add-in-wide source can cancel
                 // the fetch.
-                var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(new[] { ApplicationLevelUdfCancellationTokenSource.Token });
+                linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(new[] { ApplicationLevelUdfCancellationTokenSource.Token });
 
                 Required(url, "url");
                 Required(xpath, "xpath");
@@ -55,6 +61,10 @@ namespace SeoTools
             {
                 result = ErrorManager.Instance.HandleError(
                     "XPathOnUrl", ex, null, true, new { url = url, xpath = xpath, namespaces = namespaces, settings = settingsText, mode = mode });
+            }
+            finally
+            {
+                linkedTokenSource?.Dispose();
             }
 
             return result;

@@ -110,6 +110,7 @@ namespace SeoTools
 				// This runs after success, cancel and error alike, so the status bar never keeps a
 				// stale page count.
 				SeoToolsUtils.ClearStatusBar();
+				tokenSource.Dispose();
 			}
 		}
 		
@@ -185,6 +186,7 @@ namespace SeoTools
 			finally
 			{
 				SeoToolsUtils.ClearStatusBar();
+				tokenSource.Dispose();
 			}
 		}
 		[ExcelFunction(Description = "Returns the custom dimensions of a Google Analytics property.", Category = "SeoTools", IsMacroType = true)]
@@ -233,6 +235,7 @@ namespace SeoTools
 			finally
 			{
 				SeoToolsUtils.ClearStatusBar();
+				tokenSource.Dispose();
 			}
 		}
 	}

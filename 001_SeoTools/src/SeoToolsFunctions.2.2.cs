@@ -220,10 +220,11 @@ namespace SeoTools
             // becoming a sheet error value.
             if (pageUrl == null) throw new ArgumentNullException(nameof(pageUrl));
 
+            CancellationTokenSource cts = null;
             try
             {
                 // Linking means either the caller's token or the add-in-wide token cancels the fetch.
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(pageUrl, nameof(pageUrl));
 
                 var fetchResult = await SeoToolsFetcher.FetchAsync(pageUrl, cts.Token, false, false);
@@ -235,6 +236,10 @@ namespace SeoTools
             catch (Exception error)
             {
                 return ErrorManager.Instance.HandleError(nameof(PageTextSize), error, null, true, new { url = pageUrl });
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
 

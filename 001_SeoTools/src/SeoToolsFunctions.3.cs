@@ -347,10 +347,11 @@ namespace SeoTools {
         {
             object result;
 
+            CancellationTokenSource linkedTokenSource = null;
             try
             {
                 // Either Excel's cancellation or the add-in-wide source stops the lookup.
-                var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(domain, "Domain");
 
@@ -368,6 +369,10 @@ namespace SeoTools {
             {
                 result = ErrorManager.Instance.HandleError("WhoIsDomainExpires", ex, "URL: " + domain + " XPath: " + "domain expires" , true, new { domain });
             }
+            finally
+            {
+                linkedTokenSource?.Dispose();
+            }
 
             return result;
         }
@@ -383,11 +388,12 @@ namespace SeoTools {
         public static async Task<object> WhoIsDomainUpdated([ExcelArgument(Description = "Domain")]string domain, CancellationToken ct)
         {
             object result;
+            CancellationTokenSource linkedTokenSource = null;
             try
             {
                 // Linking lets either Excel's cancellation or the add-in-wide source stop the
                 // lookup.
-                var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(domain, "Domain");
                 // domain is reassigned here, so if a later step fails, the error text and domain
                 // field report the reduced name rather than the input.
@@ -404,6 +410,10 @@ namespace SeoTools {
             catch (Exception ex)
             {
                 result = ErrorManager.Instance.HandleError("WhoIsDomainUpdated", ex, "URL: " + domain + " XPath: " + "domain last update", true, new { domain });
+            }
+            finally
+            {
+                linkedTokenSource?.Dispose();
             }
 
             return result;

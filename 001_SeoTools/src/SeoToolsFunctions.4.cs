@@ -15,11 +15,12 @@ namespace SeoTools
         [ExcelFunction(Description = "Returns the redirect chain of the url: every location it redirects to, in order.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> HttpStatusFinalLocation(string url, CancellationToken token = default(CancellationToken))
         {
+            CancellationTokenSource cancellationTokenSource = null;
             try
             {
                 // The linked token cancels when either the caller's token or ApplicationLevelUdfCancellationTokenSource.Token is
                 // cancelled.
-                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(url, Module1.adh<string>(3244235241u));
                 Tracker.Track(Module1.adf<string>(4098080506u), maxEvents: 1);
@@ -41,14 +42,19 @@ namespace SeoTools
                 // Excel.
                 return ErrorManager.Instance.HandleError(Module1.adg<string>(1473072316u), ex, null, true, new { url });
             }
+            finally
+            {
+                cancellationTokenSource?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Returns the number of redirects before the url reaches its final location.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> HttpStatusFinalHop(string url, CancellationToken token = default(CancellationToken))
         {
+            CancellationTokenSource cancellationTokenSource = null;
             try
             {
-                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(url, Module1.adc<string>(3466165284u));
                 Tracker.Track(Module1.adh<string>(1405419588u), maxEvents: 1);
@@ -70,14 +76,19 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError(Module1.adh<string>(3533648778u), ex, null, true, new { url });
             }
+            finally
+            {
+                cancellationTokenSource?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Returns the IP address of the url's host.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> IpAddress(string url, CancellationToken token = default(CancellationToken))
         {
+            CancellationTokenSource cancellationTokenSource = null;
             try
             {
-                CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(url, Module1.adf<string>(1736881628u));
 
@@ -93,14 +104,19 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError(Module1.adf<string>(3886129121u), ex, null, true, new { url });
             }
+            finally
+            {
+                cancellationTokenSource?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Returns true when the page of the url matches the regular expression.", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> RegexMatch(string url, string regex, bool caseSensetive = false)
         {
+            CancellationTokenSource cancellationTokenSource = null;
             try
             {
-                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(new[] { ApplicationLevelUdfCancellationTokenSource.Token });
+                cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(new[] { ApplicationLevelUdfCancellationTokenSource.Token });
 
                 Tracker.Track(Module1.adf<string>(1518954695u), maxEvents: 1);
                 Required(url, Module1.adc<string>(3309906068u));
@@ -122,6 +138,10 @@ namespace SeoTools
             catch (Exception ex)
             {
                 return ErrorManager.Instance.HandleError(Module1.ade<string>(1351699377u), ex, null, true, new { url, regex, caseSensetive });
+            }
+            finally
+            {
+                cancellationTokenSource?.Dispose();
             }
         }
     }

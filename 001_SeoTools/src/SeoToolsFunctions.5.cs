@@ -142,9 +142,10 @@ namespace SeoTools
         {
             object result;
 
+            CancellationTokenSource cancellationSource = null;
             try
             {
-                CancellationTokenSource cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken,
+                cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationToken,
                     ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(url, nameof(url));
@@ -245,6 +246,10 @@ namespace SeoTools
             catch (Exception ex)
             {
                 result = "#ERROR: " + ex.Message;
+            }
+            finally
+            {
+                cancellationSource?.Dispose();
             }
 
             return result;

@@ -17,10 +17,11 @@ namespace SeoTools
         public async static Task<object> CsQueryOnUrl(string url, string selector, string valuesType, string httpSettings, string proxy)
         {
             object result;
+            CancellationTokenSource tmpToken = null;
             try
             {
                 // Linked to the global token so a global cancel also stops this fetch.
-                CancellationTokenSource tmpToken = CancellationTokenSource.CreateLinkedTokenSource(new CancellationToken[] { ApplicationLevelUdfCancellationTokenSource.Token });
+                tmpToken = CancellationTokenSource.CreateLinkedTokenSource(new CancellationToken[] { ApplicationLevelUdfCancellationTokenSource.Token });
                 // Validation runs inside the try, so a missing argument is also routed through the
                 // error handler.
                 Required(url, Module1.adf<string>(1736881628u));
@@ -43,6 +44,10 @@ namespace SeoTools
                     proxy = proxy
                 });
             }
+            finally
+            {
+                tmpToken?.Dispose();
+            }
             return result;
         }
 
@@ -59,9 +64,10 @@ namespace SeoTools
         public async static Task<object> DownloadFileAsync(string url, string uploadDirectory, string guid, CancellationToken token = default(CancellationToken))
         {
             object result;
+            CancellationTokenSource tmpToken = null;
             try
             {
-                CancellationTokenSource tmpToken = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+                tmpToken = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, Module1.adf<string>(1736881628u));
                 Required(uploadDirectory, Module1.adf<string>(422264650u));
                 DirectoryInfo directory = new DirectoryInfo(uploadDirectory);
@@ -81,6 +87,10 @@ namespace SeoTools
                     upload_directory = uploadDirectory,
                     guid = guid
                 });
+            }
+            finally
+            {
+                tmpToken?.Dispose();
             }
             return result;
         }

@@ -44,9 +44,10 @@ namespace SeoTools {
 		}
 
 		public static async Task<object> PageTitle(string url, CancellationToken token) {
+			CancellationTokenSource linkedSource = null;
 			try {
 				// Linking lets either the cell's own token or the global source cancel the fetch.
-				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+				linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 				// Validation runs inside the try, so a bad url becomes an error value in the cell
 				// instead of an exception. Tracking comes after it, so rejected urls are not
 				// counted.
@@ -57,6 +58,10 @@ namespace SeoTools {
 			} catch (Exception e) {
 				return ErrorManager.Instance.HandleError(nameof(PageTitle), e, null, true, new {url = url});
 			}
+			finally
+			{
+				linkedSource?.Dispose();
+			}
 		}
 
 		[ExcelFunction(Description = "Returns http headers", Name = "SEO_HTTP_HEADER", Category = "SEO Tools",
@@ -65,8 +70,9 @@ namespace SeoTools {
 			string http_header,
 			[ExcelArgument(AllowReference = true, Name = "headers", Description = "Optional http headers")] CancellationToken
 				token) {
+			CancellationTokenSource linkedSource = null;
 			try {
-				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+				linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 				Required(url, nameof(HttpHeaderFunc));
 				var res = await SeoToolsFetcher.FetchAsync(url, linkedSource.Token, false, false);
 				// A null or empty header name returns every header as a two-column array of name
@@ -98,6 +104,10 @@ namespace SeoTools {
 				return ErrorManager.Instance.HandleError(nameof(HttpHeaderFunc), e, null, true,
 					new {url = url, http_header = http_header});
 			}
+			finally
+			{
+				linkedSource?.Dispose();
+			}
 		}
 
 		/// <summary>
@@ -109,8 +119,9 @@ namespace SeoTools {
 		public static async Task<object> HttpStatusFunc(string url,
 			[ExcelArgument(Name = "http request method")] [Optional, DefaultParameterValue(null)] string customMethod,
 			string part = null, CancellationToken token = default(CancellationToken)) {
+			CancellationTokenSource linkedSource = null;
 			try {
-				var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
+				linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token, ApplicationLevelUdfCancellationTokenSource.Token);
 				Required(url, nameof(HttpStatusFunc));
 				// A null or empty method or part falls back to the defaults.
 				customMethod = string.IsNullOrEmpty(customMethod) ? "GET" : customMethod;
@@ -120,6 +131,10 @@ namespace SeoTools {
 					customMethod, linkedSource.Token, part);
 			} catch (Exception e) {
 				return ErrorManager.Instance.HandleError(nameof(HttpStatusFunc), e, null, true, new {url = url});
+			}
+			finally
+			{
+				linkedSource?.Dispose();
 			}
 		}
 	}

@@ -18,11 +18,12 @@ namespace SeoTools
 		public static async Task<object> ImageProperties(string inputUrl, string selector, bool asImages, CancellationToken token)
 		{
 			object result;
+			CancellationTokenSource cancellationSource = null;
 			try
 			{
 				// The linked source cancels when either the caller's token or the add-in-wide
 				// token is cancelled.
-				CancellationTokenSource cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
 				SeoToolsFunctions.Required(inputUrl, Module1.adh<string>(1457246120u));
 				SeoToolsFunctions.Required(selector, Module1.adh<string>(2521360715u));
 				Tracker.Track(Module1.adh<string>(2134010186u), maxEvents: 1);
@@ -38,6 +39,10 @@ namespace SeoTools
 				// can be reported.
 				result = ErrorManager.Instance.HandleError(Module1.ade<string>(3810783086u), exception, null, true, new { inputUrl, selector, asImages });
 			}
+			finally
+			{
+				cancellationSource?.Dispose();
+			}
 			return result;
 		}
 
@@ -45,9 +50,10 @@ namespace SeoTools
 		public static async Task<object> GetIpPrefixAsync(string host, CancellationToken token)
 		{
 			object result;
+			CancellationTokenSource cancellationTokenSource = null;
 			try
 			{
-				CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
 				SeoToolsFunctions.Required(host, Module1.adg<string>(411534643u));
 				string address = null;
 				Tracker.Track(Module1.adh<string>(3781349294u), maxEvents: 1);
@@ -75,6 +81,10 @@ namespace SeoTools
 			{
 				result = ErrorManager.Instance.HandleError(Module1.adc<string>(4014123552u), exception, null, true, new { host });
 			}
+			finally
+			{
+				cancellationTokenSource?.Dispose();
+			}
 			return result;
 		}
 
@@ -82,9 +92,10 @@ namespace SeoTools
 		public static async Task<object> IsDomainRegistered(string domain, CancellationToken token)
 		{
 			object result;
+			CancellationTokenSource cancellationTokenSource = null;
 			try
 			{
-				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
 				SeoToolsFunctions.Required(domain, Module1.adc<string>(2868850505u));
 				// Reassigning domain here means the error message below shows the normalized value
 				// if a later step fails.
@@ -96,6 +107,10 @@ namespace SeoTools
 			{
 				result = ErrorManager.Instance.HandleError(Module1.ade<string>(3743737059u), exception, Module1.adh<string>(4075160270u) + domain + Module1.ade<string>(2741135124u), true, new { domain });
 			}
+			finally
+			{
+				cancellationTokenSource?.Dispose();
+			}
 			return result;
 		}
 
@@ -103,9 +118,10 @@ namespace SeoTools
 		public static async Task<object> CountTextOccurrencesInAsync(string url, string pattern, bool useHtmlText, bool ignoreCase, CancellationToken token)
 		{
 			object result;
+			CancellationTokenSource cancellationTokenSource = null;
 			try
 			{
-				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token, SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
 				SeoToolsFunctions.Required(url, Module1.adf<string>(3457474732u));
 				SeoToolsFunctions.Required(pattern, Module1.adh<string>(844307569u));
 				// The fetch comes before tracking, so a failed fetch is not tracked.
@@ -119,6 +135,10 @@ namespace SeoTools
 			{
 				result = ErrorManager.Instance.HandleError(Module1.adg<string>(343032297u), exception, null, true, new { url, pattern, ignoreCase, useHtmlText });
 			}
+			finally
+			{
+				cancellationTokenSource?.Dispose();
+			}
 			return result;
 		}
 
@@ -126,15 +146,20 @@ namespace SeoTools
 		public static async Task<object> JsonPathOnUrl(string inputUrl, string jsonPath, string settings)
 		{
 			object result;
+			CancellationTokenSource cancellationTokenSource = null;
 			try
 			{
-				CancellationTokenSource cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
+				cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(SeoToolsFunctions.ApplicationLevelUdfCancellationTokenSource.Token);
 				SeoToolsFunctions.Required(inputUrl, Module1.adf<string>(1736881628u));
 				result = SeoToolsFunctions.Adjust<object>(await SeoToolsFunctions._JsonPathOnUrl(inputUrl, jsonPath, HttpSettings.Parse(settings), cancellationTokenSource.Token));
 			}
 			catch (Exception exception)
 			{
 				result = ErrorManager.Instance.HandleError(Module1.ade<string>(3442802055u), exception, null, true, new { inputUrl, jsonPath, settings });
+			}
+			finally
+			{
+				cancellationTokenSource?.Dispose();
 			}
 			return result;
 		}

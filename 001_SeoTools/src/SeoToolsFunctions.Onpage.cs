@@ -56,12 +56,13 @@ namespace SeoTools
         [ExcelFunction(Description = "Returns the number of links on a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnLinkCount(string url, string type = "", bool includeNoFollow = false, CancellationToken cancellationToken = default(CancellationToken))
         {
+            CancellationTokenSource cts = null;
             try
             {
                 Tracking.Tracker.Track("AlnLinkCount");
                 // The linked source lets either the caller's token or the add-in-wide token cancel
                 // the fetch.
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, null, null, null, cts.Token);
                 // A null type throws here and ends up in the error handler. Any value other than
@@ -89,14 +90,19 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError("AlnLinkCount", e, @params: new { url, type, includeNoFollow });
             }
+            finally
+            {
+                cts?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Returns the ratio of text to code on a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnHtmlTextRatio(string url, CancellationToken cancellationToken = default(CancellationToken))
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token);
                 // Sizes are counted in bytes under the page's own encoding, so multi-byte
@@ -116,14 +122,19 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError("AlnHtmlTextRatio", e, @params: new { url });
             }
+            finally
+            {
+                cts?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Returns the size of the text on a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnHtmlTextSize(string url, CancellationToken cancellationToken = default(CancellationToken))
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token);
                 Tracking.Tracker.Track("AlnHtmlTextSize");
@@ -133,14 +144,19 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError("AlnHtmlTextSize", e, @params: new { url });
             }
+            finally
+            {
+                cts?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Returns the encoding of a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnEncoding(string url, CancellationToken cancellationToken = default(CancellationToken))
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token);
                 Tracking.Tracker.Track("AlnEncoding");
@@ -151,14 +167,19 @@ namespace SeoTools
             {
                 return ErrorManager.Instance.HandleError("AlnEncoding", e, @params: new { url });
             }
+            finally
+            {
+                cts?.Dispose();
+            }
         }
 
         [ExcelFunction(Description = "Returns the size of the code minus the size of the text on a page", Category = "SeoTools", IsMacroType = true)]
         public static async Task<object> AlnHtmlTextSizeDifference(string url, CancellationToken cancellationToken = default(CancellationToken))
         {
+            CancellationTokenSource cts = null;
             try
             {
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, ApplicationLevelUdfCancellationTokenSource.Token);
                 Required(url, "url");
                 var fetchResult = await SeoToolsFetcher.FetchAsync(url, cts.Token);
                 var length = fetchResult.Encoding.GetBytes(fetchResult.Body).Length;
@@ -171,6 +192,10 @@ namespace SeoTools
             catch (Exception e)
             {
                 return ErrorManager.Instance.HandleError("AlnHtmlTextSizeDifference", e, @params: new { url });
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
     }

@@ -516,11 +516,12 @@ namespace SeoTools
         public static async Task<object> HtmlCanonical(
             [ExcelArgument(Description = @"Page url")] string url, CancellationToken ct)
         {
+            CancellationTokenSource cts = null;
             try
             {
                 // The tokens are linked so that the page fetch can be cancelled from Excel or from
                 // the application.
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
+                cts = CancellationTokenSource.CreateLinkedTokenSource(ct, ApplicationLevelUdfCancellationTokenSource.Token);
 
                 Required(url, "Url");
                 Tracking.Tracker.Function("HtmlCanonical");
@@ -531,6 +532,10 @@ namespace SeoTools
             catch (Exception e)
             {
                 return ErrorManager.Instance.HandleError("HtmlCanonical", e, null, true, new {url});
+            }
+            finally
+            {
+                cts?.Dispose();
             }
         }
 
