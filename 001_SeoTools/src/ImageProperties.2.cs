@@ -116,11 +116,11 @@ namespace SeoTools
                     if (mime != null)
                         if (mime.StartsWith(Module1.adc<string>(570392261u)))
                         {
-                            // Only the text after the first six characters is kept, lower-cased. A
-                            // missing header, a header with another prefix, or one no longer than
-                            // six characters leaves FileType null.
+                            // Only the text after the first six characters and before any ';' is
+                            // kept, trimmed and lower-cased. A missing header, a header with another
+                            // prefix, or one no longer than six characters leaves FileType null.
                             if (mime.Length > 6)
-                                img.FileType = (mime.Substring(6)).ToLower();
+                                img.FileType = mime.Substring(6).Split(';')[0].Trim().ToLower();
                         }
                 }
                 else

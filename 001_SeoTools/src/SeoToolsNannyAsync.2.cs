@@ -78,7 +78,10 @@ namespace SeoTools
             {
                 // Random.Next excludes its upper bound, so a 1000–2000 range yields pauses of 1000
                 // to 1999 ms.
-                _CurrentNapTime = ((NapTimeFrom == NapTimeTo) ? (NapTimeFrom) : (Nanny.random.Next(NapTimeFrom, NapTimeTo)));
+                lock (Nanny.random)
+                {
+                    _CurrentNapTime = ((NapTimeFrom == NapTimeTo) ? (NapTimeFrom) : (Nanny.random.Next(NapTimeFrom, NapTimeTo)));
+                }
             }
 
             public async Task BeginWork(CancellationToken ct)

@@ -45,6 +45,8 @@ namespace SeoTools.Connectors
         public static string HasUpdates = null;
         public string GitFileHash { get; set; }
 
+        private readonly SemaphoreSlim _loginLock = new SemaphoreSlim(1, 1);
+
         public XElement XmlDefinition { get; set; }
 
         private TaskPaneWizardCommand _AuthorCommand;
@@ -311,7 +313,7 @@ namespace SeoTools.Connectors
 
             // Only the caller that takes the lock runs Login. A concurrent caller skips it, and
             // the lock below makes it wait before reading the result.
-            if (Monitor.TryEnter(this))
+            if (_loginLock.Wait(0))
             {
                 try
                 {
@@ -324,13 +326,18 @@ namespace SeoTools.Connectors
                 }
                 finally
                 {
-                    Monitor.Exit(this);
+                    _loginLock.Release();
                 }
             }
 
-            lock (this)
+            await _loginLock.WaitAsync();
+            try
             {
                 return auth.IsAuthenticated();
+            }
+            finally
+            {
+                _loginLock.Release();
             }
         }
 

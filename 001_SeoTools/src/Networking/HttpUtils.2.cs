@@ -389,15 +389,15 @@ namespace SeoTools.Networking
 
                 try
                 {
-                    request.GetResponse();
-
-                    return 200;
+                    using (request.GetResponse())
+                        return 200;
                 }
                 catch (WebException ex)
                 {
                     try
                     {
-                        return (int)((HttpWebResponse)ex.Response).StatusCode;
+                        using (var errorResponse = ex.Response)
+                            return (int)((HttpWebResponse)errorResponse).StatusCode;
                     }
                     catch (Exception)
                     {

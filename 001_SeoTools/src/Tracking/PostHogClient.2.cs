@@ -403,7 +403,7 @@ namespace SeoTools.Tracking
 
                 // Bounded, and the worker is a background thread, so an exiting
                 // host is not held up for long.
-                _worker.Join(_shutdownBudget);
+                if (_worker.Join(_shutdownBudget) && _http.IsValueCreated) _http.Value.Dispose();
             }
             catch (Exception e)
             {

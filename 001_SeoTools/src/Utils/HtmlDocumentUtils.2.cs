@@ -75,9 +75,9 @@ namespace SeoTools.Utils
 				// breaks survive the stripping.
 				result = new LinqWrapper<HtmlNode>(nodes)
 					.Select(node => node.OuterHtml)
-					.Select(text => WebUtility.HtmlDecode(text))
 					.Select(text => new Regex(Module1.ade<string>(3068032947u)).Replace(text, Environment.NewLine))
 					.Select(text => StringUtils.StripTags(text))
+					.Select(text => WebUtility.HtmlDecode(text))
 					.ToArray<string>();
 			}
 			else if (nameOnly && nodes != null)

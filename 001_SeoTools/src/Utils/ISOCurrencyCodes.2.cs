@@ -217,17 +217,17 @@ namespace SeoTools.Utils
     /// <summary>
     /// Returns the name for a code in any case, for example "USD", "usd" or "Usd" all give "United
     /// States dollar". Returns null when the code is not in the table. code must not be null,
-    /// because ToLower is called on it first.
+    /// because ToLowerInvariant is called on it first.
     /// </summary>
     public static string Resolve(string code)
     {
-      code = code.ToLower();
+      code = code.ToLowerInvariant();
       // Checking first means an unknown code returns null instead of the KeyNotFoundException the
       // indexer would throw.
       if (!Codes.ContainsKey(code))
         return null;
 
-      return Codes[code.ToLower()];
+      return Codes[code];
     }
   }
 }

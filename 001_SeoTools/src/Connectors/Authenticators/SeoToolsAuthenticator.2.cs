@@ -178,6 +178,9 @@ namespace SeoTools.Connectors.Authenticators {
         public override void Logout() {
             Revoke();
             _accessToken = null;
+            _refreshToken = null;
+            _userId = null;
+            _expiresAt = null;
             _oauth1_token = null;
             _oauth1_token_secret = null;
             _consumerKey = null;

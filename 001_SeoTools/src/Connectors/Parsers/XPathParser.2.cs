@@ -102,7 +102,7 @@ namespace SeoTools.Connectors.Parsers
             // or value that IsJson accepts.
             var jObject = JObject.Parse(body);
 
-            foreach (var property in DescendantChildren(jObject).Where(d => d.Type == JTokenType.Property))
+            foreach (var property in DescendantChildren(jObject).Where(d => d.Type == JTokenType.Property).Reverse())
             {
                 var jProperty = (JProperty) property;
 

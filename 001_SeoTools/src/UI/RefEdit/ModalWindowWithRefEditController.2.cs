@@ -65,6 +65,10 @@ namespace SeoTools.UI.RefEdit
                 var result = await refEdit.SelectRangeAsync(_currentRangeAddress);
                 tcs.SetResult(result);
             }
+            catch (Exception ex)
+            {
+                tcs.TrySetException(ex);
+            }
             finally
             {
                 refEdit.Dispose();

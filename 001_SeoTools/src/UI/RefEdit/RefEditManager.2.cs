@@ -31,7 +31,8 @@ namespace SeoTools.UI.RefEdit
             // Get name of what apps thinks is the user selection...
             string rangeAddress;
 
-            _tsc = new TaskCompletionSource<string>();
+            var tsc = new TaskCompletionSource<string>();
+            _tsc = tsc;
 
             if (this.ValidateSelection(rangeSelection, IsMultiLine, IsAcceptRange))
             {
@@ -52,9 +53,9 @@ namespace SeoTools.UI.RefEdit
             }
 
             // The task is already completed when it is returned, with either the new address or
-            // the unchanged current one.
-            _tsc.SetResult(rangeAddress);
-            return _tsc.Task;
+            // the unchanged current one, or cancelled when the token already was.
+            tsc.TrySetResult(rangeAddress);
+            return tsc.Task;
         }
 
         bool ValidateSelection(Range range, bool IsMultiLine, bool IsAcceptRange)

@@ -94,6 +94,7 @@ namespace SeoTools.Connectors.Wizard.UI
             }
             catch (Exception ex) when (WizardErrorHandler.Handle(ex))
             {
+                Model.IsLoading = false;
             }
         }
 

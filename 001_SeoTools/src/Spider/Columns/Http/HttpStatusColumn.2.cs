@@ -114,6 +114,10 @@ namespace SeoTools.Spider.Columns.Http {
 				// ones. Final mode reads the status string from the crawler's fetch.
 				cr.Value = await HttpStatusLoader.GetHttpStatus(food.Url.AbsoluteUri, HttpSettings ?? SeoToolsSettings.Instance.GlobalHttpSettings, null, cancelToken, Part);
 			} else {
+				if(fetchException != null) {
+					cr.Error = SeoToolsConfig.ErrorValueFifteen;
+					return new ColumnResult(cr);
+				}
 				// An unlisted part leaves the cell value unset.
 				switch(Part.ToLower()) {
 					case "status": {

@@ -58,8 +58,8 @@ namespace SeoTools.Spider.Columns.Seo
             result.Value = value;
 
             // The value is stored first, and the length check then adds its warning to the same
-            // result. A value outside the bounds gets the message "Description too short".
-            WarnIfLength(result, "Description too short",value);
+            // result. A value outside the bounds gets a "Meta description" length warning.
+            WarnIfLength(result, "Meta description", value);
 
             return Task.FromResult(new ColumnResult(result));
         }

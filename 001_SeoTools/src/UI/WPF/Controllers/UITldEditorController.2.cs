@@ -144,8 +144,15 @@ namespace SeoTools.UI.WPF.Controllers
         {
             // Stored under the selected key, not the edited Name, so renaming changes the stored
             // Name but not which entry it replaces.
-            SeoToolsSettings.Instance.Tlds[Model.SelectedTld] = GetTld();
-            SeoToolsSettings.Instance.SaveTlds();
+            try
+            {
+                SeoToolsSettings.Instance.Tlds[Model.SelectedTld] = GetTld();
+                SeoToolsSettings.Instance.SaveTlds();
+            }
+            catch (Exception e)
+            {
+                SeoToolsUtils.LogError("Error saving tld data.", e: e);
+            }
         }
 
         public void _Load()

@@ -48,6 +48,7 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
 
                 // sort the Items by the order this string is
                 Items = Items.OrderBy(i => Array.IndexOf(identifiers, i.Identifier.Trim().ToLower())).ToArray();
+                AllValuesOrder = Items;
             }
         }
 

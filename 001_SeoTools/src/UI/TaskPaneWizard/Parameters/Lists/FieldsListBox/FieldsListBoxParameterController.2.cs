@@ -41,10 +41,10 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
 
         private void UpdateParameterItemOrder()
         {
-            // Both queries are deferred, so they read Model.Items as it is when enumerated; the
-            // dragged order sets both the selection order and the full order.
-            Parameter.Value = Model.Items.Where(model => model.IsSelected).Select(model => ConvertUIParameter(model));
-            Parameter.AllValuesOrder = Model.Items.Select(model => ConvertUIParameter(model));
+            // Both lists are built from Model.Items as it is now; the dragged order sets both the
+            // selection order and the full order.
+            Parameter.Value = Model.Items.Where(model => model.IsSelected).Select(model => ConvertUIParameter(model)).ToList();
+            Parameter.AllValuesOrder = Model.Items.Select(model => ConvertUIParameter(model)).ToList();
         }
 
         protected override void OnModelPropertyChanged(string property)
@@ -56,8 +56,8 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
             // Other item property changes are ignored.
             if (property == "SelectedOptions")
             {
-                Parameter.Value = Model.Items.Where(model => model.IsSelected).Select(model => ConvertUIParameter(model));
-                Parameter.AllValuesOrder = Model.Items.Select(model => ConvertUIParameter(model));
+                Parameter.Value = Model.Items.Where(model => model.IsSelected).Select(model => ConvertUIParameter(model)).ToList();
+                Parameter.AllValuesOrder = Model.Items.Select(model => ConvertUIParameter(model)).ToList();
             }
         }
 
