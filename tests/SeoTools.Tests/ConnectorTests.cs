@@ -17,7 +17,8 @@ namespace SeoTools.Tests
     public class ConnectorTests
     {
         // A suite's <Column> element names its converter and options; the field built from it
-        // turns the text an API returns into the cell value.
+        // turns the text an API returns into the cell value, on a system whose decimal mark is a
+        // comma.
         [Theory]
         [InlineData("<Column Id='a' Converter='double' />", "50%", 0.5)]
         [InlineData("<Column Id='a' Converter='double' />", "3,5", 3.5)]
@@ -26,6 +27,7 @@ namespace SeoTools.Tests
         [InlineData("<Column Id='a' Converter='int' />", "1,234", 1234L)]
         [InlineData("<Column Id='a' Converter='integer' />", "13k", 13000L)]
         [InlineData("<Column Id='a' Converter='long' />", "2M", 2000000L)]
+        [InlineData("<Column Id='a' Converter='int' />", "1.5K", 1500L)]
         [InlineData("<Column Id='a' Converter='int' />", "abc", 0L)]
         [InlineData("<Column Id='a' Converter='bool' />", " Yes ", true)]
         [InlineData("<Column Id='a' Converter='bool' Converter.TrueIf='Y; ja' />", "yes", false)]
@@ -33,13 +35,14 @@ namespace SeoTools.Tests
         [InlineData("<Column Id='a' Converter='bool' Converter.TrueIfBit='4' />", "3", false)]
         [InlineData("<Column Id='a' Converter='auto' />", "FALSE", false)]
         [InlineData("<Column Id='a' Converter='auto' />", "42", 42)]
+        [InlineData("<Column Id='a' Converter='auto' />", "3,5", 3.5)]
         [InlineData("<Column Id='a' Converter='auto' Converter.SourceFormat='micro' />", "2500000", 2)]
         [InlineData("<Column Id='a' Converter='auto' />", "n/a", "n/a")]
         [InlineData("<Column Id='a' />", " as is ", "as is")]
         public void ColumnConvertersTurnApiTextIntoCellValues(string column, string text, object expected)
         {
             var culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try
             {
                 var field = ResultField.Build(XElement.Parse(column));

@@ -30,7 +30,7 @@ namespace SeoTools.Tests
             return server
                 .Page("", "<html><head><title>Home</title></head><body><a href=\"/a\">A</a><a href=\"/b\" rel=\"nofollow\">B</a>" +
                           $"<a href=\"http://localhost:{server.Port}/ext\">out</a><a href=\"img\">img</a></body></html>")
-                .Page("a", "<html><head><title>Page A</title></head><body><a href=\"/c\">C</a></body></html>")
+                .Page("a", "<html><head><base href=\"sub/\"><title>Page A</title></head><body><a href=\"/c\">C</a></body></html>")
                 .Page("b", "<html><head><title>Page B</title></head><body><a href=\"/\">home</a></body></html>")
                 .Page("c", "<html><head><title>Page C</title></head><body></body></html>")
                 .Page("ext", "<html><head><title>Ext</title></head></html>")
@@ -122,7 +122,7 @@ namespace SeoTools.Tests
         }
 
         [Theory]
-        [InlineData(2, null, false, null, null, "/ /a /b /c /img")]       // depth 2 reaches the page linked from /a
+        [InlineData(2, null, false, null, null, "/ /a /b /c /img")]       // depth 2 reaches the page linked from /a (its relative base is passed over)
         [InlineData(1, 3, false, null, null, "/ /a /b")]                 // at most 3 URLs are found
         [InlineData(1, null, false, "/(a|img)$", null, "/ /a /img")]     // only links matching an include filter
         [InlineData(1, null, false, null, "/(a|img)$", "/ /b")]          // links matching an exclude filter are dropped
