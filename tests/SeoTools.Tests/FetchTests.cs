@@ -66,6 +66,20 @@ namespace SeoTools.Tests
             }
         }
 
+        // A page parsed after a longer one reads its own bytes alone, not what the pooled buffer still holds.
+        [Fact]
+        public async Task APageParsedAfterALongerOneHoldsOnlyItsOwnText()
+        {
+            using (var server = new LocalServer().Page("long", "<html><body><p>" + new string('x', 3000) + "</p><p>stale</p></body></html>")
+                                                 .Page("short", "<html><body><p>" + new string('y', 2100) + "</p></body></html>"))
+            {
+                Assert.Equal(2, (await SeoToolsFetcher.FetchAsync(server.Url("long"), CancellationToken.None)).HtmlDocument.DocumentNode.SelectNodes("//p").Count);
+                var html = (await SeoToolsFetcher.FetchAsync(server.Url("short"), CancellationToken.None)).HtmlDocument.DocumentNode.OuterHtml;
+                Assert.DoesNotContain("stale", html);
+                Assert.DoesNotContain("\0", html);
+            }
+        }
+
         [Fact]
         public async Task AnErrorPageComesBackWithItsStatusAndIsNotCached()
         {
