@@ -266,8 +266,8 @@ namespace SeoTools.Tests
             }
         }
 
-        // Each parser kind of a REST connector on the answer it reads; a grid is written as rows
-        // joined by ";" of cells joined by ",".
+        // Each parser kind of a REST connector on the answer it reads, and a value the answer lacks
+        // (its default error); a grid is written as rows joined by ";" of cells joined by ",".
         [Theory]
         [InlineData("<html><body><li>a</li><li>b</li></body></html>", "<XPath Expr='//li'><XPath Id='Item' Expr='.' /></XPath>", "a;b")]
         [InlineData("{\"list\":{\"v\":\"x\"}}", "<XPath Id='V' Expr='//list/v' />", "x")]
@@ -278,6 +278,8 @@ namespace SeoTools.Tests
         [InlineData("{\"a\":2}", "<Compute Id='Twice' Expr='@(Model.a * 2)'><JsonPath Id='a' Expr='$.a' Converter='int' /></Compute>", "4")]
         [InlineData("{\"a\":\"z\"}", "<Try Id='V'><JsonPath Id='V' Expr='$.a' Converter='datetime' /><JsonPath Id='V' Expr='$.a' /></Try>", "z")]
         [InlineData("{\"a\":\"q\"}", "<Array Id='A' Expr='@{ Model.ArrayParser.Array = new string[,] { { Model.a, \"r\" } }; }'><JsonPath Id='a' Expr='$.a' /></Array>", "q,r")]
+        [InlineData("{\"a\":1}", "<JsonPath Id='V' Expr='$.b' DefaultValue='#N/A' />", "ExcelErrorNA")]
+        [InlineData("{\"a\":1}", "<JsonPath Id='V' Expr='$.b' />", "ExcelErrorNull")]
         public async Task ParsersReadTheirPartOfTheAnswer(string body, string parse, string expected)
         {
             using (var server = new LocalServer().Page("answer", body, body.StartsWith("{") ? "application/json" : "text/html"))
