@@ -182,12 +182,13 @@ namespace SeoTools.Tests
         }
 
         // Behind the pane's licence check, the connector wizard in formula mode inserts its
-        // =Connector formula into the active cell, and reads that cell's formula back into its
+        // =Connector formula into the active cell (its numbers in the formula's own notation, on a
+        // system whose decimal mark is a comma), and reads that cell's formula back into its
         // parameters; another connector's formula is not its own.
         [Fact]
         public void TheConnectorWizardInsertsItsFormulaAndReadsItBackFromTheActiveCell()
         {
-            InstallSuite("Inserted", "<RestConnector Id='Items'><Parameters><Text Id='q' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
+            InstallSuite("Inserted", "<RestConnector Id='Items'><Parameters><Text Id='q' /><Number Id='n' /></Parameters><Fetch Url='http://127.0.0.1:9/' /><Parse><JsonPath Id='V' Expr='$.v' /></Parse></RestConnector>");
             var wizard = new ConnectorWizard();
             wizard.Init(ConnectorManager.Instance.Value.GetInitializedConnector("Inserted.Items").Suite);
             wizard.Init();
@@ -197,13 +198,17 @@ namespace SeoTools.Tests
             app.Range["B2"].Select();
 
             wizard.CurrentView.Parameters[0].SetValues(new object[] { "from pane" });
+            wizard.CurrentView.Parameters[1].SetValues(new object[] { 2.5 });
             wizard.ValuesMode = false;
-            wizard.Insert();
-            Assert.Equal("=Connector(\"Inserted.Items\",\"from pane\")", app.Range["B2"].Formula);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { wizard.Insert(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal("=Connector(\"Inserted.Items\",\"from pane\",2.5)", app.Range["B2"].Formula);
 
             wizard.Reset();
             wizard.ReadFromCurrentCellFormula();
-            Assert.Equal(new object[] { "from pane" }, wizard.CurrentView.GetValues());
+            Assert.Equal(new object[] { "from pane", 2.5 }, wizard.CurrentView.GetValues());
             Assert.True(wizard.FormulaMode);
             Assert.Null(wizard.CurrentView.ReadFormula("=Connector(\"Other.Items\",\"x\")", out _, out _));
         }
