@@ -82,5 +82,26 @@ namespace SeoTools.Tests
             Assert.Equal(new object[] { "Keyword Text", "Monthly search average", "red shoes", 1000L, "blue shoes", 50L },
                 new[] { "B2", "C2", "B3", "C3", "B4", "C4" }.Select(a => app.Range[a].Value).ToArray());
         }
+
+        // Keyword volumes find each keyword's figures by its text, asked for even without the
+        // search volume; an option they do not know gets no column. The service answers the
+        // attributes asked for.
+        [Fact]
+        public async Task KeywordVolumesGiveTheFiguresOfEachKeyword()
+        {
+            await SignIn();
+            TargetingIdeaService.Respond = selector => new TargetingIdeaPage
+            {
+                totalNumEntries = 1,
+                entries = new[] { new TargetingIdea { data = selector.requestedAttributeTypes.Select(type => new Type_AttributeMapEntry
+                {
+                    key = type,
+                    value = type == AttributeType.KEYWORD_TEXT ? (Attribute)new StringAttribute { value = "shoes" } : new DoubleAttribute { value = 0.5 }
+                }).ToArray() } }
+            };
+            var grid = await AdwordsManager.Instance.GetKeywordSearchVolumesAsync("shoes", null, null, false, "keyword,size,competition", false, CancellationToken.None);
+
+            Assert.Equal(new object[] { "Keyword", "Competition", "shoes", 0.5 }, new[] { grid[0, 0], grid[0, 1], grid[1, 0], grid[1, 1] }.Select(c => c.Value).ToArray());
+        }
     }
 }
