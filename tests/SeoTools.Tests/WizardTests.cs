@@ -6,9 +6,12 @@ using System.Threading.Tasks;
 using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
 using SeoTools.UI.TaskPaneWizard;
+using SeoTools.UI.TaskPaneWizard.Parameters;
 using SeoTools.UI.TaskPaneWizard.Parameters.Button;
+using SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox;
 using SeoTools.UI.TaskPaneWizard.Wizards;
 using SeoTools.UI.WPF.Controllers;
+using SeoToolsUI.TaskPaneWizard.Parameters.Lists.FieldsListBox;
 using Xunit;
 
 namespace SeoTools.Tests
@@ -77,6 +80,19 @@ namespace SeoTools.Tests
                 Assert.Equal(new object[] { "/x", "/y", null }, new[] { App.Range["B2"].Value, App.Range["B3"].Value, App.Range["B4"].Value });
                 Assert.Equal("@", App.Range["B2"].NumberFormat);
             }
+        }
+
+        // The field list keeps the fields ticked in the pane when the pane fills its model again,
+        // as it does on a change of view.
+        [Fact]
+        public void TheFieldListKeepsItsTickedFieldsWhenThePaneRefreshes()
+        {
+            var items = new[] { "a", "b" }.Select(id => new FieldsListParameterItem { Identifier = id, Title = id }).ToArray();
+            var parameter = new FieldsListBoxParameter { Items = items, Value = new[] { items[0] } };
+            IParameterController controller = new FieldsListBoxParameterController(parameter);
+            ((UIFieldsListBoxParameterModel)controller.Model).Items[1].IsSelected = true;
+            controller.SyncModel();
+            Assert.Equal("a,b", parameter.GetValues()[0]);
         }
 
         // A named configuration keeps the HTTP settings the button holds and the chosen mode.
