@@ -8,7 +8,7 @@ using SeoTools.UI.TaskPaneWizard;
 
 namespace SeoTools
 {
-	/// <summary>The starters of the Google Analytics state machines of SeoToolsFunctions.14.cs, and the fields of the custom-metrics one.</summary>
+	/// <summary>The starters of the Google Analytics state machines of SeoToolsFunctions.GoogleAnalyticsStateMachines.cs, and the fields of the custom-metrics one.</summary>
 	public partial class SeoToolsFunctions : IExcelAddIn
 	{
 		[ExcelFunction(Description = "Returns the custom metrics of a Google Analytics property.", Category = "SeoTools", IsMacroType = true)]

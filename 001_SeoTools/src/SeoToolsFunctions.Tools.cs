@@ -1,5 +1,5 @@
 /*
- * The sheet-wide counterpart of ConvertToValuesInSelection (SeoToolsFunctions.2.cs), for the
+ * The sheet-wide counterpart of ConvertToValuesInSelection (SeoToolsFunctions.AddIn.cs), for the
  * convert-formulas window's sheet choice.
  */
 using System;

@@ -13,8 +13,9 @@ namespace SeoTools.Tests
 {
     /// <summary>
     /// The scraping functions (XPath, regex, JSONPath), their task-pane workers found by name as the
-    /// wizards find them, and the other functions of SeoToolsFunctions.9, .10 and .12. All are gated,
-    /// so they are called directly, as the execution handler calls them after a passed check.
+    /// wizards find them, and the other functions of SeoToolsFunctions.ImageDomainAndJson,
+    /// .RegexpHostAndRange and .WordCountAndXPath. All are gated, so they are called directly, as
+    /// the execution handler calls them after a passed check.
     /// </summary>
     [Collection("AddIn")]
     public class ScrapingTests
