@@ -299,7 +299,7 @@ namespace SeoTools.Tests
             }
         }
 
-        // The connector directory (U14) against a directory served on 127.0.0.1, named in the
+        // The connector directory against a directory served on 127.0.0.1, named in the
         // settings' Connectors/@Api: a revision installs into the connectors folder, a newer
         // revision shows as an update and replaces it, and removing deletes it.
         [Fact]
@@ -348,7 +348,7 @@ namespace SeoTools.Tests
             }
         }
 
-        // The ribbon's Image Properties pane (U5): the suite in the Functions resource gives the
+        // The ribbon's Image Properties pane: the suite in the Functions resource gives the
         // image URL, then the Fields list and "Exclude headers in result" the connector adds, which
         // are the function's selector and asImages; with the wizard's default values it returns the
         // checked properties under their headers.

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SeoTools.Tests
 {
-    // The Google Ads wizard (U22) against the plain stand-in of the AdWords v201809 service,
+    // The Google Ads wizard against the plain stand-in of the AdWords v201809 service,
     // behind the pane's licence check.
     [Collection("AddIn")]
     public class GoogleTests
