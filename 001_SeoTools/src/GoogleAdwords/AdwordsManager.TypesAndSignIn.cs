@@ -521,15 +521,15 @@ namespace SeoTools.GoogleAdwords
 
 			public string keywords;
 
-			public long? filterOne;
+			public long? locationId;
 
-			public long? filterTwo;
+			public long? languageId;
 
-			public bool flagOne;
+			public bool googleSearchOnly;
 
-			public string text;
+			public string options;
 
-			public bool flagTwo;
+			public bool aggregate;
 
 			public CancellationToken cancellationToken;
 
@@ -548,7 +548,7 @@ namespace SeoTools.GoogleAdwords
 						Tracker.Track(Module1.ade<string>(1484956688u), maxEvents: 1);
 						// Both nullable filters are passed on unchanged. Any handling of null is
 						// left to KeywordSearchVolumes.
-						taskAwaiter = new Functions.KeywordSearchVolumes(adwordsManager.adWordsUser, LOCATIONS, LANGUAGES, keywords, filterOne, filterTwo, flagOne, text, flagTwo, adwordsManager.requestThrottle).GetResultAsync(cancellationToken).GetAwaiter();
+						taskAwaiter = new Functions.KeywordSearchVolumes(adwordsManager.adWordsUser, LOCATIONS, LANGUAGES, keywords, locationId, languageId, googleSearchOnly, options, aggregate, adwordsManager.requestThrottle).GetResultAsync(cancellationToken).GetAwaiter();
 						if (!taskAwaiter.IsCompleted)
 						{
 							state = 0;
@@ -597,13 +597,13 @@ namespace SeoTools.GoogleAdwords
 
 			public string keyword;
 
-			public long? filterOne;
+			public long? locationId;
 
-			public long? filterTwo;
+			public long? languageId;
 
-			public string text;
+			public string options;
 
-			public bool flag;
+			public bool isFirstRun;
 
 			public int count;
 
@@ -624,7 +624,7 @@ namespace SeoTools.GoogleAdwords
 					if (num != 0)
 					{
 						Tracker.Track(Module1.ade<string>(716243730u), maxEvents: 1);
-						taskAwaiter = new Functions.KeywordIdeas(adwordsManager.adWordsUser, LOCATIONS, LANGUAGES, keyword, filterOne, filterTwo, text, flag, count, pageCursor, adwordsManager.requestThrottle).GetResultAsync(cancellationToken).GetAwaiter();
+						taskAwaiter = new Functions.KeywordIdeas(adwordsManager.adWordsUser, LOCATIONS, LANGUAGES, keyword, locationId, languageId, options, isFirstRun, count, pageCursor, adwordsManager.requestThrottle).GetResultAsync(cancellationToken).GetAwaiter();
 						if (!taskAwaiter.IsCompleted)
 						{
 							state = 0;
