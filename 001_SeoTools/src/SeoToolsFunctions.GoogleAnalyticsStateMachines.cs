@@ -146,19 +146,19 @@ namespace SeoTools
 				Builder.SetStateMachine(stateMachine);
 			}
 
-			internal static CancellationToken GetToken(CancellationTokenSource a)
+			internal static CancellationToken GetToken(CancellationTokenSource source)
 			{
-				return a.Token;
+				return source.Token;
 			}
 
-			internal static CancellationTokenSource CreateLinkedSource(CancellationToken[] a)
+			internal static CancellationTokenSource CreateLinkedSource(CancellationToken[] tokens)
 			{
-				return CancellationTokenSource.CreateLinkedTokenSource(a);
+				return CancellationTokenSource.CreateLinkedTokenSource(tokens);
 			}
 
-			internal static TaskAwaiter GetAwaiterOf(Task a)
+			internal static TaskAwaiter GetAwaiterOf(Task task)
 			{
-				return a.GetAwaiter();
+				return task.GetAwaiter();
 			}
 		}
 
@@ -255,19 +255,19 @@ namespace SeoTools
 				methodBuilder.SetStateMachine(stateMachine);
 			}
 
-			internal static CancellationToken GetToken(CancellationTokenSource a)
+			internal static CancellationToken GetToken(CancellationTokenSource source)
 			{
-				return a.Token;
+				return source.Token;
 			}
 
-			internal static CancellationTokenSource CreateLinkedSource(CancellationToken[] a)
+			internal static CancellationTokenSource CreateLinkedSource(CancellationToken[] tokens)
 			{
-				return CancellationTokenSource.CreateLinkedTokenSource(a);
+				return CancellationTokenSource.CreateLinkedTokenSource(tokens);
 			}
 
-			internal static TaskAwaiter GetAwaiterOf(Task a)
+			internal static TaskAwaiter GetAwaiterOf(Task task)
 			{
-				return a.GetAwaiter();
+				return task.GetAwaiter();
 			}
 		}
 
@@ -316,7 +316,7 @@ namespace SeoTools
 				ShowDialog(window);
 			}
 
-			internal void SavePromptVersion(object a)
+			internal void SavePromptVersion(object commandParameter)
 			{
 				SeoToolsSettings.Instance.PromptLatestVersionWhenGreaterThan = promptVersion;
 			}
@@ -326,19 +326,19 @@ namespace SeoTools
 				return new UIAlertModel();
 			}
 
-			internal static void SetWindowTitle(UIAlertModel a, string e)
+			internal static void SetWindowTitle(UIAlertModel model, string title)
 			{
-				a.WindowTitle = e;
+				model.WindowTitle = title;
 			}
 
-			internal static void SetTitle(UIAlertModel a, string e)
+			internal static void SetTitle(UIAlertModel model, string title)
 			{
-				a.Title = e;
+				model.Title = title;
 			}
 
-			internal static void SetIcon(UIAlertModel a, UIAlertModel.Icons e)
+			internal static void SetIcon(UIAlertModel model, UIAlertModel.Icons icon)
 			{
-				a.Icon = e;
+				model.Icon = icon;
 			}
 
 			internal static UIAlertModel.InfoItem CreateInfoItem()
@@ -346,24 +346,24 @@ namespace SeoTools
 				return new UIAlertModel.InfoItem();
 			}
 
-			internal static string ToText(object a)
+			internal static string ToText(object value)
 			{
-				return a.ToString();
+				return value.ToString();
 			}
 
-			internal static string Concatenate(string a, string e, string i, string n)
+			internal static string Concatenate(string first, string second, string third, string fourth)
 			{
-				return a + e + i + n;
+				return first + second + third + fourth;
 			}
 
-			internal static void SetInfo(UIAlertModel.InfoItem a, string e)
+			internal static void SetInfo(UIAlertModel.InfoItem item, string info)
 			{
-				a.Info = e;
+				item.Info = info;
 			}
 
-			internal static void SetInfoItems(UIAlertModel a, UIAlertModel.InfoItem[] e)
+			internal static void SetInfoItems(UIAlertModel model, UIAlertModel.InfoItem[] items)
 			{
-				a.InfoItems = e;
+				model.InfoItems = items;
 			}
 
 			internal static UIAlertModel.FooterCommand CreateFooterCommand()
@@ -371,34 +371,34 @@ namespace SeoTools
 				return new UIAlertModel.FooterCommand();
 			}
 
-			internal static void SetFooterTitle(UIAlertModel.FooterCommand a, string e)
+			internal static void SetFooterTitle(UIAlertModel.FooterCommand command, string title)
 			{
-				a.Title = e;
+				command.Title = title;
 			}
 
-			internal static DelegateCommand CreateCommand(Action<object> a, Func<object, bool> e)
+			internal static DelegateCommand CreateCommand(Action<object> execute, Func<object, bool> canExecute)
 			{
-				return new DelegateCommand(a, e);
+				return new DelegateCommand(execute, canExecute);
 			}
 
-			internal static void SetCommand(UIAlertModel.FooterCommand a, DelegateCommand e)
+			internal static void SetCommand(UIAlertModel.FooterCommand footerCommand, DelegateCommand command)
 			{
-				a.Command = e;
+				footerCommand.Command = command;
 			}
 
-			internal static void SetFooterCommands(UIAlertModel a, UIAlertModel.FooterCommand[] e)
+			internal static void SetFooterCommands(UIAlertModel model, UIAlertModel.FooterCommand[] commands)
 			{
-				a.FooterCommands = e;
+				model.FooterCommands = commands;
 			}
 
-			internal static UIAlertWindow CreateAlertWindow(UIAlertModel a)
+			internal static UIAlertWindow CreateAlertWindow(UIAlertModel model)
 			{
-				return new UIAlertWindow(a);
+				return new UIAlertWindow(model);
 			}
 
-			internal static bool? ShowDialog(Window a)
+			internal static bool? ShowDialog(Window window)
 			{
-				return a.ShowDialog();
+				return window.ShowDialog();
 			}
 		}
 
@@ -411,17 +411,17 @@ namespace SeoTools
 			}
 
 			/// <summary>
-			/// Reads column 0 of row a. A null cell throws NullReferenceException, and an
+			/// Reads column 0 of the row. A null cell throws NullReferenceException, and an
 			/// out-of-range row throws IndexOutOfRangeException.
 			/// </summary>
-			internal string GetCellText(int a)
+			internal string GetCellText(int row)
 			{
-				return ConvertToText(cells[a, 0]);
+				return ConvertToText(cells[row, 0]);
 			}
 
-			internal static string ConvertToText(object a)
+			internal static string ConvertToText(object value)
 			{
-				return a.ToString();
+				return value.ToString();
 			}
 		}
 
