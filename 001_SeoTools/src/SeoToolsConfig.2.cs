@@ -52,9 +52,9 @@ namespace SeoTools
         /// </summary>
         internal static object ErrorNullValue;
 
-        internal static object ErrorValueFifteen;
+        internal static object ERROR_EXCEPTION;
 
-        internal static object ErrorValueFifteenAlt;
+        internal static object ERROR_ARGUMENT;
 
         internal static object EmptyTextA;
 
@@ -276,8 +276,8 @@ namespace SeoTools
             SeoToolsConfig.ErrorNullValue = ExcelError.ExcelErrorNull;
             // This field and the next hold the same #VALUE! error. Callers may tell them apart
             // only by field, not by value.
-            SeoToolsConfig.ErrorValueFifteen = ExcelError.ExcelErrorValue;
-            SeoToolsConfig.ErrorValueFifteenAlt = ExcelError.ExcelErrorValue;
+            SeoToolsConfig.ERROR_EXCEPTION = ExcelError.ExcelErrorValue;
+            SeoToolsConfig.ERROR_ARGUMENT = ExcelError.ExcelErrorValue;
             // Returns blank text to the cell instead of an error.
             SeoToolsConfig.EmptyTextA = string.Empty;
             SeoToolsConfig.EmptyTextB = string.Empty;

@@ -329,7 +329,7 @@ namespace SeoTools.Spider
                 ErrorManager.ReportException(ex, false, false, null, null);
                 return new ColumnResult(new CellResult
                 {
-                    Value = SeoToolsConfig.ErrorValueFifteen,
+                    Value = SeoToolsConfig.ERROR_EXCEPTION,
                     Comment = ex.Message
                 });
             }

@@ -60,12 +60,12 @@ namespace SeoTools.Spider.Columns.Http {
 			// value.
 			if(string.IsNullOrEmpty(Query)) {
 				return Task.FromResult(new ColumnResult(new CellResult() {
-					Error = SeoToolsConfig.ErrorValueFifteenAlt
+					Error = SeoToolsConfig.ERROR_ARGUMENT
 				}));
 			}
 			if(fetchException != null) {
 				return Task.FromResult(new ColumnResult(new CellResult() {
-					Error = SeoToolsConfig.ErrorValueFifteen
+					Error = SeoToolsConfig.ERROR_EXCEPTION
 				}));
 			}
 			// Gives one cell for each text GetInnerTexts returns from the fetched page, passing

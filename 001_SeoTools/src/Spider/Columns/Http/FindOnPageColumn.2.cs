@@ -144,7 +144,7 @@ namespace SeoTools.Spider.Columns.Http
             // Checked first because fetchResult must not be read when the fetch failed.
             if (fetchException != null)
             {
-                result.Error = SeoToolsConfig.ErrorValueFifteen;
+                result.Error = SeoToolsConfig.ERROR_EXCEPTION;
                 return Task.FromResult(new ColumnResult(result));
             }
 

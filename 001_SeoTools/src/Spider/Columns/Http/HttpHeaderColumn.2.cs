@@ -102,11 +102,11 @@ namespace SeoTools.Spider.Columns.Http
             // error even when the fetch failed.
             if (string.IsNullOrEmpty(httpHeader))
             {
-                result.Error = SeoToolsConfig.ErrorValueFifteenAlt;
+                result.Error = SeoToolsConfig.ERROR_ARGUMENT;
             }
             else if (fetchException != null)
             {
-                result.Error = SeoToolsConfig.ErrorValueFifteen;
+                result.Error = SeoToolsConfig.ERROR_EXCEPTION;
             }
             else
             {

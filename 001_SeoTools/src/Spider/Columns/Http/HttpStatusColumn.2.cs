@@ -115,7 +115,7 @@ namespace SeoTools.Spider.Columns.Http {
 				cr.Value = await HttpStatusLoader.GetHttpStatus(food.Url.AbsoluteUri, HttpSettings ?? SeoToolsSettings.Instance.GlobalHttpSettings, null, cancelToken, Part);
 			} else {
 				if(fetchException != null) {
-					cr.Error = SeoToolsConfig.ErrorValueFifteen;
+					cr.Error = SeoToolsConfig.ERROR_EXCEPTION;
 					return new ColumnResult(cr);
 				}
 				// An unlisted part leaves the cell value unset.

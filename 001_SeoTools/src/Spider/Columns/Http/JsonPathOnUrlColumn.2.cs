@@ -55,9 +55,9 @@ namespace SeoTools.Spider.Columns.Http
         {
             // The missing-path check comes before the fetch-error check, so an unconfigured column
             // shows the Alt error even when the fetch also failed.
-            if (string.IsNullOrEmpty(JsonPath)) return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ErrorValueFifteenAlt }));
+            if (string.IsNullOrEmpty(JsonPath)) return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ERROR_ARGUMENT }));
             if (fetchException != null)
-                return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ErrorValueFifteen }));
+                return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ERROR_EXCEPTION }));
 
             // Each value found becomes its own cell, in the order GetValues returns them.
             return Task.FromResult(new ColumnResult(JsonPathUtils.GetValues(fetchResult.Body, JsonPath).ToArray().Select(x => new CellResult { Value = x }).ToArray()));

@@ -79,9 +79,9 @@ namespace SeoTools.Spider.Columns.Http
         {
             // The missing-pattern check comes before the fetch-error check, so an unconfigured
             // column reports the Alt error even after a failed fetch.
-            if (string.IsNullOrEmpty(Regexp)) return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ErrorValueFifteenAlt }));
+            if (string.IsNullOrEmpty(Regexp)) return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ERROR_ARGUMENT }));
             if (fetchException != null)
-                return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ErrorValueFifteen }));
+                return Task.FromResult(new ColumnResult(new CellResult { Error = SeoToolsConfig.ERROR_EXCEPTION }));
             // The flag defaults to false, so matching ignores case unless the user opts in.
             var options = RegexpCaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase;
             // Group 0 is the whole match. A group number beyond the pattern's groups returns an

@@ -79,13 +79,13 @@ namespace SeoTools.Spider.Columns.Http
             // when the fetch failed.
             if (string.IsNullOrEmpty(Regexp))
             {
-                return Task.FromResult(new ColumnResult(new CellResult() { Error = SeoToolsConfig.ErrorValueFifteenAlt }));
+                return Task.FromResult(new ColumnResult(new CellResult() { Error = SeoToolsConfig.ERROR_ARGUMENT }));
             }
 
             // A fetch exception gives the plain error value before any matching is attempted.
             if (fetchException != null)
             {
-                return Task.FromResult(new ColumnResult(new CellResult() { Error = SeoToolsConfig.ErrorValueFifteen }));
+                return Task.FromResult(new ColumnResult(new CellResult() { Error = SeoToolsConfig.ERROR_EXCEPTION }));
             }
 
             RegexOptions opts;
@@ -107,7 +107,7 @@ namespace SeoTools.Spider.Columns.Http
             }
             else
             {
-                return Task.FromResult(new ColumnResult(new CellResult() { Error = SeoToolsConfig.ErrorValueFifteen }));
+                return Task.FromResult(new ColumnResult(new CellResult() { Error = SeoToolsConfig.ERROR_EXCEPTION }));
             }
         }
 

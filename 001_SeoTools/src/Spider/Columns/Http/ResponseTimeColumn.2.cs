@@ -25,7 +25,7 @@ namespace SeoTools.Spider.Columns.Http
                 result = fetchResult.ResponseTime;
             else
                 result = null;
-            return Task.FromResult(new ColumnResult(result.HasValue ? new CellResult {Value = result} : new CellResult {Error = SeoToolsConfig.ErrorValueFifteen}));
+            return Task.FromResult(new ColumnResult(result.HasValue ? new CellResult {Value = result} : new CellResult {Error = SeoToolsConfig.ERROR_EXCEPTION}));
         }
 
         public override bool NeedsFetchToCalculate()

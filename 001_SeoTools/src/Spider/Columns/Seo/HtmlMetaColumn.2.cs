@@ -152,13 +152,13 @@ namespace SeoTools.Spider.Columns.Seo
             // fetch, so it shows even when the fetch failed.
             if (string.IsNullOrEmpty(Meta))
             {
-                result.Error = SeoToolsConfig.ErrorValueFifteenAlt;
+                result.Error = SeoToolsConfig.ERROR_ARGUMENT;
                 return Task.FromResult(new ColumnResult(result));
             }
 
             if (fetchException != null)
             { 
-                result.Error = SeoToolsConfig.ErrorValueFifteen;
+                result.Error = SeoToolsConfig.ERROR_EXCEPTION;
                 return Task.FromResult(new ColumnResult(result));
             }
 

@@ -49,7 +49,7 @@ namespace SeoTools.Spider.Columns.Seo
             // When the fetch failed, only the error is set and no length warning is produced.
             if (fetchException != null)
             { 
-                result.Error = SeoToolsConfig.ErrorValueFifteen;
+                result.Error = SeoToolsConfig.ERROR_EXCEPTION;
                 return Task.FromResult(new ColumnResult(result));
             }
 

@@ -162,7 +162,7 @@ namespace SeoTools.Spider.Columns.Seo
             // compare links against the page's absolute URL.
             if (fetchException != null)
             { 
-                result.Error = SeoToolsConfig.ErrorValueFifteen;
+                result.Error = SeoToolsConfig.ERROR_EXCEPTION;
             }
             else if (LinksType == Type.Internal)
             {

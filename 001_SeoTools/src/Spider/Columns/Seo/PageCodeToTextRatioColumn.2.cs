@@ -34,7 +34,7 @@ namespace SeoTools.Spider.Columns.Seo
             }
             else
             {
-                cell.Error = SeoToolsConfig.ErrorValueFifteen;
+                cell.Error = SeoToolsConfig.ERROR_EXCEPTION;
             }
 
             return Task.FromResult(new ColumnResult(cell));

@@ -43,7 +43,7 @@ namespace SeoTools.Spider.Columns.Seo
             else
             {
                 cell = new CellResult();
-                cell.Error = SeoToolsConfig.ErrorValueFifteen;
+                cell.Error = SeoToolsConfig.ERROR_EXCEPTION;
             }
 
             return Task.FromResult(new ColumnResult(cell));

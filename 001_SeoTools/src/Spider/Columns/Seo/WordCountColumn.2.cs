@@ -47,7 +47,7 @@ namespace SeoTools.Spider.Columns.Seo
             if (fetchResult == null)
             {
                 result = new CellResult();
-                result.Error = SeoToolsConfig.ErrorValueFifteen;
+                result.Error = SeoToolsConfig.ERROR_EXCEPTION;
             }
             else
             {
