@@ -297,11 +297,9 @@ namespace SeoTools
 				}
 
 				var settings = SeoToolsSettings.Instance.GlobalHttpSettings;
-				using (var wc = HttpUtils.GetWebClient(settings))
-				{
+				using var wc = HttpUtils.GetWebClient(settings);
 				// Cancelling ct aborts the WebClient transfer.
-				using (ct.Register(wc.CancelAsync))
-				{
+				using var cancelRegistration = ct.Register(wc.CancelAsync);
 
 				var downloadTask = wc.DownloadFileTaskAsync(url, localPath);
 				await downloadTask;
@@ -357,8 +355,6 @@ namespace SeoTools
 					? null
 					: ("file://" + "/" + localPath).Replace("\\", "/");
 				//convert to an absolute uri from a physical file
-				}
-				}
 			}
 			finally
 			{
