@@ -90,7 +90,7 @@ namespace SeoTools
                 // separator; for example, both "C:\Data\" and "C:\Data" give "C:\Data\" followed
                 // by CacheDbName and ".db".
                 _dbStoreName = (path.EndsWith("\\") ? path.Substring(0, path.Length - 1) : path) + "\\" + Resources.CacheDbName + ".db";
-                _dbStoreJournalName = (path.EndsWith("\\") ? path.Substring(0, path.Length - 1) : path) + "\\" + Resources.CacheDbName + "-journal.db";
+                _dbStoreJournalName = (path.EndsWith("\\") ? path.Substring(0, path.Length - 1) : path) + "\\" + Resources.CacheDbName + "-log.db";
             }
             else
             {

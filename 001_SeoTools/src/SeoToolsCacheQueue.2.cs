@@ -194,14 +194,14 @@ namespace SeoTools
                                 filteredDocs.Select(doc => idArray.Add(doc.Get(idName).AsString)).ToList();
                                 nrOfRemoved += dbColToDelete.Delete(Query.In(idName, idArray));
                                 dbToDelete.Commit();
-
-                                // Runs once per collection. After the first pass, no matching keys
-                                // are left, so later passes add nothing.
-                                var wereRemoved = cacheMemory.Where(x => predicate(x.Key)).Select(x => x.Key).ToList();
-                                foreach (var removedKey in wereRemoved)
-                                    cacheMemory.Remove(removedKey);
-                                nrOfRemoved += wereRemoved.Count();
                             }
+
+                            // Runs once, after every collection has been purged, so matching
+                            // keys also go when the database holds no collection yet.
+                            var wereRemoved = cacheMemory.Where(x => predicate(x.Key)).Select(x => x.Key).ToList();
+                            foreach (var removedKey in wereRemoved)
+                                cacheMemory.Remove(removedKey);
+                            nrOfRemoved += wereRemoved.Count();
                         }
                         else
                         {

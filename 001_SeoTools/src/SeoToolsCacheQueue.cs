@@ -231,16 +231,16 @@ namespace SeoTools
                 foreach (BsonDocument v in values) bsonArray.Add((BsonValue) v.Get("Key").AsString);
                 deletedRecordsCount += collection.DeleteMany(Query.In("Key", bsonArray));
                 liteDatabase.Commit();
-                // Matching queue entries are removed on the first pass through the loop, so later
-                // collections find none and add nothing to the count.
-                List<string> list1 = this._cacheQueue.Where<KeyValuePair<string, object>>((Func<KeyValuePair<string, object>, bool>) (r => deletionPredicate(r.Key))).Select<KeyValuePair<string, object>, string>((Func<KeyValuePair<string, object>, string>) (k => k.Key)).ToList<string>();
-                foreach (string key in list1)
-                  this._cacheQueue.Remove(key);
-                int num2 = deletedRecordsCount;
-                List<string> list2 = list1;
-                int count = list2 != null ? list2.Count : 0;
-                deletedRecordsCount = num2 + count;
               }
+              // Matching queue entries are removed once, after every collection has been
+              // purged, so they go even when the database holds no collection yet.
+              List<string> list1 = this._cacheQueue.Where<KeyValuePair<string, object>>((Func<KeyValuePair<string, object>, bool>) (r => deletionPredicate(r.Key))).Select<KeyValuePair<string, object>, string>((Func<KeyValuePair<string, object>, string>) (k => k.Key)).ToList<string>();
+              foreach (string key in list1)
+                this._cacheQueue.Remove(key);
+              int num2 = deletedRecordsCount;
+              List<string> list2 = list1;
+              int count = list2 != null ? list2.Count : 0;
+              deletedRecordsCount = num2 + count;
             }
           }
         }

@@ -99,6 +99,12 @@ namespace SeoTools.Tests
             for (int i = 0; i < 50 && !"".Equals(AddInHost.Calculate("SeoToolsListCache", "")); i++)
                 Thread.Sleep(100);
             Assert.Equal("", AddInHost.Calculate("SeoToolsListCache", ""));
+
+            // The background drop can land after the next value is fetched: a pattern still clears
+            // that value, waiting in the queue while the store holds no table.
+            SeoToolsCache.Instance.GetCachedUrl("http://state.test/other", false, () => Task.FromResult("cached"), t => true, true, CancellationToken.None).Wait();
+            SeoToolsCache.Instance.DropCacheDb();
+            Assert.Equal(1, AddInHost.Calculate("SeoToolsClearCache", "http://state.test/*"));
         }
 
         [Fact]
