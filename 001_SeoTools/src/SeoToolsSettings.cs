@@ -72,7 +72,7 @@ namespace SeoTools
         public static object ExternalGet(string expr)
         {
             var result = ((IEnumerable)Instance.GetRoot().XPathEvaluate(expr));
-            if (expr.Contains("@"))
+            if (expr.Substring(expr.LastIndexOf('/') + 1).StartsWith("@"))
             {
                 return Adjust(result.Cast<XAttribute>().Select(e => e.Value).ToArray().Transpose());
             }
@@ -100,7 +100,7 @@ namespace SeoTools
         public static void ExternalSet(string expr, string value)
         {
             var result = ((IEnumerable)Instance.GetRoot().XPathEvaluate(expr));
-            if (expr.Contains("@"))
+            if (expr.Substring(expr.LastIndexOf('/') + 1).StartsWith("@"))
             {
                 result.Cast<XAttribute>().FirstOrDefault()?.SetValue(value);
             }
@@ -747,8 +747,11 @@ namespace SeoTools
                     WhoIsServerParams = WhoIsServerParams,
                     WhoIsNotFoundRegexPattern = WhoIsNotFoundRegexPattern,
                     WhoIsCreatedRegexPattern = WhoIsCreatedRegexPattern,
+                    WhoIsCreatedDateFormat = WhoIsCreatedDateFormat,
                     WhoIsUpdatedRegexPattern = WhoIsUpdatedRegexPattern,
+                    WhoIsUpdatedDateFormat = WhoIsUpdatedDateFormat,
                     WhoIsExpiresRegexPattern = WhoIsExpiresRegexPattern,
+                    WhoIsExpiresDateFormat = WhoIsExpiresDateFormat,
                     WhoIsErrorRegexPattern = WhoIsErrorRegexPattern,
                     WhoIsDelayMs = WhoIsDelayMs,
                     TestDomain = TestDomain,

@@ -127,10 +127,14 @@ namespace SeoTools.Tests
                 AddInHost.Press("ReloadSettingsButton_Click");
                 Assert.Equal("maybe", ((object[,])AddInHost.Calculate("SeoToolsGetConfig", "@ShowStartWindowIfPro"))[0, 0]);
                 Assert.False(SeoToolsSettings.Instance.ShowStartWindowIfPro);   // on only when "true" or missing
+                // An element chosen by an attribute predicate is an element, not an attribute.
+                AddInHost.Calculate("SeoToolsSetConfig", "Tlds/Tld[@Name='net']", "kept");
+                Assert.Equal("kept", ((object[,])AddInHost.Calculate("SeoToolsGetConfig", "Tlds/Tld[@Name='net']"))[0, 0]);
             }
             finally
             {
                 AddInHost.Calculate("SeoToolsSetConfig", "@ShowStartWindowIfPro", "true");
+                AddInHost.Calculate("SeoToolsSetConfig", "Tlds/Tld[@Name='net']", "");
             }
         }
 
