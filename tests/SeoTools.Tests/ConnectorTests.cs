@@ -36,7 +36,7 @@ namespace SeoTools.Tests
         [InlineData("<Column Id='a' Converter='auto' />", "FALSE", false)]
         [InlineData("<Column Id='a' Converter='auto' />", "42", 42)]
         [InlineData("<Column Id='a' Converter='auto' />", "3,5", 3.5)]
-        [InlineData("<Column Id='a' Converter='auto' Converter.SourceFormat='micro' />", "2500000", 2)]
+        [InlineData("<Column Id='a' Converter='auto' Converter.SourceFormat='micro' />", "2500000", 2.5)]
         [InlineData("<Column Id='a' Converter='auto' />", "n/a", "n/a")]
         [InlineData("<Column Id='a' />", " as is ", "as is")]
         public void ColumnConvertersTurnApiTextIntoCellValues(string column, string text, object expected)

@@ -40,9 +40,9 @@ namespace SeoTools.Connectors.Converters
             {
                 var ret = int.Parse(input);
 
-                // Integer division truncates, so "2500000" in micro format gives 2.
+                // In micro format the value is divided as a double, so "2500000" gives 2.5.
                 if (SourceFormat != null && SourceFormat.ToLower().Equals("micro"))
-                    ret = ret / 1000000;
+                    return new ResultCell(ret / 1000000.0);
 
                 return new ResultCell(ret);
             }
