@@ -148,7 +148,7 @@ namespace SeoTools.Utils
         public static string GetQueryOrFragmentParam(this Uri uri, string param)
         {
             Match m = new Regex(@"(\?|&|#)" + param + @"=(.*?)(&|#|$)").Match(uri.ToString());
-            return (m.Success) ? m.Groups[1].Value : "";
+            return (m.Success) ? m.Groups[2].Value : "";
         }
 
         public static Dictionary<string, string> GetQueryOrFragmentParams(this Uri uri, string[] param, bool throwIfIncomplete = false)
@@ -160,7 +160,7 @@ namespace SeoTools.Utils
                 string key = param[i];
                 Match m = new Regex(@"(\?|&|#)" + key + @"=(.*?)(&|#|$)").Match(uri.ToString());
                 if (m.Success)
-                    dict.Add(m.Groups[1].Value, m.Groups[2].Value);
+                    dict.Add(key, m.Groups[2].Value);
             }
 
             if (param.Length > dict.Count)
