@@ -109,7 +109,7 @@ internal class PopupManager
       // Only the address that started the session can end it. Other calls are ignored.
       if (!PopupManager.sessionActive || url != PopupManager.currentUrl)
         return;
-      NotificationPopup notificationPopup = PopupManager.popups[SeoTools.SeoToolsFunctions.ActiveExcelHwnd];
+      PopupManager.popups.TryGetValue(SeoTools.SeoToolsFunctions.ActiveExcelHwnd, out NotificationPopup notificationPopup);
       if (notificationPopup != null)
         notificationPopup.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action) PopupManager.UpdateDisplay);
       PopupManager.sessionActive = false;
@@ -145,6 +145,9 @@ internal class PopupManager
         continue;
       PopupManager.ShowPopup(nextUrl);
       PopupManager.currentUrl = nextUrl;
+      // The next address continues the session that EndPopupSession closed for the last one.
+      PopupManager.sessionActive = true;
+      PopupManager.activeWindows.Add(SeoTools.SeoToolsFunctions.ActiveExcelHwnd);
     }
   }
 }
