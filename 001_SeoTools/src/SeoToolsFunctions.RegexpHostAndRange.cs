@@ -53,13 +53,13 @@ namespace SeoTools
             }
         }
 
-        public static async Task<object[,]> _RegexpFindOnUrl(string url, string pattern, int groupIndex, HttpSettings settings, bool ignoreCase, CancellationToken token)
+        public static async Task<object[,]> _RegexpFindOnUrl(string url, string pattern, int groupIndex, HttpSettings settings, bool caseSensitive, CancellationToken token)
         {
             var fetchResult = await SeoToolsFetcher.FetchAsync(url, null, settings, null, token, false, false);
 
             var options = RegexOptions.None;
 
-            if (!ignoreCase)
+            if (!caseSensitive)
                 options = RegexOptions.IgnoreCase;
 
             var found = Regex.Matches(fetchResult.Body, pattern, options);
