@@ -28,12 +28,12 @@ namespace SeoTools.Networking
         public static async Task<HttpLoaderResult> Load(HttpWebRequest request, HttpSettings settings, CancellationToken ct)
         {
             string domain = request.RequestUri.Host;
+            // The domain slot taken here is released by the catch below on any failure; on
+            // success it passes to the returned result and is freed when that result is
+            // disposed. A wait that fails takes no slot, so it stays outside the try.
+            await HttpDownloaderThrottle.Acquire(domain, ct).ConfigureAwait(false);
             try
             {
-                // The domain slot taken here is released by the catch below on any failure; on
-                // success it passes to the returned result and is freed when that result is
-                // disposed.
-                await HttpDownloaderThrottle.Acquire(domain, ct).ConfigureAwait(false);
                 // Cancelling aborts the request, which surfaces as a WebException and is rethrown
                 // below as OperationCanceledException.
                 using (CancellationTokenRegistration r = ct.Register(request.Abort))

@@ -31,7 +31,9 @@ namespace SeoTools.Connectors.Converters
                          .Replace(".1", "")
                          .Replace(".2", "")
                          .Replace("k ", "")
-                         .Replace("K ", "");
+                         .Replace("K ", "")
+                         .Replace(",", "")
+                         .Replace(" ", "");
 
             // The M suffix ignores case: "3M" gives 3000000. If anything but digits is left, the
             // result is 0, so "1.5M" gives 0.
@@ -49,8 +51,8 @@ namespace SeoTools.Connectors.Converters
             }
             else if (input.EndsWith("k", System.StringComparison.InvariantCultureIgnoreCase))
             {
-                input = new string(input.Where(c => char.IsDigit(c)).ToArray());
                 input = input.Substring(0, input.Length - 1);
+                input = new string(input.Where(c => char.IsDigit(c)).ToArray());
                 if (!input.All(char.IsDigit))
                 {
                     return 0;

@@ -232,14 +232,14 @@ namespace SeoTools.UI.TaskPaneWizard
                         // should be passed as formula
                         var param = ExcelUtils.Eval(s.Substring(1, s.Length - 2));
                         // An array result, whether 2-D (flattened first) or 1-D, becomes one
-                        // joined string. Any other result replaces the parameter directly.
+                        // newline-separated string. Any other result replaces the parameter directly.
                         if (param is object[,])
                         {
-                            newParams[x] = string.Join("_xlfn.ValuesToString(", ArrayUtils.ConvertTo1DArray((object[,])param));
+                            newParams[x] = string.Join("\n", ArrayUtils.ConvertTo1DArray((object[,])param));
                         }
                         else if (param is object[])
                         {
-                            newParams[x] = string.Join("_xlfn.ValuesToString(", (object[])param);
+                            newParams[x] = string.Join("\n", (object[])param);
                         }
                         else
                         {

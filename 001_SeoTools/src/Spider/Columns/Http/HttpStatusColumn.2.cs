@@ -121,17 +121,17 @@ namespace SeoTools.Spider.Columns.Http {
 				// An unlisted part leaves the cell value unset.
 				switch(Part.ToLower()) {
 					case "status": {
-						// Expects "~~code::description::<class~~". Group 0 is the whole match,
+						// Expects "~~code::description::<class~~". Each part reads its named group,
 						// which is empty when nothing matches.
 						var pattern = new System.Text.RegularExpressions.Regex("~~(?<StatusNo>\\d+)::(?<StatusDescription>.*?)::(?<StatusClass><.*?)~~");
 						var m = pattern.Match(fetchResult.ResponseStatus);
-						cr.Value = m.Groups[0].Value ?? string.Empty;
+						cr.Value = m.Groups["StatusNo"].Value ?? string.Empty;
 						break;
 					}
 					case "class": {
 						var pattern = new System.Text.RegularExpressions.Regex("~~(?<StatusNo>\\d+)::(?<StatusDescription>.*?)::(?<StatusClass><.*?)~~");
 						var m = pattern.Match(fetchResult.ResponseStatus);
-						cr.Value = m.Groups[0].Value ?? string.Empty;
+						cr.Value = m.Groups["StatusClass"].Value ?? string.Empty;
 						break;
 					}
 					case "description":
