@@ -42,7 +42,7 @@ namespace SeoTools
 
         internal static readonly string ReportKey;
 
-        internal static readonly int TimeoutSeconds;
+        internal static readonly int DEFAULT_CTP_WIDTH;
 
         internal static readonly string TimeoutLabel;
 
@@ -90,7 +90,7 @@ namespace SeoTools
 
         internal static string StylePath;
 
-        internal static string ImagePath;
+        internal static string APPLICATION_LONG_NAME;
 
         internal static string[] ExcludedPaths;
 
@@ -270,7 +270,7 @@ namespace SeoTools
             SeoToolsConfig.TertiaryUrl = Module1.ade<string>(3898837266u);
             SeoToolsConfig.ReportKey = Module1.ade<string>(2762143277u);
             // In seconds: 300 is five minutes.
-            SeoToolsConfig.TimeoutSeconds = 300;
+            SeoToolsConfig.DEFAULT_CTP_WIDTH = 300;
             SeoToolsConfig.TimeoutLabel = Module1.adg<string>(1174107818u);
             // Same #NULL! error as EmptyErrorValue.
             SeoToolsConfig.ErrorNullValue = ExcelError.ExcelErrorNull;
@@ -329,7 +329,7 @@ namespace SeoTools
                 Url = SeoToolsConfig.SecondaryUrl
             };
             SeoToolsConfig.StylePath = Module1.adh<string>(996081864u);
-            SeoToolsConfig.ImagePath = Module1.adc<string>(3244447724u);
+            SeoToolsConfig.APPLICATION_LONG_NAME = Module1.adc<string>(3244447724u);
             SeoToolsConfig.ExcludedPaths = new string[]
             {
                 Module1.adh<string>(3633847139u)

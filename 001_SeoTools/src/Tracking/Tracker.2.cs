@@ -17,7 +17,7 @@ namespace SeoTools.Tracking {
             // Start-up failures are swallowed so the add-in still loads without analytics; they
             // are logged only in debug mode.
             try {
-                var config = new MeasurementConfiguration("UA-00000000-0", SeoToolsConfig.ImagePath, SeoToolsFunctions.SeoToolsVersion());
+                var config = new MeasurementConfiguration("UA-00000000-0", SeoToolsConfig.APPLICATION_LONG_NAME, SeoToolsFunctions.SeoToolsVersion());
                 config.UseSsl = true;
                 AutoMeasurement.Instance = new SeoToolsAutoMeasurement();
                 AutoMeasurement.Start(config, "", null);

@@ -44,7 +44,7 @@ namespace SeoTools.UI.TaskPaneWizard.TaskPane
 
             _pane.DockPosition = MsoCTPDockPosition.msoCTPDockPositionLeft;
 
-            _pane.Width = SeoToolsUtils.ConvertPixelsToExcelColumnWidth(SeoToolsConfig.TimeoutSeconds);
+            _pane.Width = SeoToolsUtils.ScaleForDpi(SeoToolsConfig.DEFAULT_CTP_WIDTH);
 
             ((TaskPaneWpfHost) _pane.ContentControl).Content = GetView();
 

@@ -22,7 +22,7 @@ namespace SeoTools.UI.WPF.Controllers
             Model = new UIStartModel
             {
                 AdUrl = SeoToolsConfig.ScriptRootUrl,
-                ApplicationName = SeoToolsConfig.ImagePath,
+                ApplicationName = SeoToolsConfig.APPLICATION_LONG_NAME,
                 ApplicationVersion = SeoToolsFunctions.SeoToolsVersion(),
                 IsPro = StoreManager.Instance.IsRegistered,
                 Closed = new DelegateCommand(x => ClosedCommand(), null),
