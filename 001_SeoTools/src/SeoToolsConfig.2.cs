@@ -269,7 +269,7 @@ namespace SeoTools
             SeoToolsConfig.FallbackUrl = Module1.adh<string>(1258042732u);
             SeoToolsConfig.TertiaryUrl = Module1.ade<string>(3898837266u);
             SeoToolsConfig.ReportKey = Module1.ade<string>(2762143277u);
-            // In seconds: 300 is five minutes.
+            // The task pane's width in pixels, before ScaleForDpi.
             SeoToolsConfig.DEFAULT_CTP_WIDTH = 300;
             SeoToolsConfig.TimeoutLabel = Module1.adg<string>(1174107818u);
             // Same #NULL! error as EmptyErrorValue.
