@@ -276,6 +276,7 @@ namespace SeoTools.Tests
         [Theory]
         [InlineData("<html><body><li>a</li><li>b</li></body></html>", "<XPath Expr='//li'><XPath Id='Item' Expr='.' /></XPath>", "a;b")]
         [InlineData("{\"list\":{\"v\":\"x\"}}", "<XPath Id='V' Expr='//list/v' />", "x")]
+        [InlineData("[{\"v\":\"x\"},{\"v\":\"y\"}]", "<XPath Expr='//item/v'><XPath Id='V' Expr='.' /></XPath>", "x;y")]
         [InlineData("id=7 id=8", "<Regex Expr='(id=\\d+)'><Regex Id='N' Expr='(\\d+)' /></Regex>", "7;8")]
         [InlineData("name;n\na;1\nb;2", "<Csv><Field Id='n' /><Field Id='name' /></Csv>", "n,name;1,a;2,b")]
         [InlineData("<th>x</th><th>y</th><td>1</td><td>2</td><td>3</td><td>4</td>", "<Table><XPath Id='Headers' Expr='//th'><XPath Id='H' Expr='.' /></XPath><XPath Id='Cells' Expr='//td'><XPath Id='C' Expr='.' /></XPath></Table>", "x,y;1,2;3,4")]

@@ -97,10 +97,10 @@ namespace SeoTools.Connectors.Parsers
 
         private HtmlNode JsonToHtmlNode(string body)
         {
-            JToken.Parse(body);
-            // The body must be a JSON object, because JObject.Parse throws for a top-level array
-            // or value that IsJson accepts.
-            var jObject = JObject.Parse(body);
+            var jToken = JToken.Parse(body);
+            // A top-level array or value that IsJson accepts is wrapped in an object, so each
+            // array item becomes an "item" element under the root.
+            var jObject = jToken as JObject ?? new JObject(new JProperty("item", jToken));
 
             foreach (var property in DescendantChildren(jObject).Where(d => d.Type == JTokenType.Property).Reverse())
             {

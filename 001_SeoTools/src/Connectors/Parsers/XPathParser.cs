@@ -111,9 +111,10 @@ namespace SeoTools.Connectors.Parsers
 
         private HtmlAgilityPack.HtmlNode JsonToHtmlDoc(string json)
         {
-            JToken.Parse(json);
-            // JObject.Parse needs the top level of the body to be a JSON object.
-            var jObj = JObject.Parse(json);
+            var jToken = JToken.Parse(json);
+            // A top-level array or value is wrapped in an object, so each array item becomes an
+            // "item" element under the root.
+            var jObj = jToken as JObject ?? new JObject(new JProperty("item", jToken));
             
             // Every property whose name contains a colon is renamed, so "og:title" becomes
             // "og_title". A colon would otherwise be read as an XML namespace prefix.
