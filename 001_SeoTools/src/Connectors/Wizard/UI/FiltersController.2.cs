@@ -89,9 +89,9 @@ namespace SeoTools.Connectors.Wizard.UI
 
         private void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // A change to Search alone raises no FilterChanged.
+            // A change to the selected filter or to Search raises FilterChanged.
             if (e.PropertyName == nameof(UIFiltersModel.SelectedFilter) ||
-                e.PropertyName == nameof(UIFiltersModel.SelectedStaticFilter))
+                e.PropertyName == nameof(UIFiltersModel.Search))
             {
                 OnModelFilterChanged();
             }
