@@ -70,9 +70,10 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.Lists.FieldsListBox
         {
             if (xNode.Attribute("AllFieldsOrder") != null)
             {
-                // Assumes "val" exists whenever AllFieldsOrder does; otherwise this throws.
-                CommaStringValue = xNode.Attribute("val").Value;
+                // Assumes "val" exists whenever AllFieldsOrder does; otherwise this throws. The
+                // order is read first, so the selection filters the reordered Items.
                 CommaStringAllFieldsOrder = xNode.Attribute("AllFieldsOrder").Value;
+                CommaStringValue = xNode.Attribute("val").Value;
             }
             else
             {
