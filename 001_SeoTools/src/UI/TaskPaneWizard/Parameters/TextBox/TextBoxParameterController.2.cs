@@ -72,7 +72,7 @@ namespace SeoTools.UI.TaskPaneWizard.Parameters.TextBox
             Model.IsPassword = Parameter.Password;
             Model.MaxLength = Parameter.MaxLength;
             Model.IsAcceptRange = Parameter.AcceptRange;
-            Model.IsHidden = Parameter.Hidden ? "" : null;
+            Model.IsHidden = Parameter.Hidden ? "Collapsed" : "Visible";
         }
 
         protected override void OnModelPropertyChanged(string property)
