@@ -14,14 +14,19 @@ namespace SeoTools.Tests
     public sealed class LocalServer : IDisposable
     {
         readonly HttpListener _listener = new HttpListener();
+        static readonly HashSet<int> UsedPorts = new HashSet<int>();
         readonly Dictionary<string, Action<HttpListenerResponse>> _routes = new Dictionary<string, Action<HttpListenerResponse>>();
 
         public LocalServer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            // A port once used is not taken again: the add-in caches pages by their URL.
+            do
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            } while (!UsedPorts.Add(Port));
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
